@@ -12,6 +12,7 @@ using Android.Content;
 using com.bralavel.mobile.shared;
 using Android.Nfc;
 using com.bralavel.mobile.shared.AppSharedProperties.Common;
+using static com.bralavel.mobile.shared.AppSharedProperties.Common.ScannerHelpers;
 using com.bralavel.mobile.shared.DataClasses;
 using Newtonsoft.Json;
 using com.bralavel.mobile.shared.Network;

@@ -98,7 +98,7 @@ namespace BralaVel
 				});
 				RunOnUiThread(() =>
 				{
-					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(foo: 70));
+					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: 70));
 				});
 			}
 			else
@@ -109,7 +109,7 @@ namespace BralaVel
 				});
 				RunOnUiThread(() =>
 				{
-					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(foo: 165));
+					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: 165));
 				});
 			}
 		}
@@ -154,12 +154,12 @@ namespace BralaVel
 				if (AccountSettings.AllowJobAdditions)
 				{
 					FindViewById<Button>(Resource.Id.buttonAddJobs).Visibility = Android.Views.ViewStates.Visible;
-					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(foo: 165));
+					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: 165));
 				}
 				else
 				{
 					FindViewById<Button>(Resource.Id.buttonAddJobs).Visibility = Android.Views.ViewStates.Gone;
-					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(foo: 70));
+					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: 70));
 				}
 			});
 		}

@@ -12,6 +12,7 @@ using System.Threading;
 using BralaVel.Resources.Classes.AndroidActivity;
 using Android.OS;
 using com.bralavel.mobile.shared.AppSharedProperties.Sync;
+using AppSharedProperties = com.bralavel.mobile.shared.AppSharedProperties;
 using com.bralavel.mobile.shared;
 using Android.Runtime;
 using Android.Content.PM;

@@ -96,7 +96,7 @@ namespace BralaVel
         {
             if (!CameraPermissionGranted)
             {
-                CameraHelper.RequestCameraPermission(activity);
+                CameraHelper.RequestCameraPermission(activity, this);
                 return;
             }
 

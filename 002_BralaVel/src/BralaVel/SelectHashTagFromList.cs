@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Widget;
 using com.bralavel.mobile.shared;
 using com.bralavel.mobile.shared.AppSharedProperties.Common;
+using static com.bralavel.mobile.shared.AppSharedProperties.Common.ScannerHelpers;
 using com.bralavel.mobile.shared.DataClasses;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,7 @@ using static Android.Views.View;
 using Android.Runtime;
 using com.bralavel.mobile.shared.ui.navigation;
 using Android.InputMethodServices;
-using LoggingExceptionHandler = Mobile_Android.Helpers.LoggingExceptionHandler;
+using DataClasses = com.bralavel.mobile.shared.DataClasses;
 using Timer = System.Threading.Timer;
 using com.bralavel.mobile.shared.DataClasses;
 using BralaVel.secure.bralavel.com.v2;

@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Threading;
 using BralaVel.Resources.Classes;
-using static BralaVel.Resources.Classes.AndroidActivity;
+using BralaVel.Resources.Classes.AndroidActivity;
 
 namespace InterceptCustomLocalized
 {
@@ -232,6 +232,8 @@ namespace InterceptCustomLocalized
 					// The Keep policy leaves an existing periodic job with this name untouched, so
 					// calling this again does not reset its schedule.
 					workManager.EnqueueUniquePeriodicWork("BackgroundDataRefreshWorker", AndroidX.Work.ExistingPeriodicWorkPolicy.Keep, repeatingRequest);
+					var cleanupRequest = AndroidX.Work.PeriodicWorkRequest.Builder.From<BralaVel.BackgroundDatabaseCleanupWorker>(TimeSpan.FromMinutes(BralaVel.BackgroundDatabaseCleanupWorker.MinimumIntervalInMinutes)).Build();
+					workManager.EnqueueUniquePeriodicWork("BackgroundDatabaseCleanupWorker", AndroidX.Work.ExistingPeriodicWorkPolicy.Keep, cleanupRequest);
 
 					com.bralavel.mobile.shared.Extensions_and_Helpers.Debugging.Log("JOBS SCHEDULED: " + jobScheduler?.AllPendingJobs?.Count);
 				}

@@ -22,6 +22,9 @@ namespace AndroidHost
 		internal static void HookServices()
 		{
 			Resetting += ResetServices;
+			Context.SystemServices[Context.LocationService] = c => Android.Locations.LocationManager.Instance;
+			Context.SystemServices[Context.NotificationService] = c => Android.App.NotificationManager.FromContext(c);
+			Context.SystemServices[Context.JobSchedulerService] = c => jobScheduler ?? (jobScheduler = new Android.App.Job.JobScheduler());
 		}
 
 		static void ResetServices()
@@ -47,18 +50,6 @@ namespace AndroidHost
 		}
 
 		static Android.App.Job.JobScheduler jobScheduler;
-
-		// The system services this part of the host provides, by their Context names.
-		internal static object GetServiceObject(string name)
-		{
-			switch (name)
-			{
-				case "location": return Android.Locations.LocationManager.Instance;
-				case "notification": return Android.App.NotificationManager.FromContext(null);
-				case "jobscheduler": return jobScheduler ?? (jobScheduler = new Android.App.Job.JobScheduler());
-			}
-			return null;
-		}
 
 		// The camera whose preview is running sees a QR code of the text: one NV21 frame at its preview size.
 		public static void SeeQrCode(string text)
@@ -106,33 +97,30 @@ namespace AndroidHost
 				Print("nfc: no app takes the tag");
 				return;
 			}
-			string mime = tag.message?.GetRecords()[0].ToMimeType();
-			string action = null, type = null;
-			if (mime != null && Matches(filters, NfcAdapter.ActionNdefDiscovered, mime))
+			// As Android's dispatch: the NDEF intent with the record's type if a filter takes it, else the plain tag intent.
+			var intent = new Intent { Component = pending.intent.Component, Flags = pending.intent.Flags };
+			intent.PutExtras(pending.intent.Extras);
+			intent.Action = NfcAdapter.ActionNdefDiscovered;
+			intent.Type = tag.message?.GetRecords()[0].ToMimeType();
+			if (intent.Type == null || !Matches(filters, intent))
 			{
-				action = NfcAdapter.ActionNdefDiscovered;
-				type = mime;
+				intent.Action = NfcAdapter.ActionTagDiscovered;
+				intent.Type = null;
+				if (!Matches(filters, intent))
+				{
+					Print("nfc: no app takes the tag");
+					return;
+				}
 			}
-			else if (Matches(filters, NfcAdapter.ActionTagDiscovered, null))
-				action = NfcAdapter.ActionTagDiscovered;
-			if (action == null)
-			{
-				Print("nfc: no app takes the tag");
-				return;
-			}
-			var intent = new Intent(pending.intent);
-			intent.SetAction(action);
-			intent.SetType(type);
 			intent.PutExtra(NfcAdapter.ExtraTag, tag);
-			intent.PutExtra(NfcAdapter.ExtraId, tag.GetId());
 			if (tag.message != null)
 				intent.PutExtra(NfcAdapter.ExtraNdefMessages, new Android.OS.IParcelable[] { tag.message });
 			Post(() => pending.context.StartActivity(intent));
 		}
 
-		static bool Matches(IntentFilter[] filters, string action, string type)
+		static bool Matches(IntentFilter[] filters, Intent intent)
 		{
-			return filters == null || filters.Any(f => f.HasAction(action) && (type == null ? f.CountDataTypes() == 0 : f.HasDataType(type)));
+			return filters == null || filters.Any(f => f.Matches(intent));
 		}
 
 		// The phone's location switch.
@@ -194,26 +182,7 @@ namespace AndroidHost
 			return error;
 		}
 
-		static IEnumerable<Type> AppTypes()
-		{
-			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				if (assembly == typeof(Device).Assembly || assembly.IsDynamic)
-					continue;
-				Type[] types;
-				try
-				{
-					types = assembly.GetTypes();
-				}
-				catch (ReflectionTypeLoadException ex)
-				{
-					types = ex.Types.Where(t => t != null).ToArray();
-				}
-				foreach (var t in types)
-					if (!t.IsAbstract)
-						yield return t;
-			}
-		}
+		static IEnumerable<Type> AppTypes() => App.GetTypes().Where(t => !t.IsAbstract);
 
 		// Prints the unique work WorkManager keeps.
 		public static void ListWork()
@@ -224,7 +193,7 @@ namespace AndroidHost
 			if (work.Count == 0)
 				Print("work: none");
 			foreach (var w in work)
-				Print("work: " + w.Key + " " + w.Value.workerType.Name + " every " + w.Value.interval.TotalMinutes + " min");
+				Print("work: " + w.Key + (w.Key == w.Value.workerType.Name ? "" : " (" + w.Value.workerType.Name + ")") + " every " + w.Value.interval.TotalMinutes + " min");
 		}
 
 		// Runs a worker now, by its class name or unique work name, and prints its result.

@@ -67,9 +67,12 @@ namespace Android.Locations
 		public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
 		{
 			if (!AllProviders.Contains(provider))
-				throw new Java.Lang.IllegalArgumentException("provider doesn't exist: " + provider);
+				throw new ArgumentException("provider doesn't exist: " + provider);
 			if (listener == null)
-				throw new Java.Lang.IllegalArgumentException("invalid null listener");
+				throw new ArgumentException("invalid null listener");
+			if (AndroidHost.Device.PermissionOf(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted
+				&& AndroidHost.Device.PermissionOf(Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted)
+				throw new Java.Lang.RuntimeException("SecurityException: \"" + provider + "\" location provider requires ACCESS_COARSE_LOCATION or ACCESS_FINE_LOCATION permission.");
 			lock (listeners)
 				listeners.Add(new KeyValuePair<string, ILocationListener>(provider, listener));
 			if (IsProviderEnabled(provider))

@@ -17,7 +17,6 @@ namespace Android.Nfc
 		public const string ActionTechDiscovered = "android.nfc.action.TECH_DISCOVERED";
 		public const string ExtraTag = "android.nfc.extra.TAG";
 		public const string ExtraNdefMessages = "android.nfc.extra.NDEF_MESSAGES";
-		public const string ExtraId = "android.nfc.extra.ID";
 
 		internal static NfcAdapter instance;
 		// The activity that holds foreground dispatch, with what it asked for.
@@ -59,12 +58,6 @@ namespace Android.Nfc
 		internal bool writable = true;
 		internal NdefMessage message;
 		internal int maxSize = 137;
-		internal readonly byte[] id = Guid.NewGuid().ToByteArray().Take(7).ToArray();
-
-		public byte[] GetId() => id;
-
-		public string[] GetTechList() => isNdef ? new[] { "android.nfc.tech.NfcA", "android.nfc.tech.Ndef" } : new[] { "android.nfc.tech.NfcA", "android.nfc.tech.NdefFormatable" };
-
 		// Prints what the tag holds after a write.
 		internal void Written()
 		{
@@ -109,10 +102,6 @@ namespace Android.Nfc
 		}
 
 		public byte[] GetPayload() => (byte[])payload.Clone();
-
-		public byte[] GetTypeInfo() => (byte[])type.Clone();
-
-		public byte[] GetId() => (byte[])id.Clone();
 
 		public string ToMimeType() => Tnf == TnfMimeMedia ? Encoding.ASCII.GetString(type).ToLowerInvariant() : null;
 
@@ -173,25 +162,12 @@ namespace Android.Nfc.Tech
 
 		public static Ndef Get(Tag tag) => tag != null && tag.isNdef ? new Ndef(tag) : null;
 
-		public Tag Tag => tag;
-		public bool IsConnected => connected;
 		public bool IsWritable => tag.writable;
 		public int MaxSize => tag.maxSize;
-		public NdefMessage CachedNdefMessage => tag.message;
 
 		public void Connect()
 		{
 			connected = true;
-		}
-
-		public NdefMessage NdefMessage
-		{
-			get
-			{
-				if (!connected)
-					throw new Java.Lang.IllegalStateException("Call connect() first!");
-				return tag.message;
-			}
 		}
 
 		public void WriteNdefMessage(NdefMessage msg)
@@ -223,9 +199,6 @@ namespace Android.Nfc.Tech
 		}
 
 		public static NdefFormatable Get(Tag tag) => tag != null && !tag.isNdef ? new NdefFormatable(tag) : null;
-
-		public Tag Tag => tag;
-		public bool IsConnected => connected;
 
 		public void Connect()
 		{

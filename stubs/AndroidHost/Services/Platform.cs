@@ -101,7 +101,7 @@ namespace Google.Android.Material.Snackbar
 		public static Snackbar Make(View view, string text, int duration)
 		{
 			if (view == null)
-				throw new Java.Lang.IllegalArgumentException("No suitable parent found from the given view. Please provide a valid view.");
+				throw new ArgumentException("No suitable parent found from the given view. Please provide a valid view.");
 			return new Snackbar(view, text);
 		}
 
@@ -152,7 +152,7 @@ namespace Xamarin.Essentials
 
 	public static partial class DeviceDisplay
 	{
-		// The phone's screen in pixels, portrait.
-		public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 1920, 3);
+		// The phone's screen in pixels.
+		public static DisplayInfo MainDisplayInfo => new DisplayInfo(AndroidHost.Device.ScreenWidth, AndroidHost.Device.ScreenHeight, new Android.Util.DisplayMetrics().Density);
 	}
 }

@@ -1,0 +1,372 @@
+// Stand-in for Android.App (Application, Activity, attributes), AndroidX.AppCompat and the AndroidX permission helpers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Views;
+using AndroidHost;
+
+namespace Android.App
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public partial class ActivityAttribute : Attribute
+	{
+		public string Label { get; set; }
+		public string Icon { get; set; }
+		public string Theme { get; set; }
+		public string Name { get; set; }
+		public bool MainLauncher { get; set; }
+		public bool NoHistory { get; set; }
+		public bool Exported { get; set; }
+		public LaunchMode LaunchMode { get; set; }
+		public ScreenOrientation ScreenOrientation { get; set; }
+		public ConfigChanges ConfigurationChanges { get; set; }
+		public SoftInput WindowSoftInputMode { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public partial class ApplicationAttribute : Attribute
+	{
+		public bool Debuggable { get; set; }
+		public string Label { get; set; }
+		public string Icon { get; set; }
+		public string Theme { get; set; }
+		public bool AllowBackup { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public partial class ServiceAttribute : Attribute
+	{
+		public bool Exported { get; set; }
+		public bool Enabled { get; set; }
+		public string Name { get; set; }
+		public string Permission { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public partial class IntentFilterAttribute : Attribute
+	{
+		public IntentFilterAttribute(string[] actions)
+		{
+			Actions = actions;
+		}
+
+		public string[] Actions { get; }
+		public string[] Categories { get; set; }
+		public string DataMimeType { get; set; }
+	}
+
+	public enum Result
+	{
+		Canceled = 0,
+		Ok = -1,
+		FirstUser = 1
+	}
+
+	public enum Importance
+	{
+		Foreground = 100,
+		Visible = 200,
+		Service = 300,
+		Cached = 400
+	}
+
+	public partial class ActivityManager : Java.Lang.Object
+	{
+		public partial class RunningAppProcessInfo : Java.Lang.Object
+		{
+			public Importance Importance;
+		}
+
+		public static void GetMyMemoryState(RunningAppProcessInfo outState)
+		{
+			outState.Importance = Device.TopActivity?.resumed == true && Device.outside == null ? Importance.Foreground : Importance.Cached;
+		}
+	}
+
+	public partial class Application : ContextWrapper
+	{
+		public Application()
+		{
+		}
+
+		public Application(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
+		{
+		}
+
+		public static Context Context { get; internal set; }
+
+		public virtual void OnCreate()
+		{
+		}
+	}
+
+	public partial class Service : ContextWrapper
+	{
+		public Service()
+		{
+		}
+
+		public Service(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
+		{
+		}
+
+		public virtual void OnCreate()
+		{
+		}
+	}
+
+	public partial class Activity : ContextWrapper
+	{
+		internal bool created, resumed, finishing, destroyed, hasFocus;
+		internal Activity caller;
+		internal int requestCode = -1;
+		internal Result resultCode = Result.Canceled;
+		internal Intent resultData;
+		internal readonly List<Action> pendingResults = new List<Action>();
+		Window window;
+
+		public Intent Intent { get; set; }
+		public Application Application => (Application)Android.App.Application.Context;
+		public Window Window => window ??= new Window(this);
+		public IWindowManager WindowManager => Window;
+		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
+		public bool HasWindowFocus => hasFocus;
+		public bool IsFinishing => finishing;
+		public bool IsDestroyed => destroyed;
+		public ActivityAttribute Info => GetType().GetCustomAttributes(typeof(ActivityAttribute), true).OfType<ActivityAttribute>().FirstOrDefault() ?? new ActivityAttribute();
+
+		protected virtual void OnCreate(Bundle savedInstanceState)
+		{
+		}
+
+		protected virtual void OnStart()
+		{
+		}
+
+		protected virtual void OnResume()
+		{
+		}
+
+		protected virtual void OnPause()
+		{
+		}
+
+		protected virtual void OnStop()
+		{
+		}
+
+		protected virtual void OnDestroy()
+		{
+		}
+
+		protected virtual void OnNewIntent(Intent intent)
+		{
+		}
+
+		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+		{
+		}
+
+		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+		{
+		}
+
+		public virtual void OnWindowFocusChanged(bool hasFocus)
+		{
+		}
+
+		public virtual bool OnPrepareOptionsMenu(IMenu menu)
+		{
+			return true;
+		}
+
+		public virtual void OnBackPressed()
+		{
+			Finish();
+		}
+
+		public virtual void Finish()
+		{
+			if (finishing)
+				return;
+			finishing = true;
+			Device.Post(Device.Settle);
+		}
+
+		public virtual bool DispatchTouchEvent(MotionEvent ev)
+		{
+			return Window.DecorView.DispatchTouchEvent(ev);
+		}
+
+		public void RunOnUiThread(Action action)
+		{
+			if (Device.IsUiThread)
+				action();
+			else
+				Device.Post(action);
+		}
+
+		public override void StartActivity(Intent intent)
+		{
+			Device.StartFrom(this, intent, -1);
+		}
+
+		public void StartActivityForResult(Intent intent, int requestCode)
+		{
+			Device.StartFrom(this, intent, requestCode);
+		}
+
+		public void StartActivityForResult(Type type, int requestCode)
+		{
+			StartActivityForResult(new Intent(this, type), requestCode);
+		}
+
+		public void SetResult(Result resultCode)
+		{
+			this.resultCode = resultCode;
+		}
+
+		public void SetResult(Result resultCode, Intent data)
+		{
+			this.resultCode = resultCode;
+			resultData = data;
+		}
+
+		public void SetContentView(int layoutResId)
+		{
+			SetContentView(LayoutInflater.Inflate(layoutResId, null));
+		}
+
+		public void SetContentView(View view)
+		{
+			Window.Content.RemoveAllViews();
+			Window.Content.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+		}
+
+		public void AddContentView(View view, ViewGroup.LayoutParams layoutParams)
+		{
+			Window.Content.AddView(view, layoutParams);
+		}
+
+		public T FindViewById<T>(int id) where T : View
+		{
+			return (T)FindViewById(id);
+		}
+
+		public View FindViewById(int id)
+		{
+			return Window.DecorView.FindViewById(id);
+		}
+
+		public void RequestPermissions(string[] permissions, int requestCode)
+		{
+			Device.RequestPermissions(this, permissions, requestCode);
+		}
+
+		public bool ShouldShowRequestPermissionRationale(string permission)
+		{
+			return Device.WasDenied(permission);
+		}
+
+		public Permission CheckSelfPermission(string permission)
+		{
+			return Device.PermissionOf(permission);
+		}
+
+		// Lifecycle steps the device runs, in Android's order.
+		internal void PerformCreate()
+		{
+			created = true;
+			OnCreate(null);
+			OnStart();
+		}
+
+		internal void PerformResume()
+		{
+			foreach (var deliver in pendingResults.ToList())
+				deliver();
+			pendingResults.Clear();
+			resumed = true;
+			OnResume();
+			if (!resumed)
+				return;
+			hasFocus = true;
+			OnWindowFocusChanged(true);
+			Window.DecorView.ViewTreeObserver.RaiseGlobalLayout();
+			Device.SyncSurfaces(this);
+		}
+
+		internal void PerformPause()
+		{
+			resumed = false;
+			OnPause();
+			if (hasFocus)
+			{
+				hasFocus = false;
+				OnWindowFocusChanged(false);
+			}
+			Device.DestroySurfaces(this);
+		}
+
+		internal void PerformNewIntent(Intent intent)
+		{
+			OnNewIntent(intent);
+		}
+
+		internal void PerformDestroy()
+		{
+			if (destroyed)
+				return;
+			destroyed = true;
+			OnStop();
+			OnDestroy();
+		}
+
+		internal void DeliverResult(int code, Result result, Intent data)
+		{
+			pendingResults.Add(() => OnActivityResult(code, result, data));
+		}
+
+		internal void DeliverPermissions(int code, string[] permissions, Permission[] results)
+		{
+			OnRequestPermissionsResult(code, permissions, results);
+		}
+	}
+}
+
+namespace AndroidX.AppCompat.App
+{
+	public partial class AppCompatActivity : Android.App.Activity
+	{
+	}
+}
+
+namespace AndroidX.Core.Content
+{
+	public static partial class ContextCompat
+	{
+		public static Permission CheckSelfPermission(Context context, string permission)
+		{
+			return Device.PermissionOf(permission);
+		}
+	}
+}
+
+namespace AndroidX.Core.App
+{
+	public partial class ActivityCompat
+	{
+		public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
+		{
+			activity.RequestPermissions(permissions, requestCode);
+		}
+
+		public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission)
+		{
+			return activity.ShouldShowRequestPermissionRationale(permission);
+		}
+	}
+}

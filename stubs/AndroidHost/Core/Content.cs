@@ -1,0 +1,413 @@
+// Stand-in for Android.Content, Android.Content.PM/Res, Android.OS, Android.Provider and Android.Manifest as the app calls them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using AndroidHost;
+
+namespace Java.IO
+{
+	public partial class File : Java.Lang.Object
+	{
+		public File(string path)
+		{
+			AbsolutePath = path;
+		}
+
+		public string AbsolutePath { get; }
+		public string Path => AbsolutePath;
+	}
+}
+
+namespace Android.Content
+{
+	public abstract partial class Context : Java.Lang.Object
+	{
+		public const string LayoutInflaterService = "layout_inflater";
+		public const string LocationService = "location";
+		public const string NotificationService = "notification";
+		public const string JobSchedulerService = "jobscheduler";
+		public const string ActivityService = "activity";
+		public const string InputMethodService = "input_method";
+		public const string WindowService = "window";
+
+		protected Context()
+		{
+		}
+
+		protected Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
+		{
+		}
+
+		public virtual Java.IO.File FilesDir => new Java.IO.File(Device.DataDir);
+		public virtual Resources Resources => Resources.Instance;
+		public virtual AssetManager Assets => AssetManager.Instance;
+		public virtual PackageManager PackageManager => PackageManager.Instance;
+		public virtual string PackageName => PackageManager.Instance.Package;
+		public virtual Context ApplicationContext => Android.App.Application.Context;
+
+		// Services of other parts of the host register themselves here by name.
+		public static readonly Dictionary<string, Func<Context, object>> SystemServices = new Dictionary<string, Func<Context, object>>();
+
+		public virtual object GetSystemService(string name)
+		{
+			if (name == LayoutInflaterService)
+				return Android.Views.LayoutInflater.From(this);
+			return SystemServices.TryGetValue(name, out var make) ? make(this) : null;
+		}
+
+		public virtual void StartActivity(Intent intent)
+		{
+			Device.StartFrom(null, intent, -1);
+		}
+
+		public void StartActivity(Type type)
+		{
+			StartActivity(new Intent(this, type));
+		}
+
+		public string GetString(int resId)
+		{
+			return Resources.GetString(resId);
+		}
+	}
+
+	public partial class ContextWrapper : Context
+	{
+		public ContextWrapper()
+		{
+		}
+
+		public ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
+		{
+		}
+	}
+
+	[Flags]
+	public enum ActivityFlags
+	{
+		SingleTop = 0x20000000,
+		NewTask = 0x10000000,
+		ClearTop = 0x04000000,
+		NoHistory = 0x40000000,
+		ClearTask = 0x00008000,
+		ReorderToFront = 0x00020000
+	}
+
+	public partial class Intent : Java.Lang.Object, IParcelable
+	{
+		internal readonly Dictionary<string, object> extras = new Dictionary<string, object>();
+
+		public Intent()
+		{
+		}
+
+		public Intent(string action)
+		{
+			Action = action;
+		}
+
+		public Intent(Context context, Type type)
+		{
+			Component = type;
+		}
+
+		public string Action { get; set; }
+		public string Type { get; set; }
+		public Type Component { get; set; }
+		public ActivityFlags Flags { get; set; }
+		public Bundle Extras => new Bundle(extras);
+
+		public Intent AddFlags(ActivityFlags flags)
+		{
+			Flags |= flags;
+			return this;
+		}
+
+		public Intent SetFlags(ActivityFlags flags)
+		{
+			Flags = flags;
+			return this;
+		}
+
+		public Intent SetAction(string action)
+		{
+			Action = action;
+			return this;
+		}
+
+		public Intent SetType(string type)
+		{
+			Type = type;
+			return this;
+		}
+
+		Intent Put(string name, object value)
+		{
+			extras[name] = value;
+			return this;
+		}
+
+		public Intent PutExtra(string name, string value) => Put(name, value);
+		public Intent PutExtra(string name, bool value) => Put(name, value);
+		public Intent PutExtra(string name, int value) => Put(name, value);
+		public Intent PutExtra(string name, long value) => Put(name, value);
+		public Intent PutExtra(string name, string[] value) => Put(name, value);
+		public Intent PutExtra(string name, IParcelable value) => Put(name, value);
+		public Intent PutExtra(string name, IParcelable[] value) => Put(name, value);
+		public Intent PutExtras(Bundle bundle)
+		{
+			foreach (var kv in bundle.values)
+				extras[kv.Key] = kv.Value;
+			return this;
+		}
+
+		public Intent PutStringArrayListExtra(string name, IList<string> value) => Put(name, value?.ToList());
+
+		public bool HasExtra(string name) => extras.ContainsKey(name);
+
+		T Get<T>(string name, T fallback) => extras.TryGetValue(name, out var v) && v is T t ? t : fallback;
+
+		public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string ?? (v is bool || v is int || v is long ? v.ToString() : null) : null;
+		public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
+		public int GetIntExtra(string name, int defaultValue) => Get(name, defaultValue);
+		public long GetLongExtra(string name, long defaultValue) => Get(name, defaultValue);
+		public string[] GetStringArrayExtra(string name) => Get<string[]>(name, null);
+		public IList<string> GetStringArrayListExtra(string name) => Get<List<string>>(name, null);
+		public IParcelable GetParcelableExtra(string name) => Get<IParcelable>(name, null);
+		public IParcelable[] GetParcelableArrayExtra(string name) => Get<IParcelable[]>(name, null);
+	}
+
+	public partial class IntentFilter : Java.Lang.Object
+	{
+		public readonly List<string> Actions = new List<string>();
+		public readonly List<string> DataTypes = new List<string>();
+
+		public IntentFilter(string action)
+		{
+			Actions.Add(action);
+		}
+
+		public void AddDataType(string type)
+		{
+			DataTypes.Add(type);
+		}
+
+		// An intent matches when it has one of the actions and, if types are named, one of the types.
+		public bool Matches(Intent intent)
+		{
+			return Actions.Contains(intent.Action) && (DataTypes.Count == 0 || DataTypes.Contains(intent.Type));
+		}
+	}
+}
+
+namespace Android.OS
+{
+	public partial interface IParcelable
+	{
+	}
+
+	public partial class Bundle : Java.Lang.Object, IParcelable
+	{
+		internal readonly Dictionary<string, object> values;
+
+		public Bundle()
+		{
+			values = new Dictionary<string, object>();
+		}
+
+		internal Bundle(Dictionary<string, object> values)
+		{
+			this.values = new Dictionary<string, object>(values);
+		}
+
+		public void PutString(string key, string value) => values[key] = value;
+		public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
+		public bool ContainsKey(string key) => values.ContainsKey(key);
+		public ICollection<string> KeySet() => values.Keys;
+		public object Get(string key) => values.TryGetValue(key, out var v) ? v : null;
+	}
+
+	public enum BuildVersionCodes
+	{
+		M = 23,
+		N = 24,
+		O = 26,
+		P = 28,
+		Q = 29,
+		R = 30,
+		S = 31,
+		Tiramisu = 33
+	}
+
+	public static partial class Build
+	{
+		public static partial class VERSION
+		{
+			public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+		}
+	}
+}
+
+namespace Android.Content.PM
+{
+	public enum Permission
+	{
+		Granted = 0,
+		Denied = -1
+	}
+
+	public enum LaunchMode
+	{
+		Multiple = 0,
+		SingleTop = 1,
+		SingleTask = 2,
+		SingleInstance = 3
+	}
+
+	public enum ScreenOrientation
+	{
+		Unspecified = -1,
+		Landscape = 0,
+		Portrait = 1
+	}
+
+	[Flags]
+	public enum ConfigChanges
+	{
+		Orientation = 0x80,
+		KeyboardHidden = 0x20,
+		ScreenSize = 0x400,
+		Keyboard = 0x10
+	}
+
+	public partial class PackageInfo : Java.Lang.Object
+	{
+		public string PackageName;
+		public int VersionCode;
+		public string VersionName;
+		public long LongVersionCode => VersionCode;
+	}
+
+	// Reads the package, version and permissions from Properties/AndroidManifest.xml in the app's output folder.
+	public partial class PackageManager : Java.Lang.Object
+	{
+		public const string FeatureNfc = "android.hardware.nfc";
+		public const string FeatureCamera = "android.hardware.camera";
+		public const string FeatureCameraAutofocus = "android.hardware.camera.autofocus";
+		public const string FeatureCameraFlash = "android.hardware.camera.flash";
+		public const string FeatureLocationGps = "android.hardware.location.gps";
+
+		internal static PackageManager instance;
+		internal static PackageManager Instance => instance ??= new PackageManager();
+
+		internal readonly string Package;
+		readonly int versionCode;
+		readonly string versionName;
+
+		PackageManager()
+		{
+			var xml = XDocument.Load(Device.AppFile("Properties/AndroidManifest.xml"));
+			XNamespace a = "http://schemas.android.com/apk/res/android";
+			Package = (string)xml.Root.Attribute("package");
+			versionCode = int.Parse((string)xml.Root.Attribute(a + "versionCode") ?? "1");
+			versionName = (string)xml.Root.Attribute(a + "versionName");
+		}
+
+		public bool HasSystemFeature(string name)
+		{
+			return name == FeatureNfc || name.StartsWith(FeatureCamera) || name.StartsWith("android.hardware.location");
+		}
+
+		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+		{
+			if (packageName != Package)
+				throw new PackageManager.NameNotFoundException(packageName);
+			return new PackageInfo { PackageName = Package, VersionCode = versionCode, VersionName = versionName };
+		}
+
+		public PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
+
+		public partial class NameNotFoundException : Java.Lang.Exception
+		{
+			public NameNotFoundException(string name) : base(name)
+			{
+			}
+		}
+	}
+
+	[Flags]
+	public enum PackageInfoFlags
+	{
+		None = 0,
+		Activities = 1
+	}
+}
+
+namespace Android.Content.Res
+{
+	public partial class Resources : Java.Lang.Object
+	{
+		internal static readonly Resources Instance = new Resources();
+
+		public Android.Util.DisplayMetrics DisplayMetrics => new Android.Util.DisplayMetrics();
+
+		public string GetString(int id) => Device.ResourceString(id);
+
+		public Android.Graphics.Drawables.Drawable GetDrawable(int id)
+		{
+			return new Android.Graphics.Drawables.Drawable(Device.ResourceFile("drawable", id));
+		}
+	}
+
+	public partial class AssetManager : Java.Lang.Object
+	{
+		internal static readonly AssetManager Instance = new AssetManager();
+
+		public Stream Open(string fileName)
+		{
+			var path = Device.AppFile("Assets/" + fileName);
+			if (!File.Exists(path))
+				throw new Java.IO.FileNotFoundException(fileName);
+			return File.OpenRead(path);
+		}
+	}
+}
+
+namespace Java.IO
+{
+	public partial class FileNotFoundException : IOException
+	{
+		public FileNotFoundException(string message) : base(message)
+		{
+		}
+	}
+}
+
+namespace Android.Provider
+{
+	public static partial class Settings
+	{
+		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+		public const string ActionSettings = "android.settings.SETTINGS";
+	}
+}
+
+namespace Android
+{
+	public static partial class Manifest
+	{
+		public static partial class Permission
+		{
+			public const string Camera = "android.permission.CAMERA";
+			public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
+			public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
+			public const string Nfc = "android.permission.NFC";
+			public const string Internet = "android.permission.INTERNET";
+		}
+	}
+}

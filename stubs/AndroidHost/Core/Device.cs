@@ -1,0 +1,528 @@
+// Stand-in for the phone: the UI thread and its queue, the activity back stack, the app's resources, permissions, and the device's commands.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidHost
+{
+	public static partial class Device
+	{
+		public const int ScreenWidth = 1080;
+		public const int ScreenHeight = 1920;
+
+		static readonly object printLock = new object();
+		static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
+		internal static readonly List<Activity> stack = new List<Activity>();
+		static readonly List<(Activity from, Intent intent, int code)> launches = new List<(Activity, Intent, int)>();
+		static readonly Dictionary<string, Permission> permissions = new Dictionary<string, Permission>();
+		static readonly HashSet<string> denied = new HashSet<string>();
+		static readonly Dictionary<string, Dictionary<string, int>> resourceIds = new Dictionary<string, Dictionary<string, int>>();
+		static (Activity activity, string[] permissions, int code)? pendingRequest;
+		static Dictionary<string, string> strings;
+		static string appDir;
+		static int uiThread = -1;
+		internal static string outside;
+
+		public static TextWriter Out { get; set; } = Console.Out;
+		public static event Action Resetting;
+		public static string DataDir { get; private set; }
+		public static Assembly App { get; private set; }
+		public static bool IsUiThread => Environment.CurrentManagedThreadId == uiThread;
+		public static Activity TopActivity => stack.LastOrDefault();
+
+		public static void Print(string line)
+		{
+			lock (printLock)
+				Out.WriteLine(line);
+		}
+
+		// Resets all host state, then creates the [Application] class on the calling thread, which becomes the UI thread.
+		public static void Boot(Assembly app, string dataDir)
+		{
+			Resetting?.Invoke();
+			queue.Clear();
+			stack.Clear();
+			lock (launches)
+				launches.Clear();
+			permissions.Clear();
+			denied.Clear();
+			resourceIds.Clear();
+			pendingRequest = null;
+			strings = null;
+			outside = null;
+			PackageManager.instance = null;
+			Application.Context = null;
+			App = app;
+			appDir = Path.GetDirectoryName(app.Location);
+			DataDir = Path.GetFullPath(dataDir);
+			Directory.CreateDirectory(DataDir);
+			uiThread = Environment.CurrentManagedThreadId;
+			if (File.Exists(PermissionsFile))
+				foreach (var l in File.ReadAllLines(PermissionsFile).Select(l => l.Split(' ')))
+				{
+					permissions[l[0]] = (Permission)int.Parse(l[1]);
+					if (l.Length > 2)
+						denied.Add(l[0]);
+				}
+			var type = app.GetTypes().First(t => t.IsDefined(typeof(ApplicationAttribute)) && typeof(Application).IsAssignableFrom(t));
+			var application = (Application)Activator.CreateInstance(type, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
+			Application.Context = application;
+			application.OnCreate();
+		}
+
+		// The launcher starts the MainLauncher activity when the app shows nothing.
+		public static void Launch()
+		{
+			outside = null;
+			if (stack.Count > 0)
+			{
+				Post(Settle);
+				return;
+			}
+			var main = ActivityTypes().First(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
+			StartFrom(null, new Intent(Application.Context, main) { Action = "android.intent.action.MAIN" }, -1);
+		}
+
+		public static void Start(string activityClassName, IDictionary<string, string> extras)
+		{
+			var type = ActivityTypes().FirstOrDefault(t => t.Name == activityClassName || t.FullName == activityClassName)
+				?? throw new ArgumentException("no activity " + activityClassName);
+			var intent = new Intent(Application.Context, type).AddFlags(ActivityFlags.NewTask);
+			foreach (var kv in extras ?? new Dictionary<string, string>())
+				intent.PutExtra(kv.Key, kv.Value);
+			outside = null;
+			StartFrom(null, intent, -1);
+		}
+
+		static IEnumerable<Type> ActivityTypes() => App.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && t.IsDefined(typeof(ActivityAttribute)));
+
+		public static void Post(Action action)
+		{
+			queue.Enqueue(action);
+		}
+
+		// Runs the queued work until nothing has come for a while (or the cap), so the app's own threads can post back.
+		public static void RunUntilIdle()
+		{
+			var total = Stopwatch.StartNew();
+			var idle = Stopwatch.StartNew();
+			while (idle.ElapsedMilliseconds < 300 && total.ElapsedMilliseconds < 5000)
+			{
+				if (queue.TryDequeue(out var action))
+				{
+					Run(action);
+					idle.Restart();
+				}
+				else
+					Thread.Sleep(5);
+			}
+		}
+
+		public static void Wait(double seconds)
+		{
+			var until = DateTime.UtcNow.AddSeconds(seconds);
+			while (DateTime.UtcNow < until)
+			{
+				if (queue.TryDequeue(out var action))
+					Run(action);
+				else
+					Thread.Sleep(5);
+			}
+		}
+
+		// An exception on the UI thread ends the app, as on a phone: the device prints it and shows nothing more.
+		static void Run(Action action)
+		{
+			try
+			{
+				action();
+			}
+			catch (Exception ex)
+			{
+				Print("crash: " + ex.GetType().Name + ": " + ex.Message);
+				Print(ex.StackTrace);
+				queue.Clear();
+				foreach (var a in stack)
+					a.destroyed = true;
+				stack.Clear();
+				lock (launches)
+					launches.Clear();
+			}
+		}
+
+		#region Activities
+
+		internal static void StartFrom(Activity from, Intent intent, int requestCode)
+		{
+			lock (launches)
+				launches.Add((from, intent, requestCode));
+			Post(Settle);
+		}
+
+		static bool Alive(Activity a) => stack.Contains(a) && !a.finishing;
+
+		// Runs the pending starts, then takes finished activities off the stack and resumes the one on top.
+		internal static void Settle()
+		{
+			while (true)
+			{
+				(Activity from, Intent intent, int code) next;
+				lock (launches)
+				{
+					if (launches.Count == 0)
+						break;
+					next = launches[0];
+					launches.RemoveAt(0);
+				}
+				Open(next.from, next.intent, next.code);
+			}
+			foreach (var a in stack.Where(a => a.finishing).ToList())
+			{
+				if (a.resumed)
+					a.PerformPause();
+				stack.Remove(a);
+				a.PerformDestroy();
+				if (a.requestCode >= 0 && a.caller != null && stack.Contains(a.caller))
+					a.caller.DeliverResult(a.requestCode, a.resultCode, a.resultData);
+			}
+			var top = TopActivity;
+			if (top != null && !top.resumed && outside == null)
+				top.PerformResume();
+		}
+
+		static void Leave(Activity top)
+		{
+			if (top == null)
+				return;
+			if (top.resumed)
+				top.PerformPause();
+			if (top.Info.NoHistory)
+				top.finishing = true;
+		}
+
+		static void Open(Activity from, Intent intent, int code)
+		{
+			var top = TopActivity;
+			if (intent.Component == null)
+			{
+				if (intent.Action == null)
+					throw new ActivityNotFoundException("No Activity found to handle " + intent);
+				Leave(top);
+				outside = intent.Action;
+				Print("outside: " + intent.Action);
+				return;
+			}
+			var type = intent.Component;
+			var info = type.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
+			Activity existing = null;
+			if (info.LaunchMode == LaunchMode.SingleTask || info.LaunchMode == LaunchMode.SingleInstance)
+				existing = stack.LastOrDefault(a => a.GetType() == type && !a.finishing);
+			else if ((info.LaunchMode == LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop)) && top != null && top.GetType() == type && !top.finishing)
+				existing = top;
+			outside = null;
+			if (existing != null)
+			{
+				// Already on the stack: whatever is above it goes, then it gets the intent between pause and resume.
+				foreach (var above in stack.Skip(stack.IndexOf(existing) + 1).ToList())
+				{
+					if (above.resumed)
+						above.PerformPause();
+					stack.Remove(above);
+					above.PerformDestroy();
+				}
+				if (existing.resumed)
+					existing.PerformPause();
+				existing.PerformNewIntent(intent);
+				if (!existing.finishing)
+					existing.PerformResume();
+				return;
+			}
+			Leave(top);
+			var activity = (Activity)Activator.CreateInstance(type);
+			activity.Intent = intent;
+			if (code >= 0)
+			{
+				activity.caller = from;
+				activity.requestCode = code;
+			}
+			stack.Add(activity);
+			activity.PerformCreate();
+			if (!activity.finishing && TopActivity == activity)
+				activity.PerformResume();
+		}
+
+		internal static void SyncSurfaces(Activity activity)
+		{
+			if (activity == null || !activity.resumed || activity != TopActivity || outside != null)
+				return;
+			foreach (var s in ((ViewGroup)activity.Window.DecorView).All().OfType<SurfaceView>().Where(s => s.Shown))
+				s.SetSurface(true);
+		}
+
+		internal static void DestroySurfaces(Activity activity)
+		{
+			foreach (var s in ((ViewGroup)activity.Window.DecorView).All().OfType<SurfaceView>())
+				s.SetSurface(false);
+		}
+
+		#endregion
+
+		#region Resources
+
+		internal static string AppFile(string relativePath) => Path.Combine(appDir, relativePath);
+
+		static Type ResourceClass(string kind) => App.GetType("BralaVel.Resource+" + kind) ?? throw new Android.Content.Res.Resources.NotFoundException("no resource class " + kind);
+
+		static Dictionary<string, int> Ids(string kind)
+		{
+			if (!resourceIds.TryGetValue(kind, out var ids))
+				resourceIds[kind] = ids = ResourceClass(kind).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)).ToDictionary(f => f.Name, f => (int)f.GetValue(null));
+			return ids;
+		}
+
+		// The int of a resource by its name (kind: Layout, Id, Drawable, String), from the app's generated Resource class.
+		internal static int ResourceId(string kind, string name)
+		{
+			return Ids(kind).TryGetValue(name, out var id) ? id : throw new Android.Content.Res.Resources.NotFoundException("Resource " + kind + "." + name + " not found");
+		}
+
+		internal static string ResourceName(string kind, int id)
+		{
+			return Ids(kind).FirstOrDefault(kv => kv.Value == id).Key ?? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
+		}
+
+		// The file of a layout or drawable resource; a missing one throws.
+		internal static string ResourceFile(string folder, int id)
+		{
+			var name = ResourceName(folder == "layout" ? "Layout" : "Drawable", id);
+			foreach (var ext in new[] { ".xml", ".png", ".jpg" })
+			{
+				var path = AppFile("Resources/" + folder + "/" + name + ext);
+				if (File.Exists(path))
+					return path;
+			}
+			throw new Android.Content.Res.Resources.NotFoundException("Resource file " + folder + "/" + name + " not found");
+		}
+
+		internal static string ResourceString(int id)
+		{
+			strings ??= XDocument.Load(AppFile("Resources/values/strings.xml")).Root.Elements("string").ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
+			var name = ResourceName("String", id);
+			return strings.TryGetValue(name, out var s) ? s : throw new Android.Content.Res.Resources.NotFoundException("String resource " + name);
+		}
+
+		// Name of a view id for the screen, or null when the view has none from the app.
+		static string IdName(View v)
+		{
+			if (v.Id == -1)
+				return null;
+			try
+			{
+				return ResourceName("Id", v.Id);
+			}
+			catch (Android.Content.Res.Resources.NotFoundException)
+			{
+				return null;
+			}
+		}
+
+		#endregion
+
+		#region Permissions
+
+		static string[] Perms(string perm) => perm switch
+		{
+			"camera" => new[] { Android.Manifest.Permission.Camera },
+			"location" => new[] { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation },
+			_ => throw new ArgumentException("unknown permission " + perm)
+		};
+
+		// Answers stay with the installed app: they are kept beside its data.
+		static string PermissionsFile => Path.Combine(DataDir, ".permissions");
+
+		public static Permission PermissionOf(string permission) => permissions.TryGetValue(permission, out var p) ? p : Permission.Denied;
+
+		internal static bool WasDenied(string permission) => denied.Contains(permission);
+
+		// Granted ones are answered at once; otherwise the request waits for the device's grant or deny.
+		internal static void RequestPermissions(Activity activity, string[] perms, int code)
+		{
+			if (perms.All(p => PermissionOf(p) == Permission.Granted))
+			{
+				Post(() => activity.DeliverPermissions(code, perms, perms.Select(PermissionOf).ToArray()));
+				return;
+			}
+			pendingRequest = (activity, perms, code);
+			Print("permission request: " + string.Join(", ", perms.Select(p => p.Substring(p.LastIndexOf('.') + 1))));
+		}
+
+		public static void Grant(string perm) => Answer(perm, Permission.Granted);
+
+		public static void Deny(string perm) => Answer(perm, Permission.Denied);
+
+		static void Answer(string perm, Permission answer)
+		{
+			foreach (var p in Perms(perm))
+			{
+				permissions[p] = answer;
+				if (answer == Permission.Denied)
+					denied.Add(p);
+			}
+			File.WriteAllLines(PermissionsFile, permissions.Select(kv => kv.Key + " " + (int)kv.Value + (denied.Contains(kv.Key) ? " denied" : "")));
+			if (pendingRequest is { } r && r.permissions.Intersect(Perms(perm)).Any())
+			{
+				pendingRequest = null;
+				Post(() => r.activity.DeliverPermissions(r.code, r.permissions, r.permissions.Select(PermissionOf).ToArray()));
+			}
+		}
+
+		#endregion
+
+		#region Commands
+
+		static Activity Top => outside == null ? TopActivity ?? throw new InvalidOperationException("no screen is showing") : throw new InvalidOperationException("an outside screen is showing: " + outside);
+
+		// The top activity's class name, then each shown view with an id; a list's rows follow it with their positions.
+		public static string Screen()
+		{
+			if (outside != null)
+				return "outside: " + outside;
+			var top = TopActivity;
+			if (top == null)
+				return "(no screen)";
+			var sb = new StringBuilder(top.GetType().Name + "\n");
+			Describe(top.Window.DecorView, sb, "");
+			return sb.ToString().TrimEnd('\n');
+		}
+
+		static void Describe(View v, StringBuilder sb, string indent)
+		{
+			if (v.Visibility != ViewStates.Visible)
+				return;
+			var id = IdName(v);
+			if (id != null)
+				sb.Append(indent + id + " " + v.GetType().Name + " \"" + (v as TextView)?.Text + "\"\n");
+			if (v is ListView list)
+			{
+				for (var p = 0; p < list.ChildCount; p++)
+				{
+					var row = list.GetChildAt(p);
+					if (list.IsHeader(row))
+						Describe(row, sb, indent + "  ");
+					else if (row.Visibility == ViewStates.Visible)
+						sb.Append(indent + "  [" + p + "] " + string.Join(" | ", Texts(row)) + "\n");
+				}
+			}
+			else if (v is ViewGroup g)
+				foreach (var c in g.children.ToList())
+					Describe(c, sb, indent);
+		}
+
+		static IEnumerable<string> Texts(View v)
+		{
+			if (v.Visibility != ViewStates.Visible)
+				return Enumerable.Empty<string>();
+			if (v is TextView t)
+				return t.Text.Length > 0 ? new[] { t.Text } : Enumerable.Empty<string>();
+			return v is ViewGroup g ? g.children.ToList().SelectMany(Texts) : Enumerable.Empty<string>();
+		}
+
+		static T Find<T>(string id) where T : View
+		{
+			var found = ((ViewGroup)Top.Window.DecorView).All().Where(v => v.Shown && IdName(v) == id).ToList();
+			if (found.Count == 0)
+				throw new ArgumentException("no shown view " + id);
+			return found.OfType<T>().FirstOrDefault() ?? throw new ArgumentException(id + " is a " + found[0].GetType().Name);
+		}
+
+		public static void Click(string id)
+		{
+			Find<View>(id).PerformClick();
+		}
+
+		public static void Type(string id, string text)
+		{
+			var edit = Find<EditText>(id);
+			edit.RequestFocus();
+			edit.Text = text;
+		}
+
+		public static void Item(string listId, int position)
+		{
+			var list = Find<ListView>(listId);
+			var row = list.GetChildAt(position - list.FirstVisiblePosition) ?? throw new ArgumentException("no row " + position);
+			list.PerformItemClick(row, position, list.ItemIdAt(position));
+		}
+
+		// A fling across the row: down, moves, up, through the activity's touch dispatch.
+		public static void Swipe(string dir, string listId, int position)
+		{
+			var list = Find<ListView>(listId);
+			if (list.GetChildAt(position - list.FirstVisiblePosition) == null)
+				throw new ArgumentException("no row " + position);
+			var y = list.GetY() + (position - list.FirstVisiblePosition) * ListView.RowHeight + ListView.RowHeight / 2f;
+			float from = dir == "right" ? 100 : ScreenWidth - 100, to = dir == "right" ? ScreenWidth - 100 : 100;
+			if (dir != "left" && dir != "right")
+				throw new ArgumentException("swipe left or right");
+			var top = Top;
+			var t0 = Environment.TickCount64;
+			top.DispatchTouchEvent(MotionEvent.Obtain(t0, t0, MotionEventActions.Down, from, y, 0));
+			for (var i = 1; i < 4; i++)
+				top.DispatchTouchEvent(MotionEvent.Obtain(t0, t0 + i * 25, MotionEventActions.Move, from + (to - from) * i / 4, y, 0));
+			top.DispatchTouchEvent(MotionEvent.Obtain(t0, t0 + 100, MotionEventActions.Up, to, y, 0));
+		}
+
+		public static void Back()
+		{
+			if (outside != null)
+			{
+				outside = null;
+				Post(Settle);
+				return;
+			}
+			Top.OnBackPressed();
+		}
+
+		public static void Menu()
+		{
+			Top.OnPrepareOptionsMenu(new Menu());
+		}
+
+		#endregion
+	}
+}
+
+namespace Android.Content
+{
+	public partial class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+		public ActivityNotFoundException(string message) : base(message)
+		{
+		}
+	}
+}
+
+namespace Android.Content.Res
+{
+	public partial class Resources
+	{
+		public partial class NotFoundException : Java.Lang.RuntimeException
+		{
+			public NotFoundException(string message) : base(message)
+			{
+			}
+		}
+	}
+}
