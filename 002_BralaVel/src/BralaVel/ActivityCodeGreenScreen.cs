@@ -11,11 +11,11 @@ using Android.Widget;
 using Android.Content;
 using com.bralavel.mobile.shared;
 using Android.Nfc;
+using Android.Content.PM;
 using com.bralavel.mobile.shared.AppSharedProperties.Common;
 using static com.bralavel.mobile.shared.AppSharedProperties.Common.ScannerHelpers;
 using com.bralavel.mobile.shared.DataClasses;
 using Newtonsoft.Json;
-using com.bralavel.mobile.shared.Network;
 using BralaVel.Resources.Classes.AndroidActivity;
 
 namespace BralaVel

@@ -5,7 +5,6 @@ using com.bralavel.mobile.shared;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using static Android.Util.EventLogTags;
 
 namespace BralaVel
 {

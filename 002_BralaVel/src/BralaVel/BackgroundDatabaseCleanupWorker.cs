@@ -3,7 +3,6 @@ using AndroidX.Work;
 using com.mobile.api;
 using com.bralavel.mobile.shared;
 using System;
-using static Android.Util.EventLogTags;
 
 namespace BralaVel
 {

@@ -1,8 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Hardware.Camera2;
-using Android.Hardware.Camera2.Params;
 using Android.OS;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;

@@ -1,6 +1,5 @@
 using System;
 using Android.Views;
-using Android.Net;
 using Android.Widget;
 using Android.Graphics;
 using Android.Content.Res;
@@ -15,7 +14,6 @@ using com.bralavel.mobile.shared;
 using com.bralavel.mobile.shared.DataClasses;
 using Android.Runtime;
 using Android.Content.PM;
-using Android.Views.InputMethods;
 using Android.Text;
 using com.bralavel.mobile.shared.AppSharedProperties.Common;
 

@@ -15,10 +15,7 @@ using Android.Runtime;
 using Android.Util;
 using System.Drawing;
 using Android.Views.Animations;
-using Android.Gestures;
-using Android.Views.Accessibility;
 using com.bralavel.mobile.shared.ui.navigation;
-using com.bralavel.mobile.shared.AppSharedProperties.Common.PreferenceKeys;
 using BralaVel.secure.bralavel.com.v2;
 
 namespace BralaVel

@@ -11,8 +11,6 @@ using Android.Widget;
 using BralaVel.Resources.Classes.AndroidActivity;
 using com.bralavel.mobile.shared.DataClasses;
 using System.Drawing;
-using AndroidX.Core.Text.Method;
-using Android.Text.Method;
 using com.bralavel.mobile.shared;
 using com.bralavel.mobile.shared.ui.navigation;
 

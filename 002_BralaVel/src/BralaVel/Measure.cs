@@ -7,7 +7,6 @@ using Android.Widget;
 using System;
 using BralaVel.Resources.Classes;
 
-using Java.Util;
 using Android.Util;
 
 namespace BralaVel

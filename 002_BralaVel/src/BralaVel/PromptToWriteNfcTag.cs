@@ -1,6 +1,5 @@
 using System;
 using Android.Views;
-using Android.Net;
 using Android.Widget;
 using Android.Graphics;
 using Android.Content.Res;

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Android.Content;
-using Android.Gms.Common.Apis;
 using Android.Hardware;
 using Android.Locations;
 using Android.Media;
-using Android.Media.Audiofx;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
@@ -18,7 +16,6 @@ using ZXing.Common;
 using ZXing.Mobile;
 using static Android.App.ActivityManager;
 using static Android.Provider.Settings;
-using static Android.Provider.Settings.System;
 using static com.bralavel.mobile.shared.ErrorLogging;
 
 namespace BralaVel

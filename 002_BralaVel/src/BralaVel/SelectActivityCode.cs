@@ -1,7 +1,6 @@
 using System;
 using Android.Views;
 using System.Collections.Generic;
-using Android.Net;
 using System.Linq;
 using Android.Widget;
 using Android.Graphics;
@@ -18,7 +17,6 @@ using com.bralavel.mobile.shared;
 using com.bralavel.mobile.shared.DataClasses;
 using Android.Runtime;
 using Android.Content.PM;
-using Android.Views.InputMethods;
 using Android.Text;
 using com.bralavel.mobile.shared.AppSharedProperties.Common;
 

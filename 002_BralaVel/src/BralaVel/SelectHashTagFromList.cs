@@ -13,10 +13,7 @@ using System.Linq;
 using Xamarin.Essentials;
 using BralaVel.Resources.Classes.AndroidActivity;
 using System.Collections.Concurrent;
-using AndroidX.Core.View;
 using com.bralavel.mobile.shared.UI_Helper;
-using KeepSafe.TapTargetView;
-using static Android.Provider.CalendarContract;
 
 namespace BralaVel
 {

@@ -7,10 +7,8 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using Android.Content;
-using com.companyname.bralavel.util;
 using BralaVel.Resources.Classes.AndroidActivity;
 using com.bralavel.mobile.shared;
-using com.bralavel.mobile.shared.json;
 using Android.Graphics;
 using com.bralavel.mobile.shared.AppSharedProperties.Common;
 

@@ -15,7 +15,6 @@ using BralaVel.Resources.Classes.AndroidActivity;
 using static Android.Views.View;
 using Android.Runtime;
 using com.bralavel.mobile.shared.ui.navigation;
-using Android.InputMethodServices;
 using DataClasses = com.bralavel.mobile.shared.DataClasses;
 using Timer = System.Threading.Timer;
 using com.bralavel.mobile.shared.DataClasses;
@@ -209,7 +208,7 @@ namespace BralaVel
             // Ids held in ScannerHelpers are expected to resolve; a missing employee throws
             // instead of being skipped.
             var employee = Employee.Find.ByGUID(employeeId.ToString())
-                ?? throw new NullReferenceException("Employee not found.\r\nVariable name: " + nameof(employee));
+                ?? throw new NullReferenceException("Employee not found.\r\nVariable name: " + "employee");
 
             employee.SwitchToNewActivity(RunOnUiThread, this, jobInstance.GUID, activityId);
             // Clearing the selection stops the same assignment from being applied again on the
@@ -225,7 +224,7 @@ namespace BralaVel
             }
 
             var updated = AccountSettings.AccountDateTime;
-            var employee = Employee.Find.ByGUID(employeeId.ToString()) ?? throw new NullReferenceException("Employee not found.\r\nVariable name: " + nameof(employee));
+            var employee = Employee.Find.ByGUID(employeeId.ToString()) ?? throw new NullReferenceException("Employee not found.\r\nVariable name: " + "employee");
             // Either prompt takes over the flow and ends the assignment here; the selection is
             // then left set.
             if (GpsNotificationUIHelper.ShowGpsDisabledPromptIfRequired(RunOnUiThread, this, employee, jobInstance?.jobContext())) { return; }

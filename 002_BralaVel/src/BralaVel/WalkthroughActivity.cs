@@ -1,7 +1,6 @@
 using System;
 using Android.Views;
 using System.Collections.Generic;
-using Android.Net;
 using System.Linq;
 using Android.Widget;
 using Android.Graphics;

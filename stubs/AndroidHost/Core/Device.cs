@@ -420,7 +420,10 @@ namespace AndroidHost
 				{
 					var row = list.GetChildAt(p);
 					if (list.IsHeader(row))
-						Describe(row, sb, indent + "  ");
+					{
+						sb.Append(indent + "  [" + p + "] (header)\n");
+						Describe(row, sb, indent + "    ");
+					}
 					else if (row.Visibility == ViewStates.Visible)
 						sb.Append(indent + "  [" + p + "] " + string.Join(" | ", Texts(row)) + "\n");
 				}

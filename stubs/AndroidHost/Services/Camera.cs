@@ -77,7 +77,6 @@ namespace Android.Hardware
 		internal ISurfaceHolder display;
 		internal IPreviewCallback previewCallback;
 		internal bool previewing;
-		internal int displayOrientation;
 
 		Camera(int id)
 		{
@@ -145,7 +144,6 @@ namespace Android.Hardware
 		public void SetDisplayOrientation(int degrees)
 		{
 			CheckOpen();
-			displayOrientation = degrees;
 		}
 
 		public void SetPreviewDisplay(ISurfaceHolder holder)

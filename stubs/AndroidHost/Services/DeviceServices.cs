@@ -56,7 +56,7 @@ namespace AndroidHost
 		{
 			Camera camera;
 			lock (Camera.opened)
-				camera = Camera.opened.FirstOrDefault(c => c.previewing && c.previewCallback != null);
+				camera = Camera.opened.FirstOrDefault(c => c.previewing && c.display != null && c.previewCallback != null);
 			if (camera == null)
 			{
 				Print("camera: no preview is running");

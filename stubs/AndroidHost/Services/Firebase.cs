@@ -12,7 +12,6 @@ namespace Firebase.Messaging
 		}
 
 		public IDictionary<string, string> Data { get; }
-		public string MessageId { get; } = Guid.NewGuid().ToString("N");
 	}
 
 	public partial class FirebaseMessagingService : Android.App.Service

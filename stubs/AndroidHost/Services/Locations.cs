@@ -31,7 +31,6 @@ namespace Android.Locations
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 		public float Accuracy { get; set; }
-		public bool HasAccuracy => Accuracy > 0;
 		public long Time { get; set; }
 	}
 
@@ -51,16 +50,7 @@ namespace Android.Locations
 
 		public bool IsProviderEnabled(string provider) => provider == PassiveProvider || ((provider == GpsProvider || provider == NetworkProvider) && enabled);
 
-		public IList<string> AllProviders => new List<string> { PassiveProvider, GpsProvider, NetworkProvider };
-
-		public IList<string> GetProviders(bool enabledOnly)
-		{
-			var list = new List<string>();
-			foreach (var p in AllProviders)
-				if (!enabledOnly || IsProviderEnabled(p))
-					list.Add(p);
-			return list;
-		}
+		static readonly string[] AllProviders = { PassiveProvider, GpsProvider, NetworkProvider };
 
 		public Location GetLastKnownLocation(string provider) => IsProviderEnabled(provider) ? Fix(provider) : null;
 

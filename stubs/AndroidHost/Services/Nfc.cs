@@ -29,8 +29,6 @@ namespace Android.Nfc
 			return instance ?? (instance = new NfcAdapter());
 		}
 
-		public bool IsEnabled => true;
-
 		public void EnableForegroundDispatch(Activity activity, PendingIntent intent, IntentFilter[] filters, string[][] techLists)
 		{
 			if (activity == null || intent == null)

@@ -51,15 +51,6 @@ namespace Android.App
 		public string Id { get; }
 		public string Name { get; set; }
 		public NotificationImportance Importance { get; set; }
-		public string Description { get; set; }
-
-		public void EnableVibration(bool vibration)
-		{
-		}
-
-		public void EnableLights(bool lights)
-		{
-		}
 	}
 
 	public partial class Notification : Java.Lang.Object
@@ -83,12 +74,6 @@ namespace Android.App
 				channels[channel.Id] = channel;
 		}
 
-		public NotificationChannel GetNotificationChannel(string channelId)
-		{
-			lock (channels)
-				return channels.TryGetValue(channelId, out var c) ? c : null;
-		}
-
 		// A notification for a channel that was never created is not shown, as on Android 8 and later.
 		public void Notify(int id, Notification notification)
 		{
@@ -103,18 +88,6 @@ namespace Android.App
 			}
 			AndroidHost.Device.Print("notification: " + notification.title + " " + notification.text);
 		}
-
-		public void Cancel(int id)
-		{
-			lock (channels)
-				shown.Remove(id);
-		}
-
-		public void CancelAll()
-		{
-			lock (channels)
-				shown.Clear();
-		}
 	}
 }
 
@@ -124,27 +97,6 @@ namespace AndroidX.Core.App
 
 	public partial class NotificationCompat
 	{
-		public const int PriorityMin = -2;
-		public const int PriorityLow = -1;
-		public const int PriorityDefault = 0;
-		public const int PriorityHigh = 1;
-		public const int PriorityMax = 2;
-
-		public abstract partial class Style : Java.Lang.Object
-		{
-		}
-
-		public partial class BigTextStyle : Style
-		{
-			internal string bigText;
-
-			public BigTextStyle BigText(string text)
-			{
-				bigText = text;
-				return this;
-			}
-		}
-
 		public partial class Builder : Java.Lang.Object
 		{
 			readonly Notification n = new Notification();
@@ -168,15 +120,6 @@ namespace AndroidX.Core.App
 
 			public Builder SetSmallIcon(int icon) => this;
 
-			public Builder SetPriority(int priority) => this;
-
-			public Builder SetStyle(Style style)
-			{
-				if (style is BigTextStyle big && big.bigText != null)
-					n.text = big.bigText;
-				return this;
-			}
-
 			public Builder SetAutoCancel(bool autoCancel)
 			{
 				n.autoCancel = autoCancel;
@@ -189,12 +132,6 @@ namespace AndroidX.Core.App
 				return this;
 			}
 
-			public Builder SetChannelId(string channelId)
-			{
-				n.channelId = channelId;
-				return this;
-			}
-
 			public Notification Build() => n;
 		}
 	}
@@ -204,7 +141,5 @@ namespace AndroidX.Core.App
 		public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat();
 
 		public void Notify(int id, Notification notification) => NotificationManager.FromContext(null).Notify(id, notification);
-
-		public void Cancel(int id) => NotificationManager.FromContext(null).Cancel(id);
 	}
 }

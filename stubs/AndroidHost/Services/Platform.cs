@@ -50,9 +50,6 @@ namespace Android.Media
 	public partial class ToneGenerator : Java.Lang.Object
 	{
 		public const int MaxVolume = 100;
-		public const int MinVolume = 0;
-
-		bool released;
 
 		public ToneGenerator(Stream streamType, int volume)
 		{
@@ -60,21 +57,8 @@ namespace Android.Media
 
 		public bool StartTone(Tone toneType, int durationMs)
 		{
-			if (released)
-				throw new Java.Lang.IllegalStateException("ToneGenerator released");
 			AndroidHost.Device.Print("beep");
 			return true;
-		}
-
-		public bool StartTone(Tone toneType) => StartTone(toneType, -1);
-
-		public void StopTone()
-		{
-		}
-
-		public void Release()
-		{
-			released = true;
 		}
 	}
 }
@@ -128,10 +112,6 @@ namespace Xamarin.Essentials
 	public static partial class Platform
 	{
 		public static void Init(Android.App.Application application)
-		{
-		}
-
-		public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle)
 		{
 		}
 	}

@@ -8,9 +8,7 @@ namespace AndroidX.Work
 	public enum ExistingPeriodicWorkPolicy
 	{
 		Replace,
-		Keep,
-		Update,
-		CancelAndReenqueue
+		Keep
 	}
 
 	public partial class WorkerParameters
@@ -38,11 +36,9 @@ namespace AndroidX.Work
 		protected ListenableWorker(Context context, WorkerParameters workerParams)
 		{
 			ApplicationContext = context;
-			WorkerParameters = workerParams;
 		}
 
 		public Context ApplicationContext { get; }
-		internal WorkerParameters WorkerParameters { get; }
 	}
 
 	public abstract partial class Worker : ListenableWorker
@@ -107,12 +103,6 @@ namespace AndroidX.Work
 					unique.RemoveAt(i);
 				unique.Add(new KeyValuePair<string, PeriodicWorkRequest>(uniqueWorkName, request));
 			}
-		}
-
-		public void CancelUniqueWork(string uniqueWorkName)
-		{
-			lock (unique)
-				unique.RemoveAll(p => p.Key == uniqueWorkName);
 		}
 
 		public void CancelAllWork()

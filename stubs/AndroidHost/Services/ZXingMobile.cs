@@ -9,8 +9,6 @@ namespace ZXing.Mobile
 		public List<BarcodeFormat> PossibleFormats { get; set; } = new List<BarcodeFormat>();
 		public bool? TryHarder { get; set; }
 		public bool? TryInverted { get; set; }
-		public bool? PureBarcode { get; set; }
-		public string CharacterSet { get; set; }
 		public bool UseNativeScanning { get; set; }
 		public int DelayBetweenAnalyzingFrames { get; set; } = 150;
 		public int InitialDelayBeforeAnalyzingFrames { get; set; } = 300;
@@ -21,12 +19,8 @@ namespace ZXing.Mobile
 			var hints = new Dictionary<DecodeHintType, object>();
 			if (TryHarder == true)
 				hints[DecodeHintType.TRY_HARDER] = true;
-			if (PureBarcode == true)
-				hints[DecodeHintType.PURE_BARCODE] = true;
 			if (TryInverted == true)
 				hints[DecodeHintType.ALSO_INVERTED] = true;
-			if (!string.IsNullOrEmpty(CharacterSet))
-				hints[DecodeHintType.CHARACTER_SET] = CharacterSet;
 			if (PossibleFormats != null && PossibleFormats.Count > 0)
 				hints[DecodeHintType.POSSIBLE_FORMATS] = new List<BarcodeFormat>(PossibleFormats);
 			var reader = new MultiFormatReader();

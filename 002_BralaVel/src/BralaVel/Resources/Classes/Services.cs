@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Java.Net;
 using Microsoft.AppCenter.Analytics;
 using static com.bralavel.mobile.shared.ErrorLogging;
 

@@ -1,4 +1,3 @@
-using Java.Sql;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
