@@ -36,7 +36,6 @@ namespace BralaVel
 		NfcAdapter nfcAdapter;
 		ClockEntry.ClockAction mode;
 		bool returnToJobInstance;
-		string lastScanText;
 
 		protected override void OnCreate(Bundle bundle)
 		{
@@ -183,14 +182,11 @@ namespace BralaVel
 		}
 
 		/// <summary>
-		/// Called by the reader for each decoded code and by NFC. The same text within 2 seconds
-		/// counts once, as a badge held up is seen in many frames.
+		/// Called by the reader for each decoded code and by NFC. A badge seen again in the same
+		/// mode changes nothing, so one held up for many frames clocks once.
 		/// </summary>
 		public void OnQrScan(string text, bool playSound)
 		{
-			if (text == lastScanText && lastSuccessfullScanUtc > DateTime.UtcNow.AddSeconds(-2))
-				return;
-			lastScanText = text;
 			lastSuccessfullScanUtc = DateTime.UtcNow;
 
 			new DataTagScanner(

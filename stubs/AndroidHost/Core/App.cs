@@ -22,7 +22,6 @@ namespace Android.App
 		public bool Exported { get; set; }
 		public LaunchMode LaunchMode { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
-		public ConfigChanges ConfigurationChanges { get; set; }
 		public SoftInput WindowSoftInputMode { get; set; }
 	}
 
@@ -56,13 +55,6 @@ namespace Android.App
 		public string[] Actions { get; }
 		public string[] Categories { get; set; }
 		public string DataMimeType { get; set; }
-	}
-
-	public enum Result
-	{
-		Canceled = 0,
-		Ok = -1,
-		FirstUser = 1
 	}
 
 	public enum Importance
@@ -121,11 +113,6 @@ namespace Android.App
 	public partial class Activity : ContextWrapper
 	{
 		internal bool created, resumed, finishing, destroyed, hasFocus;
-		internal Activity caller;
-		internal int requestCode = -1;
-		internal Result resultCode = Result.Canceled;
-		internal Intent resultData;
-		internal readonly List<Action> pendingResults = new List<Action>();
 		Window window;
 
 		public Intent Intent { get; set; }
@@ -134,15 +121,9 @@ namespace Android.App
 		public IWindowManager WindowManager => Window;
 		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 		public bool HasWindowFocus => hasFocus;
-		public bool IsFinishing => finishing;
-		public bool IsDestroyed => destroyed;
 		public ActivityAttribute Info => GetType().GetCustomAttributes(typeof(ActivityAttribute), true).OfType<ActivityAttribute>().FirstOrDefault() ?? new ActivityAttribute();
 
 		protected virtual void OnCreate(Bundle savedInstanceState)
-		{
-		}
-
-		protected virtual void OnStart()
 		{
 		}
 
@@ -158,15 +139,7 @@ namespace Android.App
 		{
 		}
 
-		protected virtual void OnDestroy()
-		{
-		}
-
 		protected virtual void OnNewIntent(Intent intent)
-		{
-		}
-
-		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
 		{
 		}
 
@@ -196,9 +169,10 @@ namespace Android.App
 			Device.Post(Device.Settle);
 		}
 
+		// No view of the app takes touches itself: they reach it only through the activity's override.
 		public virtual bool DispatchTouchEvent(MotionEvent ev)
 		{
-			return Window.DecorView.DispatchTouchEvent(ev);
+			return false;
 		}
 
 		public void RunOnUiThread(Action action)
@@ -211,28 +185,13 @@ namespace Android.App
 
 		public override void StartActivity(Intent intent)
 		{
-			Device.StartFrom(this, intent, -1);
+			Device.StartFrom(intent);
 		}
 
+		// No screen of the app sets a result, so the request code goes nowhere.
 		public void StartActivityForResult(Intent intent, int requestCode)
 		{
-			Device.StartFrom(this, intent, requestCode);
-		}
-
-		public void StartActivityForResult(Type type, int requestCode)
-		{
-			StartActivityForResult(new Intent(this, type), requestCode);
-		}
-
-		public void SetResult(Result resultCode)
-		{
-			this.resultCode = resultCode;
-		}
-
-		public void SetResult(Result resultCode, Intent data)
-		{
-			this.resultCode = resultCode;
-			resultData = data;
+			Device.StartFrom(intent);
 		}
 
 		public void SetContentView(int layoutResId)
@@ -281,14 +240,10 @@ namespace Android.App
 		{
 			created = true;
 			OnCreate(null);
-			OnStart();
 		}
 
 		internal void PerformResume()
 		{
-			foreach (var deliver in pendingResults.ToList())
-				deliver();
-			pendingResults.Clear();
 			resumed = true;
 			OnResume();
 			if (!resumed)
@@ -322,12 +277,6 @@ namespace Android.App
 				return;
 			destroyed = true;
 			OnStop();
-			OnDestroy();
-		}
-
-		internal void DeliverResult(int code, Result result, Intent data)
-		{
-			pendingResults.Add(() => OnActivityResult(code, result, data));
 		}
 
 		internal void DeliverPermissions(int code, string[] permissions, Permission[] results)

@@ -31,9 +31,6 @@ namespace Android.Content
 		public const string LocationService = "location";
 		public const string NotificationService = "notification";
 		public const string JobSchedulerService = "jobscheduler";
-		public const string ActivityService = "activity";
-		public const string InputMethodService = "input_method";
-		public const string WindowService = "window";
 
 		protected Context()
 		{
@@ -62,7 +59,7 @@ namespace Android.Content
 
 		public virtual void StartActivity(Intent intent)
 		{
-			Device.StartFrom(null, intent, -1);
+			Device.StartFrom(intent);
 		}
 
 		public void StartActivity(Type type)
@@ -128,12 +125,6 @@ namespace Android.Content
 			return this;
 		}
 
-		public Intent SetFlags(ActivityFlags flags)
-		{
-			Flags = flags;
-			return this;
-		}
-
 		public Intent SetAction(string action)
 		{
 			Action = action;
@@ -168,15 +159,10 @@ namespace Android.Content
 
 		public Intent PutStringArrayListExtra(string name, IList<string> value) => Put(name, value?.ToList());
 
-		public bool HasExtra(string name) => extras.ContainsKey(name);
-
 		T Get<T>(string name, T fallback) => extras.TryGetValue(name, out var v) && v is T t ? t : fallback;
 
 		public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string ?? (v is bool || v is int || v is long ? v.ToString() : null) : null;
 		public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
-		public int GetIntExtra(string name, int defaultValue) => Get(name, defaultValue);
-		public long GetLongExtra(string name, long defaultValue) => Get(name, defaultValue);
-		public string[] GetStringArrayExtra(string name) => Get<string[]>(name, null);
 		public IList<string> GetStringArrayListExtra(string name) => Get<List<string>>(name, null);
 		public IParcelable GetParcelableExtra(string name) => Get<IParcelable>(name, null);
 		public IParcelable[] GetParcelableArrayExtra(string name) => Get<IParcelable[]>(name, null);
@@ -225,11 +211,8 @@ namespace Android.OS
 			this.values = new Dictionary<string, object>(values);
 		}
 
-		public void PutString(string key, string value) => values[key] = value;
 		public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
 		public bool ContainsKey(string key) => values.ContainsKey(key);
-		public ICollection<string> KeySet() => values.Keys;
-		public object Get(string key) => values.TryGetValue(key, out var v) ? v : null;
 	}
 
 	public enum BuildVersionCodes
@@ -276,21 +259,10 @@ namespace Android.Content.PM
 		Portrait = 1
 	}
 
-	[Flags]
-	public enum ConfigChanges
-	{
-		Orientation = 0x80,
-		KeyboardHidden = 0x20,
-		ScreenSize = 0x400,
-		Keyboard = 0x10
-	}
-
 	public partial class PackageInfo : Java.Lang.Object
 	{
 		public string PackageName;
 		public int VersionCode;
-		public string VersionName;
-		public long LongVersionCode => VersionCode;
 	}
 
 	// Reads the package, version and permissions from Properties/AndroidManifest.xml in the app's output folder.
@@ -307,7 +279,6 @@ namespace Android.Content.PM
 
 		internal readonly string Package;
 		readonly int versionCode;
-		readonly string versionName;
 
 		PackageManager()
 		{
@@ -315,7 +286,6 @@ namespace Android.Content.PM
 			XNamespace a = "http://schemas.android.com/apk/res/android";
 			Package = (string)xml.Root.Attribute("package");
 			versionCode = int.Parse((string)xml.Root.Attribute(a + "versionCode") ?? "1");
-			versionName = (string)xml.Root.Attribute(a + "versionName");
 		}
 
 		public bool HasSystemFeature(string name)
@@ -323,28 +293,10 @@ namespace Android.Content.PM
 			return name == FeatureNfc || name.StartsWith(FeatureCamera) || name.StartsWith("android.hardware.location");
 		}
 
-		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+		public PackageInfo GetPackageInfo(string packageName, int flags)
 		{
-			if (packageName != Package)
-				throw new PackageManager.NameNotFoundException(packageName);
-			return new PackageInfo { PackageName = Package, VersionCode = versionCode, VersionName = versionName };
+			return new PackageInfo { PackageName = Package, VersionCode = versionCode };
 		}
-
-		public PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
-
-		public partial class NameNotFoundException : Java.Lang.Exception
-		{
-			public NameNotFoundException(string name) : base(name)
-			{
-			}
-		}
-	}
-
-	[Flags]
-	public enum PackageInfoFlags
-	{
-		None = 0,
-		Activities = 1
 	}
 }
 
@@ -393,7 +345,6 @@ namespace Android.Provider
 	public static partial class Settings
 	{
 		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-		public const string ActionSettings = "android.settings.SETTINGS";
 	}
 }
 
@@ -406,8 +357,6 @@ namespace Android
 			public const string Camera = "android.permission.CAMERA";
 			public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
 			public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
-			public const string Nfc = "android.permission.NFC";
-			public const string Internet = "android.permission.INTERNET";
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace AndroidHost
 		static readonly object printLock = new object();
 		static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
 		internal static readonly List<Activity> stack = new List<Activity>();
-		static readonly List<(Activity from, Intent intent, int code)> launches = new List<(Activity, Intent, int)>();
+		static readonly List<Intent> launches = new List<Intent>();
 		static readonly Dictionary<string, Permission> permissions = new Dictionary<string, Permission>();
 		static readonly HashSet<string> denied = new HashSet<string>();
 		static readonly Dictionary<string, Dictionary<string, int>> resourceIds = new Dictionary<string, Dictionary<string, int>>();
@@ -92,7 +92,7 @@ namespace AndroidHost
 				return;
 			}
 			var main = ActivityTypes().First(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
-			StartFrom(null, new Intent(Application.Context, main) { Action = "android.intent.action.MAIN" }, -1);
+			StartFrom(new Intent(Application.Context, main) { Action = "android.intent.action.MAIN" });
 		}
 
 		public static void Start(string activityClassName, IDictionary<string, string> extras)
@@ -103,7 +103,7 @@ namespace AndroidHost
 			foreach (var kv in extras ?? new Dictionary<string, string>())
 				intent.PutExtra(kv.Key, kv.Value);
 			outside = null;
-			StartFrom(null, intent, -1);
+			StartFrom(intent);
 		}
 
 		static IEnumerable<Type> ActivityTypes() => App.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && t.IsDefined(typeof(ActivityAttribute)));
@@ -118,7 +118,7 @@ namespace AndroidHost
 		{
 			var total = Stopwatch.StartNew();
 			var idle = Stopwatch.StartNew();
-			while (idle.ElapsedMilliseconds < 300 && total.ElapsedMilliseconds < 5000)
+			while (idle.ElapsedMilliseconds < 800 && total.ElapsedMilliseconds < 5000)
 			{
 				if (queue.TryDequeue(out var action))
 				{
@@ -164,21 +164,19 @@ namespace AndroidHost
 
 		#region Activities
 
-		internal static void StartFrom(Activity from, Intent intent, int requestCode)
+		internal static void StartFrom(Intent intent)
 		{
 			lock (launches)
-				launches.Add((from, intent, requestCode));
+				launches.Add(intent);
 			Post(Settle);
 		}
-
-		static bool Alive(Activity a) => stack.Contains(a) && !a.finishing;
 
 		// Runs the pending starts, then takes finished activities off the stack and resumes the one on top.
 		internal static void Settle()
 		{
 			while (true)
 			{
-				(Activity from, Intent intent, int code) next;
+				Intent next;
 				lock (launches)
 				{
 					if (launches.Count == 0)
@@ -186,7 +184,7 @@ namespace AndroidHost
 					next = launches[0];
 					launches.RemoveAt(0);
 				}
-				Open(next.from, next.intent, next.code);
+				Open(next);
 			}
 			foreach (var a in stack.Where(a => a.finishing).ToList())
 			{
@@ -194,8 +192,6 @@ namespace AndroidHost
 					a.PerformPause();
 				stack.Remove(a);
 				a.PerformDestroy();
-				if (a.requestCode >= 0 && a.caller != null && stack.Contains(a.caller))
-					a.caller.DeliverResult(a.requestCode, a.resultCode, a.resultData);
 			}
 			var top = TopActivity;
 			if (top != null && !top.resumed && outside == null)
@@ -212,7 +208,7 @@ namespace AndroidHost
 				top.finishing = true;
 		}
 
-		static void Open(Activity from, Intent intent, int code)
+		static void Open(Intent intent)
 		{
 			var top = TopActivity;
 			if (intent.Component == null)
@@ -221,7 +217,6 @@ namespace AndroidHost
 					throw new ActivityNotFoundException("No Activity found to handle " + intent);
 				Leave(top);
 				outside = intent.Action;
-				Print("outside: " + intent.Action);
 				return;
 			}
 			var type = intent.Component;
@@ -252,11 +247,6 @@ namespace AndroidHost
 			Leave(top);
 			var activity = (Activity)Activator.CreateInstance(type);
 			activity.Intent = intent;
-			if (code >= 0)
-			{
-				activity.caller = from;
-				activity.requestCode = code;
-			}
 			stack.Add(activity);
 			activity.PerformCreate();
 			if (!activity.finishing && TopActivity == activity)

@@ -9,14 +9,12 @@ namespace Android.Graphics
 	{
 		Normal = 0,
 		Bold = 1,
-		Italic = 2,
-		BoldItalic = 3
+		Italic = 2
 	}
 
 	public enum Format
 	{
 		Rgba8888 = 1,
-		Rgb565 = 4,
 		Nv21 = 17
 	}
 
@@ -54,9 +52,6 @@ namespace Android.Graphics
 
 		public static Color White => new Color(255, 255, 255);
 		public static Color Black => new Color(0, 0, 0);
-		public static Color Transparent => new Color(0, 0, 0, 0);
-
-		public int ToArgb() => (A << 24) | (R << 16) | (G << 8) | B;
 	}
 
 	public partial class Rect : Java.Lang.Object
@@ -118,7 +113,6 @@ namespace Android.Util
 		public int HeightPixels = Device.ScreenHeight;
 		public float Density = 2f;
 		public float Xdpi = 320f;
-		public float Ydpi = 320f;
 	}
 
 	// Log lines go nowhere: the device prints only what a user would see.
@@ -126,7 +120,6 @@ namespace Android.Util
 	{
 		public static int Info(string tag, string msg) => 0;
 		public static int Debug(string tag, string msg) => 0;
-		public static int Warn(string tag, string msg) => 0;
 		public static int Error(string tag, string msg) => 0;
 	}
 }

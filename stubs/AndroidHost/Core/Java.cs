@@ -20,18 +20,7 @@ namespace Java.Lang
 		}
 	}
 
-	public partial class Throwable : System.Exception
-	{
-		public Throwable()
-		{
-		}
-
-		public Throwable(string message) : base(message)
-		{
-		}
-	}
-
-	public partial class Exception : Throwable
+	public partial class Exception : System.Exception
 	{
 		public Exception()
 		{
@@ -75,25 +64,6 @@ namespace Java.Lang
 		}
 	}
 
-	public partial interface IRunnable
-	{
-		void Run();
-	}
-
-	public partial class Runnable : Object, IRunnable
-	{
-		readonly Action action;
-
-		public Runnable(Action action)
-		{
-			this.action = action;
-		}
-
-		public void Run()
-		{
-			action();
-		}
-	}
 }
 
 namespace Java.IO
@@ -125,16 +95,5 @@ namespace Android.Runtime
 		public static void UpdateIdValues()
 		{
 		}
-	}
-
-	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-	public partial class RegisterAttribute : Attribute
-	{
-		public RegisterAttribute(string name)
-		{
-			Name = name;
-		}
-
-		public string Name { get; }
 	}
 }

@@ -110,7 +110,6 @@ namespace Android.Views
 		}
 
 		public WindowManagerFlags Flags { get; set; }
-		public SoftInput SoftInputMode { get; set; }
 		public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
 	}
 
@@ -124,7 +123,7 @@ namespace Android.Views
 			DecorView = new Android.Widget.FrameLayout(activity);
 			Content = new Android.Widget.FrameLayout(activity) { Id = Android.Resource.Id.Content };
 			((ViewGroup)DecorView).AddView(Content);
-			Attributes = new WindowManagerLayoutParams { SoftInputMode = activity.Info.WindowSoftInputMode };
+			Attributes = new WindowManagerLayoutParams();
 		}
 
 		public View DecorView { get; }
@@ -132,9 +131,6 @@ namespace Android.Views
 		public Display DefaultDisplay { get; } = new Display();
 
 		public void AddFlags(WindowManagerFlags flags) => Attributes.Flags |= flags;
-		public void ClearFlags(WindowManagerFlags flags) => Attributes.Flags &= ~flags;
-		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
-		public void SetSoftInputMode(SoftInput mode) => Attributes.SoftInputMode = mode;
 	}
 
 	public partial class ViewTreeObserver : Java.Lang.Object
@@ -165,7 +161,6 @@ namespace Android.Views
 		}
 
 		ViewTreeObserver observer;
-		IOnTouchListener touchListener;
 		internal bool focused;
 
 		public View(Context context)
@@ -187,11 +182,8 @@ namespace Android.Views
 		public int Height => Bottom - Top;
 		public int PaddingBottom { get; private set; }
 		public Drawable Background { get; private set; }
-		public Color BackgroundColor { get; private set; }
 		public Android.Views.Animations.Animation Animation { get; private set; }
 		public bool IsFocused => focused;
-		public bool Enabled { get; set; } = true;
-		public object Tag { get; set; }
 
 		public event EventHandler Click;
 		public event EventHandler<FocusChangeEventArgs> FocusChange;
@@ -227,19 +219,15 @@ namespace Android.Views
 		{
 		}
 
-		public void Invalidate()
-		{
-		}
-
 		public void SetPadding(int left, int top, int right, int bottom)
 		{
 			PaddingBottom = bottom;
 		}
 
 		public void SetBackgroundDrawable(Drawable d) => Background = d;
-		public void SetBackgroundColor(Color c) => BackgroundColor = c;
-
-		public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
+		public void SetBackgroundColor(Color c)
+		{
+		}
 
 		public void GetWindowVisibleDisplayFrame(Rect outRect)
 		{
@@ -255,8 +243,6 @@ namespace Android.Views
 
 		public bool PerformClick()
 		{
-			if (!Enabled)
-				return false;
 			Click?.Invoke(this, EventArgs.Empty);
 			return Click != null;
 		}
@@ -273,19 +259,12 @@ namespace Android.Views
 			return true;
 		}
 
-		public void ClearFocus() => SetFocused(false);
-
 		void SetFocused(bool value)
 		{
 			if (focused == value)
 				return;
 			focused = value;
 			FocusChange?.Invoke(this, new FocusChangeEventArgs(value));
-		}
-
-		public virtual bool DispatchTouchEvent(MotionEvent e)
-		{
-			return touchListener != null && touchListener.OnTouch(this, e);
 		}
 
 		public void StartAnimation(Android.Views.Animations.Animation animation)
@@ -316,13 +295,6 @@ namespace Android.Views
 
 			public int Width { get; set; }
 			public int Height { get; set; }
-		}
-
-		public partial class MarginLayoutParams : LayoutParams
-		{
-			public MarginLayoutParams(int width, int height) : base(width, height)
-			{
-			}
 		}
 
 		internal readonly List<View> children = new List<View>();
@@ -393,14 +365,6 @@ namespace Android.Views
 			}
 		}
 
-		public override bool DispatchTouchEvent(MotionEvent e)
-		{
-			var handled = false;
-			foreach (var c in children.ToList())
-				if (c.Shown)
-					handled |= c.DispatchTouchEvent(e);
-			return handled | base.DispatchTouchEvent(e);
-		}
 	}
 
 	public partial class LayoutInflater : Java.Lang.Object
@@ -474,16 +438,14 @@ namespace Android.Views
 		float x, y;
 
 		public MotionEventActions Action { get; private set; }
-		public long DownTime { get; private set; }
 		public long EventTime { get; private set; }
 		public float RawX => x;
-		public float RawY => y;
 		public float GetX() => x;
 		public float GetY() => y;
 
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
 		{
-			return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y };
+			return new MotionEvent { EventTime = eventTime, Action = action, x = x, y = y };
 		}
 	}
 
@@ -560,10 +522,7 @@ namespace Android.Views
 	public partial interface ISurfaceHolder
 	{
 		void AddCallback(ISurfaceHolderCallback callback);
-		void RemoveCallback(ISurfaceHolderCallback callback);
 		void SetType(SurfaceType type);
-		bool IsCreating { get; }
-		Rect SurfaceFrame { get; }
 	}
 
 	public partial class SurfaceView : View
@@ -573,10 +532,7 @@ namespace Android.Views
 			internal readonly List<ISurfaceHolderCallback> callbacks = new List<ISurfaceHolderCallback>();
 			internal bool created;
 
-			public bool IsCreating { get; internal set; }
-			public Rect SurfaceFrame => new Rect(0, 0, Device.ScreenWidth, Device.ScreenHeight);
 			public void AddCallback(ISurfaceHolderCallback callback) => callbacks.Add(callback);
-			public void RemoveCallback(ISurfaceHolderCallback callback) => callbacks.Remove(callback);
 			public void SetType(SurfaceType type)
 			{
 			}
@@ -600,10 +556,8 @@ namespace Android.Views
 			{
 				if (create)
 				{
-					holder.IsCreating = true;
 					cb.SurfaceCreated(holder);
 					cb.SurfaceChanged(holder, Format.Rgba8888, Device.ScreenWidth, Device.ScreenHeight);
-					holder.IsCreating = false;
 				}
 				else
 					cb.SurfaceDestroyed(holder);
@@ -626,7 +580,6 @@ namespace Android.Views.Animations
 		IAnimationListener listener;
 
 		public long Duration { get; set; }
-		public bool FillAfter { get; set; }
 
 		public void SetAnimationListener(IAnimationListener listener) => this.listener = listener;
 

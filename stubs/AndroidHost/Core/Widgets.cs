@@ -61,7 +61,6 @@ namespace Android.Widget
 		}
 
 		public Typeface Typeface { get; private set; }
-		public Color TextColor { get; private set; }
 
 		public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
 		public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
@@ -80,7 +79,9 @@ namespace Android.Widget
 		internal void SetTextQuietly(string value) => text = value;
 
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
-		public void SetTextColor(Color color) => TextColor = color;
+		public void SetTextColor(Color color)
+		{
+		}
 	}
 
 	public partial class EditText : TextView
@@ -103,7 +104,6 @@ namespace Android.Widget
 		{
 		}
 
-		public bool Checked { get; set; }
 	}
 
 	public partial class ImageView : View
@@ -115,7 +115,6 @@ namespace Android.Widget
 		public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
 
 		public void SetImageResource(int resId) => Drawable = Context.Resources.GetDrawable(resId);
-		public void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => Drawable = drawable;
 	}
 
 	public partial class ImageButton : ImageView
@@ -227,7 +226,6 @@ namespace Android.Widget
 		}
 
 		public int FirstVisiblePosition => 0;
-		public int HeaderViewsCount => headers.Count;
 
 		public BaseAdapter Adapter
 		{
