@@ -15,6 +15,7 @@ using com.bralavel.mobile.shared.AppSharedProperties.Common;
 using com.bralavel.mobile.shared.DataClasses;
 using com.bralavel.mobile.shared.UI_Helper;
 using com.bralavel.mobile.shared.ui.navigation;
+using InterceptCustomLocalized;
 
 namespace BralaVel
 {
@@ -66,6 +67,8 @@ namespace BralaVel
 			mode = ScannerHelpers.Get.ScannerIntent();
 			ShowMode();
 			StartReader();
+			// Clock entries carry the last location when one is required.
+			GlobalApplication.TryStartLocationService();
 
 			if (nfcAdapter != null)
 			{

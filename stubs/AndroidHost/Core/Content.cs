@@ -125,18 +125,6 @@ namespace Android.Content
 			return this;
 		}
 
-		public Intent SetAction(string action)
-		{
-			Action = action;
-			return this;
-		}
-
-		public Intent SetType(string type)
-		{
-			Type = type;
-			return this;
-		}
-
 		Intent Put(string name, object value)
 		{
 			extras[name] = value;
@@ -211,19 +199,12 @@ namespace Android.OS
 			this.values = new Dictionary<string, object>(values);
 		}
 
-		public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
-		public bool ContainsKey(string key) => values.ContainsKey(key);
 	}
 
 	public enum BuildVersionCodes
 	{
-		M = 23,
-		N = 24,
 		O = 26,
 		P = 28,
-		Q = 29,
-		R = 30,
-		S = 31,
 		Tiramisu = 33
 	}
 

@@ -151,8 +151,8 @@ namespace AndroidHost
 			}
 			catch (Exception ex)
 			{
-				Print("crash: " + ex.GetType().Name + ": " + ex.Message);
-				Print(ex.StackTrace);
+				Print("app stopped: " + ex.GetType().Name + ": " + ex.Message);
+				Console.Error.WriteLine(ex);
 				queue.Clear();
 				foreach (var a in stack)
 					a.destroyed = true;

@@ -14,8 +14,7 @@ namespace Android.Graphics
 
 	public enum Format
 	{
-		Rgba8888 = 1,
-		Nv21 = 17
+		Rgba8888 = 1
 	}
 
 	public partial class Typeface : Java.Lang.Object

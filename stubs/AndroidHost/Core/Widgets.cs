@@ -147,7 +147,7 @@ namespace Android.Widget
 
 	public partial class FrameLayout : ViewGroup
 	{
-		public new partial class LayoutParams : ViewGroup.MarginLayoutParams
+		public new partial class LayoutParams : ViewGroup.LayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height)
 			{

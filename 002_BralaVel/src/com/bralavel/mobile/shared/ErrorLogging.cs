@@ -8,21 +8,14 @@ namespace com.bralavel.mobile.shared
 	public class ErrorLogging
 	{
 		/// <summary>
-		/// Set while a report is being stored, so a failure inside storing is not reported again
-		/// and again.
-		/// </summary>
-		[ThreadStatic] static bool _Reporting;
-
-		/// <summary>
 		/// Stores the error for upload and reports it to App Center. With sendNow (and logged in)
 		/// the row is sent at once; otherwise the next full sync sends it.
 		/// </summary>
 		public static void SendError(Exception ex, bool sendNow = true)
 		{
-			if (ex == null || _Reporting)
+			if (ex == null)
 				return;
 
-			_Reporting = true;
 			try
 			{
 				Crashes.TrackError(ex);
@@ -41,10 +34,6 @@ namespace com.bralavel.mobile.shared
 			catch (Exception)
 			{
 				// Nothing is left to report a failure to.
-			}
-			finally
-			{
-				_Reporting = false;
 			}
 		}
 	}
