@@ -17,6 +17,7 @@ namespace BralaVel.Tests
 			Assert.StartsWith("GetStartedLogin", screen);
 			Assert.Contains("txtEmail", screen);
 			Assert.Contains("btnLogin", screen);
+			Assert.Contains("appcenter: start Analytics, Crashes", Phone.Printed);
 		}
 
 		[Fact]

@@ -17,11 +17,13 @@ namespace Microsoft.AppCenter
 				throw new ArgumentException("App secret is empty");
 			lock (started)
 				started.AddRange(services.Where(s => !started.Contains(s)));
+			AndroidHost.Device.Print("appcenter: start " + string.Join(", ", services.Select(s => s.Name)));
 		}
 
 		public static void SetUserId(string userId)
 		{
 			UserId = userId;
+			AndroidHost.Device.Print("appcenter: user " + userId);
 		}
 
 		internal static bool IsStarted(Type service)
