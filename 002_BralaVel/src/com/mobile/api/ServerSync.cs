@@ -21,11 +21,6 @@ namespace com.mobile.api
 
 		static readonly object _Lock = new object();
 
-		/// <summary>
-		/// A sync within this span counts as recent.
-		/// </summary>
-		static readonly TimeSpan RecentSync = TimeSpan.FromMinutes(5);
-
 		public static class Get
 		{
 			/// <summary>
@@ -62,17 +57,17 @@ namespace com.mobile.api
 		/// <summary>
 		/// Downloads the account's settings and records.
 		/// </summary>
-		public static bool SyncDown(bool skipIfAlreadyUpdating, bool skipIfSyncedRecently, bool writeProgress, bool notifyScreens, TimeSpan timeout)
+		public static bool SyncDown(bool skipIfAlreadyUpdating, bool uploadWaitingRows, bool writeProgress, bool notifyScreens, TimeSpan timeout)
 		{
-			return Sync(false, skipIfAlreadyUpdating, skipIfSyncedRecently, writeProgress, notifyScreens, timeout);
+			return Sync(false, skipIfAlreadyUpdating, writeProgress, notifyScreens, timeout);
 		}
 
 		/// <summary>
-		/// Uploads the clock entries, jobs and errors that wait, then downloads as SyncDown does.
+		/// Uploads the clock entries, jobs and errors that wait (with uploadWaitingRows), then downloads as SyncDown does.
 		/// </summary>
-		public static bool SyncAll(bool skipIfAlreadyUpdating, bool skipIfSyncedRecently, bool writeProgress, bool notifyScreens, TimeSpan timeout)
+		public static bool SyncAll(bool skipIfAlreadyUpdating, bool uploadWaitingRows, bool writeProgress, bool notifyScreens, TimeSpan timeout)
 		{
-			return Sync(true, skipIfAlreadyUpdating, skipIfSyncedRecently, writeProgress, notifyScreens, timeout);
+			return Sync(uploadWaitingRows, skipIfAlreadyUpdating, writeProgress, notifyScreens, timeout);
 		}
 
 		/// <summary>
@@ -100,7 +95,7 @@ namespace com.mobile.api
 			return SendErrors(apiAuthenticationKey, errors, TimeSpan.FromSeconds(15));
 		}
 
-		static bool Sync(bool upload, bool skipIfAlreadyUpdating, bool skipIfSyncedRecently, bool writeProgress, bool notifyScreens, TimeSpan timeout)
+		static bool Sync(bool upload, bool skipIfAlreadyUpdating, bool writeProgress, bool notifyScreens, TimeSpan timeout)
 		{
 			var key = ApplicationPreferences.AuthenticationKey;
 			if (key == Guid.Empty)
@@ -109,8 +104,6 @@ namespace com.mobile.api
 			lock (_Lock)
 			{
 				if (skipIfAlreadyUpdating && SyncProperties.Get.IsUpdating())
-					return false;
-				if (skipIfSyncedRecently && ApplicationPreferences.LastSuccessfullSync > DateTime.UtcNow - RecentSync)
 					return false;
 				SyncProperties.Set.IsUpdating(true);
 			}
