@@ -62,6 +62,7 @@ app.MapPost("/sync/down", (SyncDownRequest request) =>
 		if (session == null)
 			return Refuse("Authentication key not valid", 401);
 		var (account, user) = session.Value;
+		Console.WriteLine("sync: " + user.Email);
 		var offset = TimeSpan.FromMinutes(account.UtcOffsetMinutes);
 		return Results.Json(new SyncDownResult
 		{

@@ -47,7 +47,12 @@ namespace AndroidHost
 			Android.Locations.LocationManager.instance = null;
 			Android.Locations.LocationManager.enabled = true;
 			jobScheduler = null;
+			lock (services)
+				services.Clear();
 		}
+
+		// The app's services, created once and kept while the app runs, as Android keeps a started service.
+		static readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
 		static Android.App.Job.JobScheduler jobScheduler;
 
@@ -153,7 +158,13 @@ namespace AndroidHost
 				Print("firebase: the app has no " + typeof(T).Name);
 				return;
 			}
-			var service = (T)Activator.CreateInstance(type);
+			T service;
+			lock (services)
+			{
+				if (!services.TryGetValue(type, out var running))
+					services[type] = running = Activator.CreateInstance(type);
+				service = (T)running;
+			}
 			var error = RunOffUiThread(() => call(service));
 			if (error != null)
 				throw new TargetInvocationException(error);
