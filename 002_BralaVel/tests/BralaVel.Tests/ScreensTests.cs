@@ -69,6 +69,7 @@ namespace BralaVel.Tests
 			Assert.True(E(Phone.Ben).IsClockedIn(Now));
 			Phone.Do(() => Device.Swipe("right", "list", 1));
 			Assert.False(E(Phone.Ben).IsClockedIn(Now));
+			Phone.WaitFor(() => Phone.Top == "CollectDataForClockOutActivity");
 		}
 
 		[Fact]

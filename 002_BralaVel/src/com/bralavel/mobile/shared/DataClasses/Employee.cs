@@ -57,12 +57,16 @@ namespace com.bralavel.mobile.shared.DataClasses
 		}
 
 		/// <summary>
-		/// True when the time the latest clock-out closed was on a job instance.
+		/// True when the shift that a clock-out at (or just after) that time closes held time on a
+		/// job instance: the clock-ins since the clock-out before it.
 		/// </summary>
 		public bool ShouldCollectUnit(DateTime accountDateTime)
 		{
-			var entry = MostRecentClockEntryOnDevice(accountDateTime);
-			return entry != null && entry.action == ClockEntry.ClockAction.Out && entry.jobInstanceGUID != Guid.Empty;
+			var entries = DatabaseHelper.Query<ClockEntry>("SELECT * FROM ClockEntry WHERE employeeGUID = ? AND LocalTime <= ? ORDER BY LocalTime DESC, rowid DESC",
+				new Guid(_GUID), accountDateTime);
+			return entries.Skip(entries.FirstOrDefault()?.action == ClockEntry.ClockAction.Out ? 1 : 0)
+				.TakeWhile(a => a.action == ClockEntry.ClockAction.In)
+				.Any(a => a.jobInstanceGUID != Guid.Empty);
 		}
 
 		/// <summary>
