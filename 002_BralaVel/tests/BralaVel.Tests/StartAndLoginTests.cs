@@ -30,6 +30,11 @@ namespace BralaVel.Tests
 			Assert.Single(JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString()));
 			Assert.Equal(System.TimeSpan.FromMinutes(720), AccountSettings.localDateTimeOffsetFromServerUtc);
 			Assert.Equal(BralaVel.secure.bralavel.com.v2.PermissionFlag.Adjust, FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime).Permission);
+
+			// A new start on the same data goes straight to the scanner.
+			Device.Boot(typeof(BralaVel.Resource).Assembly, Device.DataDir);
+			Phone.Do(Device.Launch);
+			Assert.Equal("QrScannerActivity", Phone.Top);
 		}
 
 		[Theory]
