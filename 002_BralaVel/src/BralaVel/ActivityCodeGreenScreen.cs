@@ -103,8 +103,8 @@ namespace BralaVel
                         NdefRecord ndefRecord = ((NdefMessage)intent.GetParcelableArrayExtra(NfcAdapter.ExtraNdefMessages)[0]).GetRecords()[0];
                         string nfcText = Encoding.ASCII.GetString(ndefRecord.GetPayload());
 
-                        // NFC reads pass false, so OnEmployeeScanSuccess plays no beep.
-                        OnQrScan(nfcText, false);
+                        // NFC is this screen's only input, so an NFC read beeps.
+                        OnQrScan(nfcText, true);
                     }
                     catch (Exception e)
                     {

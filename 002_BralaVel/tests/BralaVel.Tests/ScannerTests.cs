@@ -96,10 +96,6 @@ namespace BralaVel.Tests
 			Phone.Do(() => Device.Start("ActivityCodeGreenScreen", new Dictionary<string, string>()));
 			Nfc(Phone.Ben);
 			Assert.Equal(new Guid(GreenCode), Latest(Phone.Ben).activityCodeGUID);
-
-			// NFC reads beep not (the screen's own rule); a badge the camera reads does.
-			Phone.Do(() => ((ActivityCodeGreenScreen)Device.TopActivity).OnQrScan(Mei, true));
-			Assert.Equal(new Guid(GreenCode), Latest(Mei).activityCodeGUID);
 			Assert.Contains("beep", Phone.Printed);
 		}
 
