@@ -1,6 +1,5 @@
 // The device console: reads the DEVICE.md commands from standard input and plays the phone for the app (stand-in for a real Android device).
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;

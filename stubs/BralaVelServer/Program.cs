@@ -18,21 +18,20 @@ var gate = new object();
 
 IResult Refuse(string message, int status = 400) => Results.Json(new ServiceError { Message = message }, statusCode: status);
 
-// The account and user of a key issued at login; null when the key is unknown.
-(SeedAccount Account, SeedUser User)? Session(Guid key) => sessions.TryGetValue(key, out var s) ? s : null;
-
-IResult Upload<T>(Upload<T> request, string kind, Func<SeedAccount, SeedUser, T, (string Id, string Shown)> store)
+// Answers for the account and user of a key issued at login; refuses an unknown key.
+IResult Authorized(Guid key, Func<SeedAccount, SeedUser, IResult> answer)
 {
 	lock (gate)
+		return sessions.TryGetValue(key, out var s) ? answer(s.Account, s.User) : Refuse("Authentication key not valid", 401);
+}
+
+IResult Upload<T>(Upload<T> request, string kind, Func<SeedAccount, SeedUser, T, (string Id, string Shown)> store) =>
+	Authorized(request.AuthenticationKey, (account, user) =>
 	{
-		var session = Session(request.AuthenticationKey);
-		if (session == null)
-			return Refuse("Authentication key not valid", 401);
-		var taken = (request.Items ?? new List<T>()).Select(item => store(session.Value.Account, session.Value.User, item)).Where(a => a.Id != null).ToList();
+		var taken = (request.Items ?? new List<T>()).Select(item => store(account, user, item)).ToList();
 		Console.WriteLine("upload: " + kind + " " + taken.Count + (taken.Count > 0 ? " " : "") + string.Join(" ", taken.Select(a => a.Shown)));
 		return Results.Json(new UploadResult { Accepted = taken.Select(a => a.Id).ToList() });
-	}
-}
+	});
 
 app.MapPost("/authenticate", (AuthenticateRequest request) =>
 {
@@ -54,46 +53,38 @@ app.MapPost("/authenticate", (AuthenticateRequest request) =>
 	}
 });
 
-app.MapPost("/sync/down", (SyncDownRequest request) =>
+app.MapPost("/sync/down", (SyncDownRequest request) => Authorized(request.AuthenticationKey, (account, user) =>
 {
-	lock (gate)
+	Console.WriteLine("sync: " + user.Email);
+	var offset = TimeSpan.FromMinutes(account.UtcOffsetMinutes);
+	return Results.Json(new SyncDownResult
 	{
-		var session = Session(request.AuthenticationKey);
-		if (session == null)
-			return Refuse("Authentication key not valid", 401);
-		var (account, user) = session.Value;
-		Console.WriteLine("sync: " + user.Email);
-		var offset = TimeSpan.FromMinutes(account.UtcOffsetMinutes);
-		return Results.Json(new SyncDownResult
+		AccountGUID = account.Guid,
+		UserGUID = user.Guid,
+		UtcOffsetMinutes = account.UtcOffsetMinutes,
+		ServerUtcNow = DateTime.UtcNow,
+		UserEnforceGps = user.EnforceGps,
+		Settings = account.Settings,
+		Permissions = user.Permissions.Select(p => new PermissionInfo
 		{
-			AccountGUID = account.Guid,
-			UserGUID = user.Guid,
-			UtcOffsetMinutes = account.UtcOffsetMinutes,
-			ServerUtcNow = DateTime.UtcNow,
-			UserEnforceGps = user.EnforceGps,
-			Settings = account.Settings ?? new AccountSettingsInfo(),
-			Permissions = user.Permissions.Select(p => new PermissionInfo
-			{
-				Flag = p.Flag,
-				Permission = Enum.Parse<PermissionFlag>(p.Permission),
-				ActiveFromUtc = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc)
-			}).ToList(),
-			Employees = account.Employees.Select(e => new EmployeeInfo { GUID = e.Guid, FirstName = e.FirstName, LastName = e.LastName }).ToList(),
-			ActivityCodes = account.ActivityCodes.Select(c => new ActivityCodeInfo { GUID = c.Guid, Name = c.Name }).ToList(),
-			HashTags = account.HashTags.Select(h => new HashTagInfo { GUID = h.Guid, Tag = h.Tag }).ToList(),
-			JobCards = account.JobCards.Select(j => new JobContextPublicInfo { GUID = j.Guid, Name = j.Name, Description = j.Description }).ToList(),
-			JobInstances = account.JobInstances.Where(j => j.FinishUtc == null).Select(j => new JobInstancePublicInfo
-			{
-				GUID = j.Guid,
-				JobContextGUID = j.JobCardGuid,
-				Name = j.Name,
-				LocalStart = DateTime.SpecifyKind(j.StartUtc.ToUniversalTime() + offset, DateTimeKind.Unspecified),
-				LocalFinish = DateTime.MinValue,
-				AuthorityGUID = j.AuthorityGuid
-			}).ToList()
-		});
-	}
-});
+			Flag = p.Flag,
+			Permission = Enum.Parse<PermissionFlag>(p.Permission),
+			ActiveFromUtc = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc)
+		}).ToList(),
+		Employees = account.Employees.Select(e => new EmployeeInfo { GUID = e.Guid, FirstName = e.FirstName, LastName = e.LastName }).ToList(),
+		ActivityCodes = account.ActivityCodes.Select(c => new ActivityCodeInfo { GUID = c.Guid, Name = c.Name }).ToList(),
+		HashTags = account.HashTags.Select(h => new HashTagInfo { GUID = h.Guid, Tag = h.Tag }).ToList(),
+		JobCards = account.JobCards.Select(j => new JobContextPublicInfo { GUID = j.Guid, Name = j.Name, Description = j.Description }).ToList(),
+		JobInstances = account.JobInstances.Where(j => j.FinishUtc == null).Select(j => new JobInstancePublicInfo
+		{
+			GUID = j.Guid,
+			JobContextGUID = j.JobCardGuid,
+			Name = j.Name,
+			LocalStart = DateTime.SpecifyKind(j.StartUtc.ToUniversalTime() + offset, DateTimeKind.Unspecified),
+			AuthorityGUID = j.AuthorityGuid
+		}).ToList()
+	});
+}));
 
 app.MapPost("/upload/clockentries", (Upload<ClockEntryInfo> request) => Upload(request, "clockentries", (account, user, item) =>
 {

@@ -22,7 +22,7 @@ namespace BralaVel
 	/// <summary>
 	/// The scanner: badges seen by the camera or touched by NFC clock employees in or out, in the
 	/// mode of the in/out toggle. Opened with the extra ReturnToJobInstance it closes after the
-	/// first employee scan.
+	/// first scan that clocks an employee.
 	/// </summary>
 	[Activity(Label = "Scanner", LaunchMode = LaunchMode.SingleTop, ScreenOrientation = ScreenOrientation.Portrait)]
 	public class QrScannerActivity : ActivityExtended
@@ -35,7 +35,6 @@ namespace BralaVel
 		QrReaderLegacy reader;
 		FrameLayout cameraPreview;
 		NfcAdapter nfcAdapter;
-		ClockEntry.ClockAction mode;
 		bool returnToJobInstance;
 
 		protected override void OnCreate(Bundle bundle)
@@ -43,12 +42,8 @@ namespace BralaVel
 			base.OnCreate(bundle);
 			SetContentView(Resource.Layout.QrScanner);
 
-			returnToJobInstance = Intent.GetStringExtra("ReturnToJobInstance") != null && bool.Parse(Intent.GetStringExtra("ReturnToJobInstance"));
+			returnToJobInstance = Intent.GetStringExtra("ReturnToJobInstance") == bool.TrueString;
 			cameraPreview = FindViewById<FrameLayout>(Resource.Id.cameraPreview);
-
-			// Shown once the camera tells what it supports.
-			FindViewById<Button>(Resource.Id.buttonSwitchCamera).Visibility = ViewStates.Gone;
-			FindViewById<Button>(Resource.Id.buttonTorch).Visibility = ViewStates.Gone;
 
 			FindViewById<Button>(Resource.Id.buttonMode).Click += ButtonMode_Click;
 			FindViewById<Button>(Resource.Id.buttonSwitchCamera).Click += ButtonSwitchCamera_Click;
@@ -64,7 +59,6 @@ namespace BralaVel
 		{
 			base.OnResume();
 
-			mode = ScannerHelpers.Get.ScannerIntent();
 			ShowMode();
 			StartReader();
 			// Clock entries carry the last location when one is required.
@@ -108,16 +102,14 @@ namespace BralaVel
 			reader = null;
 		}
 
+		/// <summary>
+		/// Called by the reader from SurfaceCreated (the UI thread) once the camera is open; the
+		/// camera switch and torch buttons (hidden in the layout) show when the camera has them.
+		/// </summary>
 		void OnCameraInitialised()
 		{
-			var initialised = reader;
-			RunOnUiThread(() =>
-			{
-				if (initialised != reader)
-					return;
-				FindViewById<Button>(Resource.Id.buttonSwitchCamera).Visibility = reader.SupportsMultipleCameras ? ViewStates.Visible : ViewStates.Gone;
-				FindViewById<Button>(Resource.Id.buttonTorch).Visibility = reader.SupportsFlashlight ? ViewStates.Visible : ViewStates.Gone;
-			});
+			FindViewById<Button>(Resource.Id.buttonSwitchCamera).Visibility = reader.SupportsMultipleCameras ? ViewStates.Visible : ViewStates.Gone;
+			FindViewById<Button>(Resource.Id.buttonTorch).Visibility = reader.SupportsFlashlight ? ViewStates.Visible : ViewStates.Gone;
 		}
 
 		public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
@@ -129,9 +121,16 @@ namespace BralaVel
 
 		void ButtonMode_Click(object sender, EventArgs e)
 		{
-			mode = mode == ClockEntry.ClockAction.In ? ClockEntry.ClockAction.Out : ClockEntry.ClockAction.In;
-			ScannerHelpers.Set.ScannerIntent(mode);
+			ScannerHelpers.Set.ScannerIntent(IsModeIn() ? ClockEntry.ClockAction.Out : ClockEntry.ClockAction.In);
 			ShowMode();
+		}
+
+		/// <summary>
+		/// The mode is kept in ScannerHelpers, so it outlives the screen.
+		/// </summary>
+		static bool IsModeIn()
+		{
+			return ScannerHelpers.Get.ScannerIntent() == ClockEntry.ClockAction.In;
 		}
 
 		/// <summary>
@@ -140,8 +139,8 @@ namespace BralaVel
 		void ShowMode()
 		{
 			var button = FindViewById<Button>(Resource.Id.buttonMode);
-			button.Text = mode == ClockEntry.ClockAction.In ? "In" : "Out";
-			button.SetTextColor(mode == ClockEntry.ClockAction.In ? new Color(35, 142, 71) : new Color(195, 70, 70));
+			button.Text = IsModeIn() ? "In" : "Out";
+			button.SetTextColor(IsModeIn() ? new Color(35, 142, 71) : new Color(195, 70, 70));
 		}
 
 		void ButtonSwitchCamera_Click(object sender, EventArgs e)
@@ -200,13 +199,13 @@ namespace BralaVel
 				null,
 				null,
 				playSound,
-				mode == ClockEntry.ClockAction.In ? DataTagScanner.ScanMode.In : DataTagScanner.ScanMode.Out)
+				IsModeIn() ? DataTagScanner.ScanMode.In : DataTagScanner.ScanMode.Out)
 				.scan(text);
 		}
 
 		void OnEmployeeScanSuccess(DataTag tag, Employee employee, bool didClockInOrOut, bool playSound)
 		{
-			if (employee == null || !didClockInOrOut)
+			if (!didClockInOrOut)
 				return;
 
 			if (playSound)
@@ -214,7 +213,7 @@ namespace BralaVel
 
 			var accountDateTime = AccountSettings.AccountDateTime;
 			var entry = employee.MostRecentClockEntryOnDevice(accountDateTime);
-			var clockedOut = entry?.action == ClockEntry.ClockAction.Out;
+			var clockedOut = entry.action == ClockEntry.ClockAction.Out;
 
 			if (clockedOut && employee.ShouldCollectUnit(accountDateTime))
 			{
@@ -224,7 +223,6 @@ namespace BralaVel
 			{
 				var intent = new Intent(this, typeof(EmployeeScanSuccessActivity));
 				intent.PutExtra("Message", employee.FullName + (clockedOut ? " clocked out" : " clocked in"));
-				intent.PutExtra("ReturnToJobInstance", returnToJobInstance.ToString());
 				RunOnUiThread(() => StartActivity(intent));
 			}
 

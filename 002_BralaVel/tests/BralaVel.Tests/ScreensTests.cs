@@ -26,6 +26,8 @@ namespace BralaVel.Tests
 
 		static DateTime Now => AccountSettings.AccountDateTime;
 
+		static bool ClockedIn(string guid) => E(guid).MostRecentClockEntryOnDevice(Now)?.action == ClockEntry.ClockAction.In;
+
 		/// <summary>
 		/// Logs in, picks a hashtag and clocks the sample crew in: Aroha on the job, Ben on the job with Pruning, Mei plain.
 		/// </summary>
@@ -66,9 +68,9 @@ namespace BralaVel.Tests
 			Assert.NotNull(E(Phone.Ben).currentJobInstance(Now));
 			Phone.Do(() => Device.Swipe("right", "list", 1));
 			Assert.Null(E(Phone.Ben).currentJobInstance(Now));
-			Assert.True(E(Phone.Ben).IsClockedIn(Now));
+			Assert.True(ClockedIn(Phone.Ben));
 			Phone.Do(() => Device.Swipe("right", "list", 1));
-			Assert.False(E(Phone.Ben).IsClockedIn(Now));
+			Assert.False(ClockedIn(Phone.Ben));
 			Phone.WaitFor(() => Phone.Top == "CollectDataForClockOutActivity");
 		}
 
@@ -178,7 +180,7 @@ namespace BralaVel.Tests
 			Phone.WaitFor(() => Phone.Top == "CollectDataForClockOutActivity");
 			Phone.Do(() => Device.Type("textViewUnitCount", "12"));
 			Phone.Do(() => Device.Click("ButtonOK"));
-			Assert.False(E(Phone.Aroha).IsClockedIn(Now));
+			Assert.False(ClockedIn(Phone.Aroha));
 			Assert.Equal(12m, E(Phone.Aroha).MostRecentClockOutOnDevice(Now).units);
 		}
 
@@ -202,7 +204,7 @@ namespace BralaVel.Tests
 			}
 			Assert.DoesNotContain(JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString()), a => a.GUID == job);
 			Assert.All(new[] { Phone.Aroha, Mei }, w => Assert.Equal(5m, E(w).MostRecentClockOutOnDevice(Now).units));
-			Assert.True(E(Phone.Ben).IsClockedIn(Now));
+			Assert.True(ClockedIn(Phone.Ben));
 		}
 
 		[Fact]

@@ -1,7 +1,5 @@
 // Stand-in for Android.App (Application, Activity, attributes), AndroidX.AppCompat and the AndroidX permission helpers.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -16,10 +14,8 @@ namespace Android.App
 		public string Label { get; set; }
 		public string Icon { get; set; }
 		public string Theme { get; set; }
-		public string Name { get; set; }
 		public bool MainLauncher { get; set; }
 		public bool NoHistory { get; set; }
-		public bool Exported { get; set; }
 		public LaunchMode LaunchMode { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public SoftInput WindowSoftInputMode { get; set; }
@@ -29,19 +25,12 @@ namespace Android.App
 	public partial class ApplicationAttribute : Attribute
 	{
 		public bool Debuggable { get; set; }
-		public string Label { get; set; }
-		public string Icon { get; set; }
-		public string Theme { get; set; }
-		public bool AllowBackup { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public partial class ServiceAttribute : Attribute
 	{
 		public bool Exported { get; set; }
-		public bool Enabled { get; set; }
-		public string Name { get; set; }
-		public string Permission { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -49,12 +38,7 @@ namespace Android.App
 	{
 		public IntentFilterAttribute(string[] actions)
 		{
-			Actions = actions;
 		}
-
-		public string[] Actions { get; }
-		public string[] Categories { get; set; }
-		public string DataMimeType { get; set; }
 	}
 
 	public enum Importance
@@ -78,11 +62,7 @@ namespace Android.App
 
 	public partial class Application : ContextWrapper
 	{
-		public Application()
-		{
-		}
-
-		public Application(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
+		public Application(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
 		{
 		}
 
@@ -95,31 +75,19 @@ namespace Android.App
 
 	public partial class Service : ContextWrapper
 	{
-		public Service()
-		{
-		}
-
-		public Service(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
-		{
-		}
-
-		public virtual void OnCreate()
-		{
-		}
 	}
 
 	public partial class Activity : ContextWrapper
 	{
-		internal bool created, resumed, finishing, destroyed, hasFocus;
+		internal bool resumed, finishing, destroyed;
 		Window window;
 
 		public Intent Intent { get; set; }
 		public Application Application => (Application)Android.App.Application.Context;
 		public Window Window => window ??= new Window(this);
-		public IWindowManager WindowManager => Window;
+		public Window WindowManager => Window;
 		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
-		public bool HasWindowFocus => hasFocus;
-		public ActivityAttribute Info => GetType().GetCustomAttributes(typeof(ActivityAttribute), true).OfType<ActivityAttribute>().FirstOrDefault() ?? new ActivityAttribute();
+		public bool HasWindowFocus { get; private set; }
 
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
@@ -181,11 +149,6 @@ namespace Android.App
 				Device.Post(action);
 		}
 
-		public override void StartActivity(Intent intent)
-		{
-			Device.StartFrom(intent);
-		}
-
 		// No screen of the app sets a result, so the request code goes nowhere.
 		public void StartActivityForResult(Intent intent, int requestCode)
 		{
@@ -199,7 +162,7 @@ namespace Android.App
 
 		public void SetContentView(View view)
 		{
-			Window.Content.RemoveAllViews();
+			Window.Content.RemoveAllViewsInLayout();
 			Window.Content.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 		}
 
@@ -218,25 +181,9 @@ namespace Android.App
 			return Window.DecorView.FindViewById(id);
 		}
 
-		public void RequestPermissions(string[] permissions, int requestCode)
-		{
-			Device.RequestPermissions(this, permissions, requestCode);
-		}
-
-		public bool ShouldShowRequestPermissionRationale(string permission)
-		{
-			return Device.WasDenied(permission);
-		}
-
-		public Permission CheckSelfPermission(string permission)
-		{
-			return Device.PermissionOf(permission);
-		}
-
 		// Lifecycle steps the device runs, in Android's order.
 		internal void PerformCreate()
 		{
-			created = true;
 			OnCreate(null);
 		}
 
@@ -246,7 +193,7 @@ namespace Android.App
 			OnResume();
 			if (!resumed)
 				return;
-			hasFocus = true;
+			HasWindowFocus = true;
 			OnWindowFocusChanged(true);
 			Window.DecorView.ViewTreeObserver.RaiseGlobalLayout();
 			Device.SyncSurfaces(this);
@@ -254,11 +201,13 @@ namespace Android.App
 
 		internal void PerformPause()
 		{
+			if (!resumed)
+				return;
 			resumed = false;
 			OnPause();
-			if (hasFocus)
+			if (HasWindowFocus)
 			{
-				hasFocus = false;
+				HasWindowFocus = false;
 				OnWindowFocusChanged(false);
 			}
 			Device.DestroySurfaces(this);
@@ -275,11 +224,6 @@ namespace Android.App
 				return;
 			destroyed = true;
 			OnStop();
-		}
-
-		internal void DeliverPermissions(int code, string[] permissions, Permission[] results)
-		{
-			OnRequestPermissionsResult(code, permissions, results);
 		}
 	}
 }
@@ -308,12 +252,12 @@ namespace AndroidX.Core.App
 	{
 		public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
 		{
-			activity.RequestPermissions(permissions, requestCode);
+			Device.RequestPermissions(activity, permissions, requestCode);
 		}
 
 		public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission)
 		{
-			return activity.ShouldShowRequestPermissionRationale(permission);
+			return Device.WasDenied(permission);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for Android.Content, Android.Content.PM/Res, Android.OS, Android.Provider and Android.Manifest as the app calls them.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Android.Content.PM;
@@ -19,7 +18,6 @@ namespace Java.IO
 		}
 
 		public string AbsolutePath { get; }
-		public string Path => AbsolutePath;
 	}
 }
 
@@ -32,32 +30,23 @@ namespace Android.Content
 		public const string NotificationService = "notification";
 		public const string JobSchedulerService = "jobscheduler";
 
-		protected Context()
-		{
-		}
-
-		protected Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
-		{
-		}
-
-		public virtual Java.IO.File FilesDir => new Java.IO.File(Device.DataDir);
-		public virtual Resources Resources => Resources.Instance;
-		public virtual AssetManager Assets => AssetManager.Instance;
-		public virtual PackageManager PackageManager => PackageManager.Instance;
-		public virtual string PackageName => PackageManager.Instance.Package;
-		public virtual Context ApplicationContext => Android.App.Application.Context;
+		public Java.IO.File FilesDir => new Java.IO.File(Device.DataDir);
+		public Resources Resources => Resources.Instance;
+		public AssetManager Assets => AssetManager.Instance;
+		public PackageManager PackageManager => PackageManager.Instance;
+		public string PackageName => PackageManager.Instance.Package;
 
 		// Services of other parts of the host register themselves here by name.
 		public static readonly Dictionary<string, Func<Context, object>> SystemServices = new Dictionary<string, Func<Context, object>>();
 
-		public virtual object GetSystemService(string name)
+		public object GetSystemService(string name)
 		{
 			if (name == LayoutInflaterService)
 				return Android.Views.LayoutInflater.From(this);
 			return SystemServices.TryGetValue(name, out var make) ? make(this) : null;
 		}
 
-		public virtual void StartActivity(Intent intent)
+		public void StartActivity(Intent intent)
 		{
 			Device.StartFrom(intent);
 		}
@@ -69,19 +58,12 @@ namespace Android.Content
 
 		public string GetString(int resId)
 		{
-			return Resources.GetString(resId);
+			return Device.ResourceString(resId);
 		}
 	}
 
 	public partial class ContextWrapper : Context
 	{
-		public ContextWrapper()
-		{
-		}
-
-		public ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
-		{
-		}
 	}
 
 	[Flags]
@@ -89,13 +71,10 @@ namespace Android.Content
 	{
 		SingleTop = 0x20000000,
 		NewTask = 0x10000000,
-		ClearTop = 0x04000000,
-		NoHistory = 0x40000000,
-		ClearTask = 0x00008000,
-		ReorderToFront = 0x00020000
+		ClearTop = 0x04000000
 	}
 
-	public partial class Intent : Java.Lang.Object, IParcelable
+	public partial class Intent : Java.Lang.Object
 	{
 		internal readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
@@ -133,9 +112,6 @@ namespace Android.Content
 
 		public Intent PutExtra(string name, string value) => Put(name, value);
 		public Intent PutExtra(string name, bool value) => Put(name, value);
-		public Intent PutExtra(string name, int value) => Put(name, value);
-		public Intent PutExtra(string name, long value) => Put(name, value);
-		public Intent PutExtra(string name, string[] value) => Put(name, value);
 		public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 		public Intent PutExtra(string name, IParcelable[] value) => Put(name, value);
 		public Intent PutExtras(Bundle bundle)
@@ -149,7 +125,7 @@ namespace Android.Content
 
 		T Get<T>(string name, T fallback) => extras.TryGetValue(name, out var v) && v is T t ? t : fallback;
 
-		public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string ?? (v is bool || v is int || v is long ? v.ToString() : null) : null;
+		public string GetStringExtra(string name) => Get<string>(name, null);
 		public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
 		public IList<string> GetStringArrayListExtra(string name) => Get<List<string>>(name, null);
 		public IParcelable GetParcelableExtra(string name) => Get<IParcelable>(name, null);
@@ -158,23 +134,23 @@ namespace Android.Content
 
 	public partial class IntentFilter : Java.Lang.Object
 	{
-		public readonly List<string> Actions = new List<string>();
-		public readonly List<string> DataTypes = new List<string>();
+		readonly string action;
+		readonly List<string> dataTypes = new List<string>();
 
 		public IntentFilter(string action)
 		{
-			Actions.Add(action);
+			this.action = action;
 		}
 
 		public void AddDataType(string type)
 		{
-			DataTypes.Add(type);
+			dataTypes.Add(type);
 		}
 
-		// An intent matches when it has one of the actions and, if types are named, one of the types.
+		// An intent matches when it has the action and, if types are named, one of the types.
 		public bool Matches(Intent intent)
 		{
-			return Actions.Contains(intent.Action) && (DataTypes.Count == 0 || DataTypes.Contains(intent.Type));
+			return action == intent.Action && (dataTypes.Count == 0 || dataTypes.Contains(intent.Type));
 		}
 	}
 }
@@ -185,20 +161,14 @@ namespace Android.OS
 	{
 	}
 
-	public partial class Bundle : Java.Lang.Object, IParcelable
+	public partial class Bundle : Java.Lang.Object
 	{
 		internal readonly Dictionary<string, object> values;
-
-		public Bundle()
-		{
-			values = new Dictionary<string, object>();
-		}
 
 		internal Bundle(Dictionary<string, object> values)
 		{
 			this.values = new Dictionary<string, object>(values);
 		}
-
 	}
 
 	public enum BuildVersionCodes
@@ -227,33 +197,25 @@ namespace Android.Content.PM
 
 	public enum LaunchMode
 	{
-		Multiple = 0,
 		SingleTop = 1,
-		SingleTask = 2,
-		SingleInstance = 3
+		SingleTask = 2
 	}
 
 	public enum ScreenOrientation
 	{
-		Unspecified = -1,
-		Landscape = 0,
 		Portrait = 1
 	}
 
 	public partial class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName;
 		public int VersionCode;
 	}
 
-	// Reads the package, version and permissions from Properties/AndroidManifest.xml in the app's output folder.
+	// Reads the package and version from Properties/AndroidManifest.xml in the app's output folder.
 	public partial class PackageManager : Java.Lang.Object
 	{
 		public const string FeatureNfc = "android.hardware.nfc";
-		public const string FeatureCamera = "android.hardware.camera";
 		public const string FeatureCameraAutofocus = "android.hardware.camera.autofocus";
-		public const string FeatureCameraFlash = "android.hardware.camera.flash";
-		public const string FeatureLocationGps = "android.hardware.location.gps";
 
 		internal static PackageManager instance;
 		internal static PackageManager Instance => instance ??= new PackageManager();
@@ -271,12 +233,12 @@ namespace Android.Content.PM
 
 		public bool HasSystemFeature(string name)
 		{
-			return name == FeatureNfc || name.StartsWith(FeatureCamera) || name.StartsWith("android.hardware.location");
+			return name == FeatureNfc || name.StartsWith("android.hardware.camera") || name.StartsWith("android.hardware.location");
 		}
 
 		public PackageInfo GetPackageInfo(string packageName, int flags)
 		{
-			return new PackageInfo { PackageName = Package, VersionCode = versionCode };
+			return new PackageInfo { VersionCode = versionCode };
 		}
 	}
 }
@@ -289,35 +251,17 @@ namespace Android.Content.Res
 
 		public Android.Util.DisplayMetrics DisplayMetrics => new Android.Util.DisplayMetrics();
 
-		public string GetString(int id) => Device.ResourceString(id);
-
+		// Nothing draws it, but a missing drawable throws, as on a phone.
 		public Android.Graphics.Drawables.Drawable GetDrawable(int id)
 		{
-			return new Android.Graphics.Drawables.Drawable(Device.ResourceFile("drawable", id));
+			Device.ResourceFile("drawable", id);
+			return new Android.Graphics.Drawables.Drawable();
 		}
 	}
 
 	public partial class AssetManager : Java.Lang.Object
 	{
 		internal static readonly AssetManager Instance = new AssetManager();
-
-		public Stream Open(string fileName)
-		{
-			var path = Device.AppFile("Assets/" + fileName);
-			if (!File.Exists(path))
-				throw new Java.IO.FileNotFoundException(fileName);
-			return File.OpenRead(path);
-		}
-	}
-}
-
-namespace Java.IO
-{
-	public partial class FileNotFoundException : IOException
-	{
-		public FileNotFoundException(string message) : base(message)
-		{
-		}
 	}
 }
 

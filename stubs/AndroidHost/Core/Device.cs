@@ -91,7 +91,7 @@ namespace AndroidHost
 				Post(Settle);
 				return;
 			}
-			var main = ActivityTypes().First(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
+			var main = ActivityTypes().First(t => Info(t).MainLauncher);
 			StartFrom(new Intent(Application.Context, main) { Action = "android.intent.action.MAIN" });
 		}
 
@@ -100,13 +100,15 @@ namespace AndroidHost
 			var type = ActivityTypes().FirstOrDefault(t => t.Name == activityClassName || t.FullName == activityClassName)
 				?? throw new ArgumentException("no activity " + activityClassName);
 			var intent = new Intent(Application.Context, type).AddFlags(ActivityFlags.NewTask);
-			foreach (var kv in extras ?? new Dictionary<string, string>())
+			foreach (var kv in extras)
 				intent.PutExtra(kv.Key, kv.Value);
 			outside = null;
 			StartFrom(intent);
 		}
 
 		static IEnumerable<Type> ActivityTypes() => App.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && t.IsDefined(typeof(ActivityAttribute)));
+
+		static ActivityAttribute Info(Type activity) => activity.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
 
 		public static void Post(Action action)
 		{
@@ -119,32 +121,26 @@ namespace AndroidHost
 			var total = Stopwatch.StartNew();
 			var idle = Stopwatch.StartNew();
 			while (idle.ElapsedMilliseconds < 800 && total.ElapsedMilliseconds < 5000)
-			{
-				if (queue.TryDequeue(out var action))
-				{
-					Run(action);
+				if (RunNext())
 					idle.Restart();
-				}
-				else
-					Thread.Sleep(5);
-			}
 		}
 
 		public static void Wait(double seconds)
 		{
 			var until = DateTime.UtcNow.AddSeconds(seconds);
 			while (DateTime.UtcNow < until)
-			{
-				if (queue.TryDequeue(out var action))
-					Run(action);
-				else
-					Thread.Sleep(5);
-			}
+				RunNext();
 		}
 
+		// Runs the next queued action, or sleeps a moment when there is none.
 		// An exception on the UI thread ends the app, as on a phone: the device prints it and shows nothing more.
-		static void Run(Action action)
+		static bool RunNext()
 		{
+			if (!queue.TryDequeue(out var action))
+			{
+				Thread.Sleep(5);
+				return false;
+			}
 			try
 			{
 				action();
@@ -160,6 +156,7 @@ namespace AndroidHost
 				lock (launches)
 					launches.Clear();
 			}
+			return true;
 		}
 
 		#region Activities
@@ -187,24 +184,25 @@ namespace AndroidHost
 				Open(next);
 			}
 			foreach (var a in stack.Where(a => a.finishing).ToList())
-			{
-				if (a.resumed)
-					a.PerformPause();
-				stack.Remove(a);
-				a.PerformDestroy();
-			}
+				Remove(a);
 			var top = TopActivity;
 			if (top != null && !top.resumed && outside == null)
 				top.PerformResume();
+		}
+
+		static void Remove(Activity a)
+		{
+			a.PerformPause();
+			stack.Remove(a);
+			a.PerformDestroy();
 		}
 
 		static void Leave(Activity top)
 		{
 			if (top == null)
 				return;
-			if (top.resumed)
-				top.PerformPause();
-			if (top.Info.NoHistory)
+			top.PerformPause();
+			if (Info(top.GetType()).NoHistory)
 				top.finishing = true;
 		}
 
@@ -213,16 +211,14 @@ namespace AndroidHost
 			var top = TopActivity;
 			if (intent.Component == null)
 			{
-				if (intent.Action == null)
-					throw new ActivityNotFoundException("No Activity found to handle " + intent);
 				Leave(top);
 				outside = intent.Action;
 				return;
 			}
 			var type = intent.Component;
-			var info = type.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
+			var info = Info(type);
 			Activity existing = null;
-			if (info.LaunchMode == LaunchMode.SingleTask || info.LaunchMode == LaunchMode.SingleInstance)
+			if (info.LaunchMode == LaunchMode.SingleTask)
 				existing = stack.LastOrDefault(a => a.GetType() == type && !a.finishing);
 			else if ((info.LaunchMode == LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop)) && top != null && top.GetType() == type && !top.finishing)
 				existing = top;
@@ -231,14 +227,8 @@ namespace AndroidHost
 			{
 				// Already on the stack: whatever is above it goes, then it gets the intent between pause and resume.
 				foreach (var above in stack.Skip(stack.IndexOf(existing) + 1).ToList())
-				{
-					if (above.resumed)
-						above.PerformPause();
-					stack.Remove(above);
-					above.PerformDestroy();
-				}
-				if (existing.resumed)
-					existing.PerformPause();
+					Remove(above);
+				existing.PerformPause();
 				existing.PerformNewIntent(intent);
 				if (!existing.finishing)
 					existing.PerformResume();
@@ -257,13 +247,13 @@ namespace AndroidHost
 		{
 			if (activity == null || !activity.resumed || activity != TopActivity || outside != null)
 				return;
-			foreach (var s in ((ViewGroup)activity.Window.DecorView).All().OfType<SurfaceView>().Where(s => s.Shown))
+			foreach (var s in activity.Window.DecorView.All().OfType<SurfaceView>().Where(s => s.Shown))
 				s.SetSurface(true);
 		}
 
 		internal static void DestroySurfaces(Activity activity)
 		{
-			foreach (var s in ((ViewGroup)activity.Window.DecorView).All().OfType<SurfaceView>())
+			foreach (var s in activity.Window.DecorView.All().OfType<SurfaceView>())
 				s.SetSurface(false);
 		}
 
@@ -314,19 +304,7 @@ namespace AndroidHost
 		}
 
 		// Name of a view id for the screen, or null when the view has none from the app.
-		static string IdName(View v)
-		{
-			if (v.Id == -1)
-				return null;
-			try
-			{
-				return ResourceName("Id", v.Id);
-			}
-			catch (Android.Content.Res.Resources.NotFoundException)
-			{
-				return null;
-			}
-		}
+		static string IdName(View v) => Ids("Id").FirstOrDefault(kv => kv.Value == v.Id).Key;
 
 		#endregion
 
@@ -351,7 +329,7 @@ namespace AndroidHost
 		{
 			if (perms.All(p => PermissionOf(p) == Permission.Granted))
 			{
-				Post(() => activity.DeliverPermissions(code, perms, perms.Select(PermissionOf).ToArray()));
+				Deliver(activity, perms, code);
 				return;
 			}
 			pendingRequest = (activity, perms, code);
@@ -374,8 +352,13 @@ namespace AndroidHost
 			if (pendingRequest is { } r && r.permissions.Intersect(Perms(perm)).Any())
 			{
 				pendingRequest = null;
-				Post(() => r.activity.DeliverPermissions(r.code, r.permissions, r.permissions.Select(PermissionOf).ToArray()));
+				Deliver(r.activity, r.permissions, r.code);
 			}
+		}
+
+		static void Deliver(Activity activity, string[] perms, int code)
+		{
+			Post(() => activity.OnRequestPermissionsResult(code, perms, perms.Select(PermissionOf).ToArray()));
 		}
 
 		#endregion
@@ -406,9 +389,9 @@ namespace AndroidHost
 				sb.Append(indent + id + " " + v.GetType().Name + " \"" + (v as TextView)?.Text + "\"\n");
 			if (v is ListView list)
 			{
-				for (var p = 0; p < list.ChildCount; p++)
+				for (var p = 0; p < list.children.Count; p++)
 				{
-					var row = list.GetChildAt(p);
+					var row = list.children[p];
 					if (list.IsHeader(row))
 					{
 						sb.Append(indent + "  [" + p + "] (header)\n");
@@ -419,7 +402,7 @@ namespace AndroidHost
 				}
 			}
 			else if (v is ViewGroup g)
-				foreach (var c in g.children.ToList())
+				foreach (var c in g.children)
 					Describe(c, sb, indent);
 		}
 
@@ -429,12 +412,12 @@ namespace AndroidHost
 				return Enumerable.Empty<string>();
 			if (v is TextView t)
 				return t.Text.Length > 0 ? new[] { t.Text } : Enumerable.Empty<string>();
-			return v is ViewGroup g ? g.children.ToList().SelectMany(Texts) : Enumerable.Empty<string>();
+			return v is ViewGroup g ? g.children.SelectMany(Texts) : Enumerable.Empty<string>();
 		}
 
 		static T Find<T>(string id) where T : View
 		{
-			var found = ((ViewGroup)Top.Window.DecorView).All().Where(v => v.Shown && IdName(v) == id).ToList();
+			var found = Top.Window.DecorView.All().Where(v => v.Shown && IdName(v) == id).ToList();
 			if (found.Count == 0)
 				throw new ArgumentException("no shown view " + id);
 			return found.OfType<T>().FirstOrDefault() ?? throw new ArgumentException(id + " is a " + found[0].GetType().Name);
@@ -452,29 +435,32 @@ namespace AndroidHost
 			edit.Text = text;
 		}
 
-		public static void Item(string listId, int position)
+		// The shown list, when it has a row at the position.
+		static ListView ListWithRow(string listId, int position)
 		{
 			var list = Find<ListView>(listId);
-			var row = list.GetChildAt(position - list.FirstVisiblePosition) ?? throw new ArgumentException("no row " + position);
-			list.PerformItemClick(row, position, list.ItemIdAt(position));
+			return list.GetChildAt(position - list.FirstVisiblePosition) != null ? list : throw new ArgumentException("no row " + position);
+		}
+
+		public static void Item(string listId, int position)
+		{
+			ListWithRow(listId, position).PerformItemClick(position);
 		}
 
 		// A fling across the row: down, moves, up, through the activity's touch dispatch.
 		public static void Swipe(string dir, string listId, int position)
 		{
-			var list = Find<ListView>(listId);
-			if (list.GetChildAt(position - list.FirstVisiblePosition) == null)
-				throw new ArgumentException("no row " + position);
-			var y = list.GetY() + (position - list.FirstVisiblePosition) * ListView.RowHeight + ListView.RowHeight / 2f;
-			float from = dir == "right" ? 100 : ScreenWidth - 100, to = dir == "right" ? ScreenWidth - 100 : 100;
+			var list = ListWithRow(listId, position);
 			if (dir != "left" && dir != "right")
 				throw new ArgumentException("swipe left or right");
+			var y = list.GetY() + (position - list.FirstVisiblePosition) * ListView.RowHeight + ListView.RowHeight / 2f;
+			float from = dir == "right" ? 100 : ScreenWidth - 100, to = ScreenWidth - from;
 			var top = Top;
 			var t0 = Environment.TickCount64;
-			top.DispatchTouchEvent(MotionEvent.Obtain(t0, t0, MotionEventActions.Down, from, y, 0));
+			top.DispatchTouchEvent(new MotionEvent(t0, MotionEventActions.Down, from, y));
 			for (var i = 1; i < 4; i++)
-				top.DispatchTouchEvent(MotionEvent.Obtain(t0, t0 + i * 25, MotionEventActions.Move, from + (to - from) * i / 4, y, 0));
-			top.DispatchTouchEvent(MotionEvent.Obtain(t0, t0 + 100, MotionEventActions.Up, to, y, 0));
+				top.DispatchTouchEvent(new MotionEvent(t0 + i * 25, MotionEventActions.Move, from + (to - from) * i / 4, y));
+			top.DispatchTouchEvent(new MotionEvent(t0 + 100, MotionEventActions.Up, to, y));
 		}
 
 		public static void Back()
@@ -494,16 +480,6 @@ namespace AndroidHost
 		}
 
 		#endregion
-	}
-}
-
-namespace Android.Content
-{
-	public partial class ActivityNotFoundException : Java.Lang.RuntimeException
-	{
-		public ActivityNotFoundException(string message) : base(message)
-		{
-		}
 	}
 }
 

@@ -1,5 +1,4 @@
 // Stand-in for Android.Graphics (Typeface from assets, Color, Rect, Format, Drawable) and Android.Util (DisplayMetrics, Log).
-using System;
 using System.IO;
 using AndroidHost;
 
@@ -7,9 +6,7 @@ namespace Android.Graphics
 {
 	public enum TypefaceStyle
 	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2
+		Normal = 0
 	}
 
 	public enum Format
@@ -19,66 +16,27 @@ namespace Android.Graphics
 
 	public partial class Typeface : Java.Lang.Object
 	{
-		public string Path { get; private set; }
-
 		// A font file missing from the app's assets throws, as on a phone.
 		public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
 		{
 			if (!File.Exists(Device.AppFile("Assets/" + path)))
 				throw new Java.Lang.RuntimeException("Font asset not found " + path);
-			return new Typeface { Path = path };
+			return new Typeface();
 		}
 	}
 
+	// Nothing draws, so a colour needs no channels.
 	public partial struct Color
 	{
-		public Color(int r, int g, int b) : this(r, g, b, 255)
+		public Color(int r, int g, int b)
 		{
 		}
-
-		public Color(int r, int g, int b, int a)
-		{
-			R = (byte)r;
-			G = (byte)g;
-			B = (byte)b;
-			A = (byte)a;
-		}
-
-		public byte R { get; }
-		public byte G { get; }
-		public byte B { get; }
-		public byte A { get; }
-
-		public static Color White => new Color(255, 255, 255);
-		public static Color Black => new Color(0, 0, 0);
 	}
 
 	public partial class Rect : Java.Lang.Object
 	{
-		public int Left;
 		public int Top;
-		public int Right;
 		public int Bottom;
-
-		public Rect()
-		{
-		}
-
-		public Rect(int left, int top, int right, int bottom)
-		{
-			Set(left, top, right, bottom);
-		}
-
-		public void Set(int left, int top, int right, int bottom)
-		{
-			Left = left;
-			Top = top;
-			Right = right;
-			Bottom = bottom;
-		}
-
-		public int Width() => Right - Left;
-		public int Height() => Bottom - Top;
 	}
 }
 
@@ -86,12 +44,6 @@ namespace Android.Graphics.Drawables
 {
 	public partial class Drawable : Java.Lang.Object
 	{
-		internal Drawable(string file)
-		{
-			File = file;
-		}
-
-		public string File { get; }
 	}
 }
 
@@ -99,17 +51,12 @@ namespace Android.Util
 {
 	public enum DisplayMetricsDensity
 	{
-		Low = 120,
-		Default = 160,
-		Medium = 160,
-		High = 240,
-		Xhigh = 320
+		Default = 160
 	}
 
 	public partial class DisplayMetrics : Java.Lang.Object
 	{
 		public int WidthPixels = Device.ScreenWidth;
-		public int HeightPixels = Device.ScreenHeight;
 		public float Density = 2f;
 		public float Xdpi = 320f;
 	}

@@ -1,23 +1,8 @@
 // Stand-in for the Java.* binding types (Java.Lang, Java.IO) the app and the host use.
-using System;
-
 namespace Java.Lang
 {
-	public partial class Object : IDisposable
+	public partial class Object
 	{
-		public Object()
-		{
-		}
-
-		public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
-		{
-		}
-
-		public IntPtr Handle => IntPtr.Zero;
-
-		public void Dispose()
-		{
-		}
 	}
 
 	public partial class Exception : System.Exception
@@ -44,10 +29,6 @@ namespace Java.Lang
 
 	public partial class IllegalStateException : RuntimeException
 	{
-		public IllegalStateException()
-		{
-		}
-
 		public IllegalStateException(string message) : base(message)
 		{
 		}
@@ -55,25 +36,13 @@ namespace Java.Lang
 
 	public partial class NullPointerException : RuntimeException
 	{
-		public NullPointerException()
-		{
-		}
-
-		public NullPointerException(string message) : base(message)
-		{
-		}
 	}
-
 }
 
 namespace Java.IO
 {
 	public partial class IOException : Java.Lang.Exception
 	{
-		public IOException()
-		{
-		}
-
 		public IOException(string message) : base(message)
 		{
 		}
@@ -84,9 +53,7 @@ namespace Android.Runtime
 {
 	public enum JniHandleOwnership
 	{
-		DoNotTransfer = 0,
-		TransferLocalRef = 1,
-		TransferGlobalRef = 2
+		DoNotTransfer = 0
 	}
 
 	public static partial class ResourceIdManager

@@ -17,65 +17,34 @@ namespace Android.Views
 		Gone = 8
 	}
 
-	[Flags]
 	public enum SoftInput
 	{
-		StateUnspecified = 0,
-		StateHidden = 2,
-		StateAlwaysHidden = 3,
-		StateVisible = 4,
 		AdjustResize = 0x10,
-		AdjustPan = 0x20,
-		AdjustNothing = 0x30
+		AdjustPan = 0x20
 	}
 
 	[Flags]
 	public enum SystemUiFlags
 	{
-		Visible = 0,
-		LowProfile = 1,
 		HideNavigation = 2,
 		Fullscreen = 4,
-		LayoutStable = 0x100,
-		LayoutHideNavigation = 0x200,
-		LayoutFullscreen = 0x400,
-		Immersive = 0x800,
 		ImmersiveSticky = 0x1000
 	}
 
 	public enum StatusBarVisibility
 	{
-		Visible = 0,
-		Hidden = 1
-	}
-
-	[Flags]
-	public enum WindowManagerFlags
-	{
-		KeepScreenOn = 0x80,
-		LayoutInScreen = 0x100,
-		LayoutNoLimits = 0x200,
-		Fullscreen = 0x400,
-		ForceNotFullscreen = 0x800,
-		TranslucentStatus = 0x4000000,
-		TranslucentNavigation = 0x8000000,
-		DrawsSystemBarBackgrounds = unchecked((int)0x80000000)
 	}
 
 	public enum LayoutInDisplayCutoutMode
 	{
-		Default = 0,
-		ShortEdges = 1,
-		Never = 2,
-		Always = 3
+		ShortEdges = 1
 	}
 
 	public enum MotionEventActions
 	{
 		Down = 0,
 		Up = 1,
-		Move = 2,
-		Cancel = 3
+		Move = 2
 	}
 
 	public partial interface IMenu
@@ -86,51 +55,38 @@ namespace Android.Views
 	{
 	}
 
-	public partial interface IWindowManager
-	{
-		Display DefaultDisplay { get; }
-	}
-
 	public partial class Display : Java.Lang.Object
 	{
 		public int Width => Device.ScreenWidth;
-		public int Height => Device.ScreenHeight;
 
 		public void GetMetrics(Android.Util.DisplayMetrics outMetrics)
 		{
 			outMetrics.WidthPixels = Width;
-			outMetrics.HeightPixels = Height;
 		}
 	}
 
-	public partial class WindowManagerLayoutParams : ViewGroup.LayoutParams
+	public partial class WindowManagerLayoutParams : Java.Lang.Object
 	{
-		public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
-		{
-		}
-
-		public WindowManagerFlags Flags { get; set; }
 		public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
 	}
 
 	// One window per activity: a decor view holding the content frame (the layout and any overlays added with AddContentView).
-	public partial class Window : Java.Lang.Object, IWindowManager
+	// It is also the activity's window manager, for its display.
+	public partial class Window : Java.Lang.Object
 	{
 		internal readonly Android.Widget.FrameLayout Content;
 
 		internal Window(Android.App.Activity activity)
 		{
-			DecorView = new Android.Widget.FrameLayout(activity);
+			var decor = new Android.Widget.FrameLayout(activity);
 			Content = new Android.Widget.FrameLayout(activity) { Id = Android.Resource.Id.Content };
-			((ViewGroup)DecorView).AddView(Content);
-			Attributes = new WindowManagerLayoutParams();
+			decor.AddView(Content);
+			DecorView = decor;
 		}
 
 		public View DecorView { get; }
-		public WindowManagerLayoutParams Attributes { get; set; }
+		public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
 		public Display DefaultDisplay { get; } = new Display();
-
-		public void AddFlags(WindowManagerFlags flags) => Attributes.Flags |= flags;
 	}
 
 	public partial class ViewTreeObserver : Java.Lang.Object
@@ -147,7 +103,6 @@ namespace Android.Views
 	{
 		public partial interface IOnTouchListener
 		{
-			bool OnTouch(View v, MotionEvent e);
 		}
 
 		public partial class FocusChangeEventArgs : EventArgs
@@ -161,7 +116,7 @@ namespace Android.Views
 		}
 
 		ViewTreeObserver observer;
-		internal bool focused;
+		internal ViewGroup Parent;
 
 		public View(Context context)
 		{
@@ -170,48 +125,33 @@ namespace Android.Views
 
 		public Context Context { get; }
 		public int Id { get; set; } = -1;
-		public ViewGroup Parent { get; internal set; }
 		public ViewStates Visibility { get; set; }
 		public ViewGroup.LayoutParams LayoutParameters { get; set; }
 		public StatusBarVisibility SystemUiVisibility { get; set; }
-		public int Left { get; private set; }
-		public int Top { get; internal set; }
-		public int Right { get; private set; } = Device.ScreenWidth;
-		public int Bottom { get; internal set; }
-		public int Width => Right - Left;
+		int left, right = Device.ScreenWidth;
+		public int Top { get; private set; }
+		public int Bottom { get; private set; }
+		public int Width => right - left;
 		public int Height => Bottom - Top;
-		public int PaddingBottom { get; private set; }
-		public Drawable Background { get; private set; }
-		public Android.Views.Animations.Animation Animation { get; private set; }
-		public bool IsFocused => focused;
+		public bool IsFocused { get; private set; }
 
 		public event EventHandler Click;
 		public event EventHandler<FocusChangeEventArgs> FocusChange;
 
-		public View RootView
-		{
-			get
-			{
-				var v = this;
-				while (v.Parent != null)
-					v = v.Parent;
-				return v;
-			}
-		}
+		public View RootView => Parent == null ? this : Parent.RootView;
 
 		public ViewTreeObserver ViewTreeObserver => RootView == this ? observer ??= new ViewTreeObserver() : RootView.ViewTreeObserver;
 
 		// Shown when it and every parent are visible.
 		internal bool Shown => Visibility == ViewStates.Visible && (Parent == null || Parent.Shown);
 
-		public float GetX() => Left;
 		public float GetY() => Top;
 
 		public void Layout(int l, int t, int r, int b)
 		{
-			Left = l;
+			left = l;
 			Top = t;
-			Right = r;
+			right = r;
 			Bottom = b;
 		}
 
@@ -221,17 +161,20 @@ namespace Android.Views
 
 		public void SetPadding(int left, int top, int right, int bottom)
 		{
-			PaddingBottom = bottom;
 		}
 
-		public void SetBackgroundDrawable(Drawable d) => Background = d;
+		public void SetBackgroundDrawable(Drawable d)
+		{
+		}
+
 		public void SetBackgroundColor(Color c)
 		{
 		}
 
 		public void GetWindowVisibleDisplayFrame(Rect outRect)
 		{
-			outRect.Set(0, 0, Device.ScreenWidth, Device.ScreenHeight);
+			outRect.Top = 0;
+			outRect.Bottom = Device.ScreenHeight;
 		}
 
 		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
@@ -241,41 +184,34 @@ namespace Android.Views
 			return id == Id ? this : null;
 		}
 
-		public bool PerformClick()
+		// This view and every view below it.
+		internal virtual IEnumerable<View> All()
 		{
-			Click?.Invoke(this, EventArgs.Empty);
-			return Click != null;
+			yield return this;
 		}
 
-		public bool RequestFocus()
+		internal void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
+
+		internal void RequestFocus()
 		{
-			if (!focused)
-			{
-				if (RootView is ViewGroup root)
-					foreach (var other in root.All().Where(v => v.focused && v != this))
-						other.SetFocused(false);
-				SetFocused(true);
-			}
-			return true;
+			if (IsFocused)
+				return;
+			foreach (var other in RootView.All().Where(v => v.IsFocused))
+				other.SetFocused(false);
+			SetFocused(true);
 		}
 
 		void SetFocused(bool value)
 		{
-			if (focused == value)
-				return;
-			focused = value;
+			IsFocused = value;
 			FocusChange?.Invoke(this, new FocusChangeEventArgs(value));
 		}
 
-		public void StartAnimation(Android.Views.Animations.Animation animation)
-		{
-			Animation = animation;
-			animation.Run();
-		}
+		// Animations run at once: start, then end.
+		public void StartAnimation(Android.Views.Animations.Animation animation) => animation.Run();
 
 		public void ClearAnimation()
 		{
-			Animation = null;
 		}
 	}
 
@@ -289,11 +225,9 @@ namespace Android.Views
 
 			public LayoutParams(int width, int height)
 			{
-				Width = width;
 				Height = height;
 			}
 
-			public int Width { get; set; }
 			public int Height { get; set; }
 		}
 
@@ -303,11 +237,7 @@ namespace Android.Views
 		{
 		}
 
-		public int ChildCount => children.Count;
-
 		public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-
-		internal virtual LayoutParams Adopt(LayoutParams lp) => lp ?? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
 
 		public void AddView(View child) => AddView(child, child.LayoutParameters);
 
@@ -315,10 +245,10 @@ namespace Android.Views
 		{
 			if (child.Parent != null)
 				throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
-			child.LayoutParameters = Adopt(lp);
+			child.LayoutParameters = lp ?? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
 			child.Parent = this;
 			children.Add(child);
-			if (child is SurfaceView || child is ViewGroup g && g.All().Any(v => v is SurfaceView))
+			if (child.All().OfType<SurfaceView>().Any())
 				Device.Post(() => Device.SyncSurfaces(Device.TopActivity));
 		}
 
@@ -330,13 +260,11 @@ namespace Android.Views
 
 		public void RemoveViewInLayout(View child) => RemoveView(child);
 
-		public void RemoveAllViews()
+		public void RemoveAllViewsInLayout()
 		{
 			foreach (var c in children.ToList())
 				RemoveView(c);
 		}
-
-		public void RemoveAllViewsInLayout() => RemoveAllViews();
 
 		public override View FindViewById(int id)
 		{
@@ -351,20 +279,13 @@ namespace Android.Views
 			return null;
 		}
 
-		// This view and every view below it.
-		internal IEnumerable<View> All()
+		internal override IEnumerable<View> All()
 		{
 			yield return this;
 			foreach (var c in children.ToList())
-			{
-				if (c is ViewGroup g)
-					foreach (var v in g.All())
-						yield return v;
-				else
-					yield return c;
-			}
+				foreach (var v in c.All())
+					yield return v;
 		}
-
 	}
 
 	public partial class LayoutInflater : Java.Lang.Object
@@ -435,30 +356,26 @@ namespace Android.Views
 
 	public partial class MotionEvent : Java.Lang.Object
 	{
-		float x, y;
+		readonly float x, y;
 
-		public MotionEventActions Action { get; private set; }
-		public long EventTime { get; private set; }
+		internal MotionEvent(long eventTime, MotionEventActions action, float x, float y)
+		{
+			EventTime = eventTime;
+			Action = action;
+			this.x = x;
+			this.y = y;
+		}
+
+		public MotionEventActions Action { get; }
+		internal long EventTime { get; }
 		public float RawX => x;
 		public float GetX() => x;
 		public float GetY() => y;
-
-		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
-		{
-			return new MotionEvent { EventTime = eventTime, Action = action, x = x, y = y };
-		}
 	}
 
 	public partial class GestureDetector : Java.Lang.Object
 	{
-		public partial interface IOnGestureListener
-		{
-			bool OnDown(MotionEvent e);
-			bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
-			bool OnSingleTapUp(MotionEvent e);
-		}
-
-		public partial class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
+		public partial class SimpleOnGestureListener : Java.Lang.Object
 		{
 			public virtual bool OnDown(MotionEvent e) => false;
 			public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
@@ -467,15 +384,10 @@ namespace Android.Views
 
 		const int TouchSlop = 16;
 		const int MinFlingVelocity = 50;
-		readonly IOnGestureListener listener;
+		readonly SimpleOnGestureListener listener;
 		MotionEvent down;
 
-		public GestureDetector(Context context, IOnGestureListener listener)
-		{
-			this.listener = listener;
-		}
-
-		public GestureDetector(IOnGestureListener listener)
+		public GestureDetector(Context context, SimpleOnGestureListener listener)
 		{
 			this.listener = listener;
 		}
@@ -508,7 +420,6 @@ namespace Android.Views
 
 	public enum SurfaceType
 	{
-		Normal = 0,
 		PushBuffers = 3
 	}
 
@@ -527,12 +438,13 @@ namespace Android.Views
 
 	public partial class SurfaceView : View
 	{
-		internal partial class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
+		class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
 		{
 			internal readonly List<ISurfaceHolderCallback> callbacks = new List<ISurfaceHolderCallback>();
 			internal bool created;
 
 			public void AddCallback(ISurfaceHolderCallback callback) => callbacks.Add(callback);
+
 			public void SetType(SurfaceType type)
 			{
 			}
@@ -574,7 +486,6 @@ namespace Android.Views.Animations
 		{
 			void OnAnimationStart(Animation animation);
 			void OnAnimationEnd(Animation animation);
-			void OnAnimationRepeat(Animation animation);
 		}
 
 		IAnimationListener listener;
@@ -583,7 +494,6 @@ namespace Android.Views.Animations
 
 		public void SetAnimationListener(IAnimationListener listener) => this.listener = listener;
 
-		// Runs at once: start, then end.
 		internal void Run()
 		{
 			listener?.OnAnimationStart(this);

@@ -1,7 +1,6 @@
 // Stand-in for Android.Widget (text views, buttons, lists with adapters, layouts, toasts) and Android.Text's text events.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -9,16 +8,6 @@ using AndroidHost;
 
 namespace Android.Text
 {
-	public partial class TextChangedEventArgs : EventArgs
-	{
-		public TextChangedEventArgs(string text)
-		{
-			Text = text;
-		}
-
-		public IEnumerable<char> Text { get; }
-	}
-
 	public partial class AfterTextChangedEventArgs : EventArgs
 	{
 	}
@@ -28,7 +17,6 @@ namespace Android.Widget
 {
 	public enum ToastLength
 	{
-		Short = 0,
 		Long = 1
 	}
 
@@ -39,11 +27,6 @@ namespace Android.Widget
 		public static Toast MakeText(Context context, string text, ToastLength duration)
 		{
 			return new Toast { text = text };
-		}
-
-		public static Toast MakeText(Context context, int resId, ToastLength duration)
-		{
-			return new Toast { text = Device.ResourceString(resId) };
 		}
 
 		public void Show()
@@ -60,9 +43,6 @@ namespace Android.Widget
 		{
 		}
 
-		public Typeface Typeface { get; private set; }
-
-		public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
 		public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
 
 		public string Text
@@ -71,14 +51,16 @@ namespace Android.Widget
 			set
 			{
 				text = value ?? "";
-				TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(text));
 				AfterTextChanged?.Invoke(this, new Android.Text.AfterTextChangedEventArgs());
 			}
 		}
 
 		internal void SetTextQuietly(string value) => text = value;
 
-		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
+		public void SetTypeface(Typeface tf, TypefaceStyle style)
+		{
+		}
+
 		public void SetTextColor(Color color)
 		{
 		}
@@ -98,30 +80,14 @@ namespace Android.Widget
 		}
 	}
 
-	public partial class Switch : Button
-	{
-		public Switch(Context context) : base(context)
-		{
-		}
-
-	}
-
 	public partial class ImageView : View
 	{
 		public ImageView(Context context) : base(context)
 		{
 		}
 
-		public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
-
-		public void SetImageResource(int resId) => Drawable = Context.Resources.GetDrawable(resId);
-	}
-
-	public partial class ImageButton : ImageView
-	{
-		public ImageButton(Context context) : base(context)
-		{
-		}
+		// Nothing draws the image, but a missing drawable throws, as on a phone.
+		public void SetImageResource(int resId) => Context.Resources.GetDrawable(resId);
 	}
 
 	public partial class ProgressBar : View
@@ -147,26 +113,7 @@ namespace Android.Widget
 
 	public partial class FrameLayout : ViewGroup
 	{
-		public new partial class LayoutParams : ViewGroup.LayoutParams
-		{
-			public LayoutParams(int width, int height) : base(width, height)
-			{
-			}
-		}
-
 		public FrameLayout(Context context) : base(context)
-		{
-		}
-
-		internal override ViewGroup.LayoutParams Adopt(ViewGroup.LayoutParams lp)
-		{
-			return lp as LayoutParams ?? new LayoutParams(lp?.Width ?? ViewGroup.LayoutParams.MatchParent, lp?.Height ?? ViewGroup.LayoutParams.WrapContent);
-		}
-	}
-
-	public partial class ScrollView : FrameLayout
-	{
-		public ScrollView(Context context) : base(context)
 		{
 		}
 	}
@@ -187,18 +134,12 @@ namespace Android.Widget
 	{
 		public partial class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			public ItemClickEventArgs(int position)
 			{
-				Parent = parent;
-				View = view;
 				Position = position;
-				Id = id;
 			}
 
-			public AdapterView Parent { get; }
-			public View View { get; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 
 		public AdapterView(Context context) : base(context)
@@ -207,18 +148,14 @@ namespace Android.Widget
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 
-		public bool PerformItemClick(View view, int position, long id)
-		{
-			ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
-			return ItemClick != null;
-		}
+		internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 	}
 
 	// Header views, then one row per adapter item, stacked at a fixed row height from the list's top; no scrolling.
 	public partial class ListView : AdapterView
 	{
 		public const int RowHeight = 150;
-		internal readonly List<View> headers = new List<View>();
+		readonly List<View> headers = new List<View>();
 		BaseAdapter adapter;
 
 		public ListView(Context context) : base(context)
@@ -251,7 +188,7 @@ namespace Android.Widget
 
 		void Fill()
 		{
-			RemoveAllViews();
+			RemoveAllViewsInLayout();
 			foreach (var h in headers)
 				AddView(h);
 			for (var i = 0; adapter != null && i < adapter.Count; i++)
@@ -264,12 +201,6 @@ namespace Android.Widget
 		{
 			var p = FirstVisiblePosition + (y < 0 ? -1 : y / RowHeight);
 			return y >= 0 && p < headers.Count + (adapter?.Count ?? 0) ? p : -1;
-		}
-
-		public long ItemIdAt(int position)
-		{
-			var i = position - headers.Count;
-			return adapter != null && i >= 0 && i < adapter.Count ? adapter.GetItemId(i) : -1;
 		}
 	}
 }

@@ -7,9 +7,7 @@ namespace Microsoft.AppCenter
 {
 	public static partial class AppCenter
 	{
-		internal static readonly List<Type> started = new List<Type>();
-
-		public static string UserId { get; private set; }
+		static readonly List<Type> started = new List<Type>();
 
 		public static void Start(string appSecret, params Type[] services)
 		{
@@ -20,11 +18,7 @@ namespace Microsoft.AppCenter
 			AndroidHost.Device.Print("appcenter: start " + string.Join(", ", services.Select(s => s.Name)));
 		}
 
-		public static void SetUserId(string userId)
-		{
-			UserId = userId;
-			AndroidHost.Device.Print("appcenter: user " + userId);
-		}
+		public static void SetUserId(string userId) => AndroidHost.Device.Print("appcenter: user " + userId);
 
 		internal static bool IsStarted(Type service)
 		{
@@ -36,11 +30,7 @@ namespace Microsoft.AppCenter
 		{
 			lock (started)
 				started.Clear();
-			UserId = null;
 		}
-
-		internal static string Props(IDictionary<string, string> properties) =>
-			properties == null || properties.Count == 0 ? "" : " {" + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value)) + "}";
 	}
 }
 
@@ -52,7 +42,7 @@ namespace Microsoft.AppCenter.Analytics
 		public static void TrackEvent(string name, IDictionary<string, string> properties = null)
 		{
 			if (AppCenter.IsStarted(typeof(Analytics)))
-				AndroidHost.Device.Print("analytics: " + name + AppCenter.Props(properties));
+				AndroidHost.Device.Print("analytics: " + name + (properties == null || properties.Count == 0 ? "" : " {" + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value)) + "}"));
 		}
 	}
 }
@@ -61,10 +51,10 @@ namespace Microsoft.AppCenter.Crashes
 {
 	public static partial class Crashes
 	{
-		public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+		public static void TrackError(Exception exception)
 		{
 			if (AppCenter.IsStarted(typeof(Crashes)))
-				AndroidHost.Device.Print("crash: " + exception.GetType().Name + ": " + exception.Message + AppCenter.Props(properties));
+				AndroidHost.Device.Print("crash: " + exception.GetType().Name + ": " + exception.Message);
 		}
 	}
 }

@@ -6,12 +6,6 @@ using Android.Views;
 
 namespace Android.Hardware
 {
-	public enum CameraFacing
-	{
-		Back = 0,
-		Front = 1
-	}
-
 	public partial class Camera
 	{
 		public interface IPreviewCallback
@@ -26,7 +20,6 @@ namespace Android.Hardware
 
 		public partial class CameraInfo
 		{
-			public CameraFacing Facing;
 			public int Orientation;
 		}
 
@@ -35,7 +28,7 @@ namespace Android.Hardware
 			public int Width;
 			public int Height;
 
-			public Size(Camera camera, int width, int height)
+			internal Size(int width, int height)
 			{
 				Width = width;
 				Height = height;
@@ -44,25 +37,18 @@ namespace Android.Hardware
 
 		public partial class Parameters
 		{
-			internal Camera camera;
-
 			public Size PreviewSize { get; private set; }
 			public IList<Size> SupportedPreviewSizes { get; internal set; }
 			public IList<string> SupportedFlashModes { get; internal set; }
-			public IList<string> SupportedFocusModes { get; internal set; }
+			internal IList<string> SupportedFocusModes;
 			public string FlashMode { get; set; }
 			public string FocusMode { get; set; }
 
-			internal Parameters Copy()
-			{
-				var p = (Parameters)MemberwiseClone();
-				p.PreviewSize = new Size(camera, PreviewSize.Width, PreviewSize.Height);
-				return p;
-			}
+			internal Parameters Copy() => (Parameters)MemberwiseClone();
 
 			public void SetPreviewSize(int width, int height)
 			{
-				PreviewSize = new Size(camera, width, height);
+				PreviewSize = new Size(width, height);
 			}
 		}
 
@@ -81,8 +67,8 @@ namespace Android.Hardware
 		Camera(int id)
 		{
 			this.id = id;
-			parameters = new Parameters { camera = this };
-			parameters.SupportedPreviewSizes = new List<Size> { new Size(this, 640, 480), new Size(this, 1280, 720) };
+			parameters = new Parameters();
+			parameters.SupportedPreviewSizes = new List<Size> { new Size(640, 480), new Size(1280, 720) };
 			parameters.SupportedFocusModes = id == 0 ? new List<string> { "auto", "continuous-picture", "continuous-video" } : new List<string> { "fixed" };
 			parameters.SupportedFlashModes = id == 0 ? new List<string> { "off", "torch" } : null;
 			parameters.FocusMode = parameters.SupportedFocusModes[0];
@@ -93,7 +79,6 @@ namespace Android.Hardware
 		public static void GetCameraInfo(int cameraId, CameraInfo cameraInfo)
 		{
 			CheckId(cameraId);
-			cameraInfo.Facing = cameraId == 0 ? CameraFacing.Back : CameraFacing.Front;
 			cameraInfo.Orientation = cameraId == 0 ? 90 : 270;
 		}
 

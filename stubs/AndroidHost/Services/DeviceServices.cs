@@ -23,7 +23,6 @@ namespace AndroidHost
 		{
 			Resetting += ResetServices;
 			Context.SystemServices[Context.LocationService] = c => Android.Locations.LocationManager.Instance;
-			Context.SystemServices[Context.NotificationService] = c => Android.App.NotificationManager.FromContext(c);
 			Context.SystemServices[Context.JobSchedulerService] = c => jobScheduler ?? (jobScheduler = new Android.App.Job.JobScheduler());
 		}
 
@@ -37,12 +36,8 @@ namespace AndroidHost
 			NfcAdapter.dispatchFilters = null;
 			lock (WorkManager.unique)
 				WorkManager.unique.Clear();
-			lock (Android.App.Job.JobScheduler.pending)
-				Android.App.Job.JobScheduler.pending.Clear();
 			Firebase.Iid.FirebaseInstanceId.instance = null;
 			Microsoft.AppCenter.AppCenter.Reset();
-			lock (Microsoft.Azure.NotificationHubs.NotificationHubClient.registrations)
-				Microsoft.Azure.NotificationHubs.NotificationHubClient.registrations.Clear();
 			Android.App.NotificationManager.instance = null;
 			Android.Locations.LocationManager.instance = null;
 			Android.Locations.LocationManager.enabled = true;

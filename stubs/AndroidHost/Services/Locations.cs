@@ -7,9 +7,6 @@ namespace Android.Locations
 {
 	public enum Availability
 	{
-		OutOfService = 0,
-		TemporarilyUnavailable = 1,
-		Available = 2
 	}
 
 	public interface ILocationListener
@@ -22,66 +19,41 @@ namespace Android.Locations
 
 	public partial class Location : Java.Lang.Object
 	{
-		public Location(string provider)
-		{
-			Provider = provider;
-		}
-
-		public string Provider { get; set; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
-		public float Accuracy { get; set; }
-		public long Time { get; set; }
 	}
 
+	// The app uses the GPS provider only.
 	public partial class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
-		public const string NetworkProvider = "network";
-		public const string PassiveProvider = "passive";
 
 		internal static LocationManager instance;
 		internal static bool enabled = true;
-		// Where the device is.
-		internal const double Latitude = -36.8485, Longitude = 174.7633;
-		internal readonly List<KeyValuePair<string, ILocationListener>> listeners = new List<KeyValuePair<string, ILocationListener>>();
+		readonly List<ILocationListener> listeners = new List<ILocationListener>();
 
 		internal static LocationManager Instance => instance ?? (instance = new LocationManager());
 
-		public bool IsProviderEnabled(string provider) => provider == PassiveProvider || ((provider == GpsProvider || provider == NetworkProvider) && enabled);
+		public bool IsProviderEnabled(string provider) => provider == GpsProvider && enabled;
 
-		static readonly string[] AllProviders = { PassiveProvider, GpsProvider, NetworkProvider };
-
-		public Location GetLastKnownLocation(string provider) => IsProviderEnabled(provider) ? Fix(provider) : null;
+		public Location GetLastKnownLocation(string provider) => IsProviderEnabled(provider) ? Fix() : null;
 
 		public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
 		{
-			if (!AllProviders.Contains(provider))
+			if (provider != GpsProvider)
 				throw new ArgumentException("provider doesn't exist: " + provider);
 			if (listener == null)
 				throw new ArgumentException("invalid null listener");
-			if (AndroidHost.Device.PermissionOf(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted
-				&& AndroidHost.Device.PermissionOf(Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted)
+			if (AndroidHost.Device.PermissionOf(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted)
 				throw new Java.Lang.RuntimeException("SecurityException: \"" + provider + "\" location provider requires ACCESS_COARSE_LOCATION or ACCESS_FINE_LOCATION permission.");
 			lock (listeners)
-				listeners.Add(new KeyValuePair<string, ILocationListener>(provider, listener));
-			if (IsProviderEnabled(provider))
-				AndroidHost.Device.Post(() => listener.OnLocationChanged(Fix(provider)));
+				listeners.Add(listener);
+			if (enabled)
+				AndroidHost.Device.Post(() => listener.OnLocationChanged(Fix()));
 		}
 
-		public void RemoveUpdates(ILocationListener listener)
-		{
-			lock (listeners)
-				listeners.RemoveAll(l => l.Value == listener);
-		}
-
-		static Location Fix(string provider) => new Location(provider)
-		{
-			Latitude = Latitude,
-			Longitude = Longitude,
-			Accuracy = provider == GpsProvider ? 5 : 30,
-			Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
-		};
+		// Where the device is.
+		static Location Fix() => new Location { Latitude = -36.8485, Longitude = 174.7633 };
 
 		// The device's location switch: listeners hear the change, and get a fix when it comes on.
 		internal void Switch(bool on)
@@ -89,24 +61,20 @@ namespace Android.Locations
 			if (enabled == on)
 				return;
 			enabled = on;
-			List<KeyValuePair<string, ILocationListener>> copy;
+			List<ILocationListener> copy;
 			lock (listeners)
-				copy = new List<KeyValuePair<string, ILocationListener>>(listeners);
+				copy = new List<ILocationListener>(listeners);
 			foreach (var l in copy)
-			{
-				if (l.Key == PassiveProvider)
-					continue;
 				AndroidHost.Device.Post(() =>
 				{
 					if (on)
 					{
-						l.Value.OnProviderEnabled(l.Key);
-						l.Value.OnLocationChanged(Fix(l.Key));
+						l.OnProviderEnabled(GpsProvider);
+						l.OnLocationChanged(Fix());
 					}
 					else
-						l.Value.OnProviderDisabled(l.Key);
+						l.OnProviderDisabled(GpsProvider);
 				});
-			}
 		}
 	}
 }

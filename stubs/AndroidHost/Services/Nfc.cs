@@ -14,7 +14,6 @@ namespace Android.Nfc
 	{
 		public const string ActionNdefDiscovered = "android.nfc.action.NDEF_DISCOVERED";
 		public const string ActionTagDiscovered = "android.nfc.action.TAG_DISCOVERED";
-		public const string ActionTechDiscovered = "android.nfc.action.TECH_DISCOVERED";
 		public const string ExtraTag = "android.nfc.extra.TAG";
 		public const string ExtraNdefMessages = "android.nfc.extra.NDEF_MESSAGES";
 
@@ -59,29 +58,21 @@ namespace Android.Nfc
 		// Prints what the tag holds after a write.
 		internal void Written()
 		{
-			var records = message?.GetRecords() ?? new NdefRecord[0];
-			AndroidHost.Device.Print("nfc: tag holds " + string.Join(", ", records.Select(r => r.Describe())) + (writable ? "" : " (read-only)"));
+			AndroidHost.Device.Print("nfc: tag holds " + string.Join(", ", message.GetRecords().Select(r => r.Describe())) + (writable ? "" : " (read-only)"));
 		}
 	}
 
 	public partial class NdefRecord : Java.Lang.Object
 	{
-		public const short TnfEmpty = 0;
-		public const short TnfWellKnown = 1;
 		public const short TnfMimeMedia = 2;
-		public const short TnfAbsoluteUri = 3;
-		public const short TnfExternalType = 4;
-		public const short TnfUnknown = 5;
+		const short TnfExternalType = 4;
 
+		readonly short tnf;
 		readonly byte[] type, id, payload;
-
-		public short Tnf { get; }
 
 		public NdefRecord(short tnf, byte[] type, byte[] id, byte[] payload)
 		{
-			if (tnf < 0 || tnf > 7)
-				throw new ArgumentException("TNF out of range " + tnf);
-			Tnf = tnf;
+			this.tnf = tnf;
 			this.type = type ?? new byte[0];
 			this.id = id ?? new byte[0];
 			this.payload = payload ?? new byte[0];
@@ -101,7 +92,7 @@ namespace Android.Nfc
 
 		public byte[] GetPayload() => (byte[])payload.Clone();
 
-		public string ToMimeType() => Tnf == TnfMimeMedia ? Encoding.ASCII.GetString(type).ToLowerInvariant() : null;
+		internal string ToMimeType() => tnf == TnfMimeMedia ? Encoding.ASCII.GetString(type).ToLowerInvariant() : null;
 
 		internal string Describe() => Encoding.ASCII.GetString(type) + " \"" + Encoding.UTF8.GetString(payload) + "\"";
 
@@ -109,7 +100,7 @@ namespace Android.Nfc
 		internal void Write(Stream s, bool first, bool last)
 		{
 			bool shortRecord = payload.Length < 256;
-			s.WriteByte((byte)((first ? 0x80 : 0) | (last ? 0x40 : 0) | (shortRecord ? 0x10 : 0) | (id.Length > 0 ? 0x08 : 0) | (Tnf & 7)));
+			s.WriteByte((byte)((first ? 0x80 : 0) | (last ? 0x40 : 0) | (shortRecord ? 0x10 : 0) | (id.Length > 0 ? 0x08 : 0) | (tnf & 7)));
 			s.WriteByte((byte)type.Length);
 			if (shortRecord)
 				s.WriteByte((byte)payload.Length);
@@ -179,11 +170,6 @@ namespace Android.Nfc.Tech
 			tag.message = msg;
 			tag.Written();
 		}
-
-		public void Close()
-		{
-			connected = false;
-		}
 	}
 
 	public partial class NdefFormatable : Java.Lang.Object
@@ -203,27 +189,17 @@ namespace Android.Nfc.Tech
 			connected = true;
 		}
 
-		public void Format(NdefMessage firstMessage) => Write(firstMessage, false);
-
-		public void FormatReadOnly(NdefMessage firstMessage) => Write(firstMessage, true);
-
-		void Write(NdefMessage msg, bool readOnly)
+		// Formats the blank tag with the message and locks it.
+		public void FormatReadOnly(NdefMessage msg)
 		{
 			if (!connected)
 				throw new Java.Lang.IllegalStateException("Call connect() first!");
-			if (tag.isNdef)
-				throw new Java.IO.IOException("Tag is already formatted");
-			if (msg != null && msg.ToByteArray().Length > tag.maxSize)
+			if (msg.ToByteArray().Length > tag.maxSize)
 				throw new Java.IO.IOException("Tag has too little space");
 			tag.isNdef = true;
 			tag.message = msg;
-			tag.writable = !readOnly;
+			tag.writable = false;
 			tag.Written();
-		}
-
-		public void Close()
-		{
-			connected = false;
 		}
 	}
 }

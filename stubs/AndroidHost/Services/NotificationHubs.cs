@@ -6,17 +6,8 @@ using System.Threading.Tasks;
 
 namespace Microsoft.Azure.NotificationHubs
 {
-	public partial class FcmV1RegistrationDescription
-	{
-		public string FcmV1RegistrationId { get; internal set; }
-		public ISet<string> Tags { get; internal set; }
-		public string RegistrationId { get; internal set; }
-	}
-
 	public partial class NotificationHubClient
 	{
-		internal static readonly List<FcmV1RegistrationDescription> registrations = new List<FcmV1RegistrationDescription>();
-
 		public static NotificationHubClient CreateClientFromConnectionString(string connectionString, string notificationHubPath)
 		{
 			var parts = (connectionString ?? "").Split(';').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2).ToDictionary(p => p[0].Trim(), p => p[1], StringComparer.OrdinalIgnoreCase);
@@ -27,22 +18,13 @@ namespace Microsoft.Azure.NotificationHubs
 			return new NotificationHubClient();
 		}
 
-		public Task<FcmV1RegistrationDescription> CreateFcmV1NativeRegistrationAsync(string fcmV1RegistrationId, IEnumerable<string> tags)
+		public Task CreateFcmV1NativeRegistrationAsync(string fcmV1RegistrationId, IEnumerable<string> tags)
 		{
 			return Task.Run(() =>
 			{
 				if (string.IsNullOrEmpty(fcmV1RegistrationId))
 					throw new ArgumentNullException(nameof(fcmV1RegistrationId));
-				var registration = new FcmV1RegistrationDescription
-				{
-					FcmV1RegistrationId = fcmV1RegistrationId,
-					Tags = new HashSet<string>(tags ?? new string[0]),
-					RegistrationId = Guid.NewGuid().ToString("N")
-				};
-				lock (registrations)
-					registrations.Add(registration);
-				AndroidHost.Device.Print("hub: " + fcmV1RegistrationId + " " + string.Join(",", registration.Tags));
-				return registration;
+				AndroidHost.Device.Print("hub: " + fcmV1RegistrationId + " " + string.Join(",", tags ?? new string[0]));
 			});
 		}
 	}

@@ -1,5 +1,4 @@
 // Stand-in for Android notifications (Android.App.NotificationManager, NotificationChannel, PendingIntent, AndroidX.Core.App.NotificationCompat): a posted notification becomes a device line.
-using System;
 using System.Collections.Generic;
 using Android.Content;
 
@@ -7,22 +6,11 @@ namespace Android.App
 {
 	public enum NotificationImportance
 	{
-		Unspecified = -1000,
-		None = 0,
-		Min = 1,
-		Low = 2,
-		Default = 3,
-		High = 4,
-		Max = 5
+		Default = 3
 	}
 
-	[Flags]
 	public enum PendingIntentFlags
 	{
-		OneShot = 0x40000000,
-		NoCreate = 0x20000000,
-		CancelCurrent = 0x10000000,
-		UpdateCurrent = 0x08000000,
 		Immutable = 0x04000000,
 		Mutable = 0x02000000
 	}
@@ -31,61 +19,50 @@ namespace Android.App
 	{
 		internal Context context;
 		internal Intent intent;
-		internal PendingIntentFlags flags;
 
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
-			return new PendingIntent { context = context, intent = intent, flags = flags };
+			return new PendingIntent { context = context, intent = intent };
 		}
 	}
 
 	public partial class NotificationChannel : Java.Lang.Object
 	{
+		internal readonly string id;
+
 		public NotificationChannel(string id, string name, NotificationImportance importance)
 		{
-			Id = id;
-			Name = name;
-			Importance = importance;
+			this.id = id;
 		}
-
-		public string Id { get; }
-		public string Name { get; set; }
-		public NotificationImportance Importance { get; set; }
 	}
 
 	public partial class Notification : Java.Lang.Object
 	{
 		internal string channelId, title, text;
-		internal PendingIntent contentIntent;
-		internal bool autoCancel;
 	}
 
 	public partial class NotificationManager : Java.Lang.Object
 	{
 		internal static NotificationManager instance;
-		internal readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel>();
-		internal readonly Dictionary<int, Notification> shown = new Dictionary<int, Notification>();
+		readonly HashSet<string> channels = new HashSet<string>();
 
 		public static NotificationManager FromContext(Context context) => instance ?? (instance = new NotificationManager());
 
 		public void CreateNotificationChannel(NotificationChannel channel)
 		{
 			lock (channels)
-				channels[channel.Id] = channel;
+				channels.Add(channel.id);
 		}
 
 		// A notification for a channel that was never created is not shown, as on Android 8 and later.
 		public void Notify(int id, Notification notification)
 		{
 			lock (channels)
-			{
-				if (notification.channelId == null || !channels.ContainsKey(notification.channelId))
+				if (notification.channelId == null || !channels.Contains(notification.channelId))
 				{
 					AndroidHost.Device.Print("notification dropped: no channel " + notification.channelId);
 					return;
 				}
-				shown[id] = notification;
-			}
 			AndroidHost.Device.Print("notification: " + notification.title + " " + notification.text);
 		}
 	}
@@ -120,17 +97,9 @@ namespace AndroidX.Core.App
 
 			public Builder SetSmallIcon(int icon) => this;
 
-			public Builder SetAutoCancel(bool autoCancel)
-			{
-				n.autoCancel = autoCancel;
-				return this;
-			}
+			public Builder SetAutoCancel(bool autoCancel) => this;
 
-			public Builder SetContentIntent(PendingIntent intent)
-			{
-				n.contentIntent = intent;
-				return this;
-			}
+			public Builder SetContentIntent(PendingIntent intent) => this;
 
 			public Notification Build() => n;
 		}

@@ -8,9 +8,6 @@ namespace Android.Gms.Common
 	public partial class ConnectionResult
 	{
 		public const int Success = 0;
-		public const int ServiceMissing = 1;
-		public const int ServiceVersionUpdateRequired = 2;
-		public const int ServiceDisabled = 3;
 	}
 
 	// The device has Play services installed.
@@ -26,25 +23,12 @@ namespace Android.Media
 {
 	public enum Stream
 	{
-		VoiceCall = 0,
-		System = 1,
-		Ring = 2,
-		Music = 3,
-		Alarm = 4,
-		Notification = 5,
-		Dtmf = 8
+		Notification = 5
 	}
 
 	public enum Tone
 	{
-		Dtmf0 = 0,
-		PropBeep = 24,
-		PropAck = 25,
-		PropNack = 26,
-		PropPrompt = 27,
-		PropBeep2 = 28,
-		CdmaAlertCallGuard = 93,
-		CdmaPip = 35
+		PropBeep = 24
 	}
 
 	public partial class ToneGenerator : Java.Lang.Object
@@ -55,11 +39,7 @@ namespace Android.Media
 		{
 		}
 
-		public bool StartTone(Tone toneType, int durationMs)
-		{
-			AndroidHost.Device.Print("beep");
-			return true;
-		}
+		public void StartTone(Tone toneType, int durationMs) => AndroidHost.Device.Print("beep");
 	}
 }
 
@@ -68,37 +48,23 @@ namespace Google.Android.Material.Snackbar
 	public partial class Snackbar : Java.Lang.Object
 	{
 		public const int LengthIndefinite = -2;
-		public const int LengthShort = -1;
-		public const int LengthLong = 0;
 
-		readonly View view;
-		readonly string text;
-		string actionText;
-		Action<View> action;
+		View view;
+		string text, actionText;
 
-		Snackbar(View view, string text)
-		{
-			this.view = view;
-			this.text = text;
-		}
-
-		public static Snackbar Make(View view, string text, int duration)
+		public static Snackbar Make(View view, int resId, int duration)
 		{
 			if (view == null)
 				throw new ArgumentException("No suitable parent found from the given view. Please provide a valid view.");
-			return new Snackbar(view, text);
+			return new Snackbar { view = view, text = view.Context.GetString(resId) };
 		}
 
-		public static Snackbar Make(View view, int resId, int duration) => Make(view, view?.Context.GetString(resId), duration);
-
-		public Snackbar SetAction(string text, Action<View> listener)
+		// The device shows the action's text; nothing taps it.
+		public Snackbar SetAction(int resId, Action<View> listener)
 		{
-			actionText = text;
-			action = listener;
+			actionText = view.Context.GetString(resId);
 			return this;
 		}
-
-		public Snackbar SetAction(int resId, Action<View> listener) => SetAction(view.Context.GetString(resId), listener);
 
 		public void Show()
 		{
@@ -118,21 +84,19 @@ namespace Xamarin.Essentials
 
 	public partial struct DisplayInfo
 	{
-		public DisplayInfo(double width, double height, double density)
+		public DisplayInfo(double width, double height)
 		{
 			Width = width;
 			Height = height;
-			Density = density;
 		}
 
 		public double Width { get; }
 		public double Height { get; }
-		public double Density { get; }
 	}
 
 	public static partial class DeviceDisplay
 	{
 		// The phone's screen in pixels.
-		public static DisplayInfo MainDisplayInfo => new DisplayInfo(AndroidHost.Device.ScreenWidth, AndroidHost.Device.ScreenHeight, new Android.Util.DisplayMetrics().Density);
+		public static DisplayInfo MainDisplayInfo => new DisplayInfo(AndroidHost.Device.ScreenWidth, AndroidHost.Device.ScreenHeight);
 	}
 }

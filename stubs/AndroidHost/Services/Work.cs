@@ -7,8 +7,7 @@ namespace AndroidX.Work
 {
 	public enum ExistingPeriodicWorkPolicy
 	{
-		Replace,
-		Keep
+		Keep = 1
 	}
 
 	public partial class WorkerParameters
@@ -35,10 +34,7 @@ namespace AndroidX.Work
 
 		protected ListenableWorker(Context context, WorkerParameters workerParams)
 		{
-			ApplicationContext = context;
 		}
-
-		public Context ApplicationContext { get; }
 	}
 
 	public abstract partial class Worker : ListenableWorker
@@ -50,32 +46,20 @@ namespace AndroidX.Work
 		public abstract Result DoWork();
 	}
 
-	public partial class WorkRequest : Java.Lang.Object
+	public partial class PeriodicWorkRequest : Java.Lang.Object
 	{
 		internal Type workerType;
-	}
-
-	public partial class PeriodicWorkRequest : WorkRequest
-	{
-		// Android refuses periodic work more often than every 15 minutes and raises the interval to it.
-		public static readonly TimeSpan MinPeriodicInterval = TimeSpan.FromMinutes(15);
-
 		internal TimeSpan interval;
 
 		public partial class Builder
 		{
-			readonly Type workerType;
-			readonly TimeSpan interval;
+			PeriodicWorkRequest request;
 
-			Builder(Type workerType, TimeSpan interval)
-			{
-				this.workerType = workerType;
-				this.interval = interval < MinPeriodicInterval ? MinPeriodicInterval : interval;
-			}
+			// Android refuses periodic work more often than every 15 minutes and raises the interval to it.
+			public static Builder From<T>(TimeSpan repeatInterval) where T : ListenableWorker =>
+				new Builder { request = new PeriodicWorkRequest { workerType = typeof(T), interval = repeatInterval < TimeSpan.FromMinutes(15) ? TimeSpan.FromMinutes(15) : repeatInterval } };
 
-			public static Builder From<T>(TimeSpan repeatInterval) where T : ListenableWorker => new Builder(typeof(T), repeatInterval);
-
-			public PeriodicWorkRequest Build() => new PeriodicWorkRequest { workerType = workerType, interval = interval };
+			public PeriodicWorkRequest Build() => request;
 		}
 	}
 
@@ -92,17 +76,12 @@ namespace AndroidX.Work
 			return instance ?? (instance = new WorkManager());
 		}
 
+		// Keep: work already enqueued under the name stays as it is.
 		public void EnqueueUniquePeriodicWork(string uniqueWorkName, ExistingPeriodicWorkPolicy policy, PeriodicWorkRequest request)
 		{
 			lock (unique)
-			{
-				int i = unique.FindIndex(p => p.Key == uniqueWorkName);
-				if (i >= 0 && policy == ExistingPeriodicWorkPolicy.Keep)
-					return;
-				if (i >= 0)
-					unique.RemoveAt(i);
-				unique.Add(new KeyValuePair<string, PeriodicWorkRequest>(uniqueWorkName, request));
-			}
+				if (!unique.Exists(p => p.Key == uniqueWorkName))
+					unique.Add(new KeyValuePair<string, PeriodicWorkRequest>(uniqueWorkName, request));
 		}
 
 		public void CancelAllWork()
@@ -119,24 +98,13 @@ namespace Android.App.Job
 	{
 	}
 
-	// The app schedules no jobs of its own; it only counts and clears them.
+	// The app schedules no jobs of its own; it only counts and clears them, so none are pending.
 	public partial class JobScheduler : Java.Lang.Object
 	{
-		internal static readonly List<JobInfo> pending = new List<JobInfo>();
-
-		public IList<JobInfo> AllPendingJobs
-		{
-			get
-			{
-				lock (pending)
-					return new List<JobInfo>(pending);
-			}
-		}
+		public IList<JobInfo> AllPendingJobs => new List<JobInfo>();
 
 		public void CancelAll()
 		{
-			lock (pending)
-				pending.Clear();
 		}
 	}
 }

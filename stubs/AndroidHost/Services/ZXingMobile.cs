@@ -6,13 +6,14 @@ namespace ZXing.Mobile
 {
 	public partial class MobileBarcodeScanningOptions
 	{
-		public List<BarcodeFormat> PossibleFormats { get; set; } = new List<BarcodeFormat>();
+		public List<BarcodeFormat> PossibleFormats { get; set; }
 		public bool? TryHarder { get; set; }
 		public bool? TryInverted { get; set; }
+		// Set by the app; its reader does its own frame timing.
 		public bool UseNativeScanning { get; set; }
-		public int DelayBetweenAnalyzingFrames { get; set; } = 150;
-		public int InitialDelayBeforeAnalyzingFrames { get; set; } = 300;
-		public int DelayBetweenContinuousScans { get; set; } = 1000;
+		public int DelayBetweenAnalyzingFrames { get; set; }
+		public int InitialDelayBeforeAnalyzingFrames { get; set; }
+		public int DelayBetweenContinuousScans { get; set; }
 
 		public MultiFormatReader BuildMultiFormatReader()
 		{
@@ -21,11 +22,9 @@ namespace ZXing.Mobile
 				hints[DecodeHintType.TRY_HARDER] = true;
 			if (TryInverted == true)
 				hints[DecodeHintType.ALSO_INVERTED] = true;
-			if (PossibleFormats != null && PossibleFormats.Count > 0)
-				hints[DecodeHintType.POSSIBLE_FORMATS] = new List<BarcodeFormat>(PossibleFormats);
-			var reader = new MultiFormatReader();
-			reader.Hints = hints;
-			return reader;
+			if (PossibleFormats?.Count > 0)
+				hints[DecodeHintType.POSSIBLE_FORMATS] = PossibleFormats;
+			return new MultiFormatReader { Hints = hints };
 		}
 	}
 }

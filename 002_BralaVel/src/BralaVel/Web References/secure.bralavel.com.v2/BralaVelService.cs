@@ -14,17 +14,15 @@ namespace BralaVel.secure.bralavel.com.v2
 	/// </summary>
 	public class BralaVelService
 	{
-		public const string DefaultUrl = "https://secure.bralavel.com/v2/";
+		static readonly HttpClient _http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
-		static readonly HttpClient _http = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
-
-		public static Uri BaseAddress
+		static Uri BaseAddress
 		{
 			get
 			{
 				var url = Environment.GetEnvironmentVariable("BRALAVEL_SERVER_URL");
 				if (string.IsNullOrWhiteSpace(url))
-					url = DefaultUrl;
+					url = "https://secure.bralavel.com/v2/";
 				return new Uri(url.EndsWith("/") ? url : url + "/");
 			}
 		}
@@ -39,24 +37,12 @@ namespace BralaVel.secure.bralavel.com.v2
 			return Post<SyncDownResult>("sync/down", new SyncDownRequest { AuthenticationKey = authenticationKey }, timeout);
 		}
 
-		public static UploadResult UploadClockEntries(Guid authenticationKey, List<ClockEntryInfo> items, TimeSpan timeout)
+		/// <summary>
+		/// Sends items of one kind (clockentries, jobcards, jobinstances, errors).
+		/// </summary>
+		public static UploadResult Upload<T>(string kind, Guid authenticationKey, List<T> items, TimeSpan timeout)
 		{
-			return Post<UploadResult>("upload/clockentries", new Upload<ClockEntryInfo> { AuthenticationKey = authenticationKey, Items = items }, timeout);
-		}
-
-		public static UploadResult UploadJobCards(Guid authenticationKey, List<JobContextPublicInfo> items, TimeSpan timeout)
-		{
-			return Post<UploadResult>("upload/jobcards", new Upload<JobContextPublicInfo> { AuthenticationKey = authenticationKey, Items = items }, timeout);
-		}
-
-		public static UploadResult UploadJobInstances(Guid authenticationKey, List<JobInstancePublicInfo> items, TimeSpan timeout)
-		{
-			return Post<UploadResult>("upload/jobinstances", new Upload<JobInstancePublicInfo> { AuthenticationKey = authenticationKey, Items = items }, timeout);
-		}
-
-		public static UploadResult UploadErrors(Guid authenticationKey, List<ErrorInfo> items, TimeSpan timeout)
-		{
-			return Post<UploadResult>("upload/errors", new Upload<ErrorInfo> { AuthenticationKey = authenticationKey, Items = items }, timeout);
+			return Post<UploadResult>("upload/" + kind, new Upload<T> { AuthenticationKey = authenticationKey, Items = items }, timeout);
 		}
 
 		static T Post<T>(string path, object body, TimeSpan timeout)

@@ -58,7 +58,6 @@ namespace BralaVel.secure.bralavel.com.v2
 		public string Flag { get; set; }
 		public PermissionFlag Permission { get; set; }
 		public DateTime ActiveFromUtc { get; set; }
-		public DateTime? ActiveToUtc { get; set; }
 	}
 
 	public class EmployeeInfo

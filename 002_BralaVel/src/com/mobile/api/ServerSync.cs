@@ -40,8 +40,7 @@ namespace com.mobile.api
 			/// </summary>
 			public static bool JobCard(Guid apiAuthenticationKey, JobContextPublicInfo jobCard, bool markAsSyncedOnSuccess, TimeSpan timeout)
 			{
-				var result = BralaVelService.UploadJobCards(apiAuthenticationKey, new List<JobContextPublicInfo> { jobCard }, timeout);
-				return MarkSynced("JobContext", "_IsSynced", result, markAsSyncedOnSuccess) > 0;
+				return Upload("jobcards", "JobContext", "_IsSynced", apiAuthenticationKey, new List<JobContextPublicInfo> { jobCard }, markAsSyncedOnSuccess, timeout) > 0;
 			}
 
 			/// <summary>
@@ -49,8 +48,7 @@ namespace com.mobile.api
 			/// </summary>
 			public static bool JobInstance(Guid apiAuthenticationKey, JobInstancePublicInfo jobInstance, bool markAsSyncedOnSuccess, TimeSpan timeout)
 			{
-				var result = BralaVelService.UploadJobInstances(apiAuthenticationKey, new List<JobInstancePublicInfo> { jobInstance }, timeout);
-				return MarkSynced("JobInstance", "_IsSynced", result, markAsSyncedOnSuccess) > 0;
+				return Upload("jobinstances", "JobInstance", "_IsSynced", apiAuthenticationKey, new List<JobInstancePublicInfo> { jobInstance }, markAsSyncedOnSuccess, timeout) > 0;
 			}
 		}
 
@@ -79,7 +77,7 @@ namespace com.mobile.api
 			try
 			{
 				var items = errors.Select(a => new ErrorInfo { Id = a._ID, Message = a._Message, StackTrace = a._StackTrace, Tags = a.Tags, Properties = a.PropertyTags }).ToList();
-				var accepted = BralaVelService.UploadErrors(apiAuthenticationKey, items, timeout)?.Accepted ?? new List<string>();
+				var accepted = BralaVelService.Upload("errors", apiAuthenticationKey, items, timeout)?.Accepted ?? new List<string>();
 				foreach (var error in errors.Where(a => accepted.Contains(a._ID.ToString())))
 					error.Delete();
 				return accepted.Count == errors.Count;
@@ -164,21 +162,21 @@ namespace com.mobile.api
 					Latitude = a.latitude,
 					Longitude = a.longitude
 				}).ToList();
-				MarkSynced("ClockEntry", "isSynced", BralaVelService.UploadClockEntries(key, items, timeout), true);
+				Upload("clockentries", "ClockEntry", "isSynced", key, items, true, timeout);
 			}
 
 			var jobCards = DatabaseHelper.Query<JobContext>("SELECT * FROM JobContext WHERE _IsSynced = 0");
 			if (jobCards.Count > 0)
 			{
 				progress("Uploading " + jobCards.Count + " job cards");
-				MarkSynced("JobContext", "_IsSynced", BralaVelService.UploadJobCards(key, jobCards.Select(a => a.ToPublicInfo()).ToList(), timeout), true);
+				Upload("jobcards", "JobContext", "_IsSynced", key, jobCards.Select(a => a.ToPublicInfo()).ToList(), true, timeout);
 			}
 
 			var jobInstances = DatabaseHelper.Query<JobInstance>("SELECT * FROM JobInstance WHERE _IsSynced = 0");
 			if (jobInstances.Count > 0)
 			{
 				progress("Uploading " + jobInstances.Count + " jobs");
-				MarkSynced("JobInstance", "_IsSynced", BralaVelService.UploadJobInstances(key, jobInstances.Select(a => a.ToPublicInfo()).ToList(), timeout), true);
+				Upload("jobinstances", "JobInstance", "_IsSynced", key, jobInstances.Select(a => a.ToPublicInfo()).ToList(), true, timeout);
 			}
 
 			progress("Uploading errors");
@@ -186,11 +184,12 @@ namespace com.mobile.api
 		}
 
 		/// <summary>
-		/// Sets the synced column of the rows the server took; the count of rows changed.
+		/// Uploads the items and, with mark, sets the synced column of the table's rows the server
+		/// took; the count of rows changed (without mark: of items taken).
 		/// </summary>
-		static int MarkSynced(string table, string syncedColumn, UploadResult result, bool mark)
+		static int Upload<T>(string kind, string table, string syncedColumn, Guid key, List<T> items, bool mark, TimeSpan timeout)
 		{
-			var accepted = result?.Accepted ?? new List<string>();
+			var accepted = BralaVelService.Upload(kind, key, items, timeout)?.Accepted ?? new List<string>();
 			if (!mark)
 				return accepted.Count;
 			int changed = 0;
@@ -231,22 +230,18 @@ namespace com.mobile.api
 					_UserGUID = data.UserGUID.ToString(),
 					_Flag = flag,
 					Permission = permission.Permission,
-					_ActiveFrom = DateTime.SpecifyKind(permission.ActiveFromUtc.ToUniversalTime() + offset, DateTimeKind.Unspecified),
-					_ActiveTo = permission.ActiveToUtc == null ? (DateTime?)null : DateTime.SpecifyKind(permission.ActiveToUtc.Value.ToUniversalTime() + offset, DateTimeKind.Unspecified)
+					_ActiveFrom = DateTime.SpecifyKind(permission.ActiveFromUtc.ToUniversalTime() + offset, DateTimeKind.Unspecified)
 				});
 			}
 		}
 
 		static void StoreRecords(SyncDownResult data)
 		{
-			Merge(data.Employees, a => a.GUID, (Employee row, EmployeeInfo a) => { row._FirstName = a.FirstName; row._LastName = a.LastName; row._IsDeleted = false; },
-				a => a._GUID, a => a._IsDeleted, a => a._IsDeleted = true, a => false, (a, guid) => a._GUID = guid);
-			Merge(data.ActivityCodes, a => a.GUID, (ActivityCode row, ActivityCodeInfo a) => { row._Name = a.Name; row._IsDeleted = false; },
-				a => a._GUID, a => a._IsDeleted, a => a._IsDeleted = true, a => false, (a, guid) => a._GUID = guid);
-			Merge(data.HashTags, a => a.GUID, (HashTag row, HashTagInfo a) => { row._Tag = a.Tag; row._IsDeleted = false; },
-				a => a._GUID, a => a._IsDeleted, a => a._IsDeleted = true, a => false, (a, guid) => a._GUID = guid);
-			Merge(data.JobCards, a => a.GUID, (JobContext row, JobContextPublicInfo a) => { row._Name = a.Name; row._Description = a.Description; row._IsDeleted = false; row._IsSynced = true; },
-				a => a._GUID, a => a._IsDeleted, a => a._IsDeleted = true, a => !a._IsSynced, (a, guid) => a._GUID = guid);
+			Merge(data.Employees, a => a.GUID, (Employee row, EmployeeInfo a) => { row._FirstName = a.FirstName; row._LastName = a.LastName; });
+			Merge(data.ActivityCodes, a => a.GUID, (ActivityCode row, ActivityCodeInfo a) => row._Name = a.Name);
+			Merge(data.HashTags, a => a.GUID, (HashTag row, HashTagInfo a) => row._Tag = a.Tag);
+			Merge(data.JobCards, a => a.GUID, (JobContext row, JobContextPublicInfo a) => { row._Name = a.Name; row._Description = a.Description; row._IsSynced = true; },
+				a => !a._IsSynced);
 			Merge(data.JobInstances, a => a.GUID, (JobInstance row, JobInstancePublicInfo a) =>
 				{
 					row._JobContextGUID = a.JobContextGUID.ToString();
@@ -255,19 +250,23 @@ namespace com.mobile.api
 					row.localFinish = a.LocalFinish;
 					if (a.AuthorityGUID != Guid.Empty)
 						row._AuthorityGUID = a.AuthorityGUID.ToString();
-					row._IsDeleted = false;
 					row._IsSynced = true;
 				},
-				a => a._GUID, a => a._IsDeleted, a => a._IsDeleted = true, a => !a._IsSynced, (a, guid) => a._GUID = guid);
+				a => !a._IsSynced);
 		}
 
 		/// <summary>
-		/// Upserts the server's items into the table T and marks deleted the rows it no longer lists.
-		/// Rows waiting for upload (isLocalOnly) are left as they are.
+		/// Upserts the server's items into the table T (each table keys its rows by _GUID and marks
+		/// them with _IsDeleted) and marks deleted the rows it no longer lists. Rows waiting for
+		/// upload (isLocalOnly) are left as they are.
 		/// </summary>
-		static void Merge<T, TInfo>(List<TInfo> items, Func<TInfo, Guid> infoGuid, Action<T, TInfo> apply, Func<T, string> rowGuid,
-			Func<T, bool> isDeleted, Action<T> markDeleted, Func<T, bool> isLocalOnly, Action<T, string> setGuid) where T : new()
+		static void Merge<T, TInfo>(List<TInfo> items, Func<TInfo, Guid> infoGuid, Action<T, TInfo> apply, Func<T, bool> isLocalOnly = null) where T : new()
 		{
+			var guidColumn = typeof(T).GetProperty("_GUID");
+			var deletedColumn = typeof(T).GetProperty("_IsDeleted");
+			Func<T, string> rowGuid = row => (string)guidColumn.GetValue(row);
+			isLocalOnly = isLocalOnly ?? (row => false);
+
 			var rows = new Dictionary<string, T>(StringComparer.OrdinalIgnoreCase);
 			foreach (var row in DatabaseHelper.Query<T>("SELECT * FROM " + typeof(T).Name))
 				rows[rowGuid(row)] = row;
@@ -280,17 +279,18 @@ namespace com.mobile.api
 				if (!rows.TryGetValue(guid, out var row))
 				{
 					row = new T();
-					setGuid(row, guid);
+					guidColumn.SetValue(row, guid);
 				}
 				else if (isLocalOnly(row))
 					continue;
 				apply(row, item);
+				deletedColumn.SetValue(row, false);
 				DatabaseHelper.Save(row);
 			}
 
-			foreach (var row in rows.Values.Where(a => !listed.Contains(rowGuid(a)) && !isDeleted(a) && !isLocalOnly(a)))
+			foreach (var row in rows.Values.Where(a => !listed.Contains(rowGuid(a)) && !(bool)deletedColumn.GetValue(a) && !isLocalOnly(a)))
 			{
-				markDeleted(row);
+				deletedColumn.SetValue(row, true);
 				DatabaseHelper.Save(row);
 			}
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using com.bralavel.mobile.shared.DataClasses;
 using Microsoft.AppCenter.Crashes;
 
@@ -8,14 +7,12 @@ namespace com.bralavel.mobile.shared
 	public class ErrorLogging
 	{
 		/// <summary>
-		/// Stores the error for upload and reports it to App Center. With sendNow (and logged in)
-		/// the row is sent at once; otherwise the next full sync sends it.
+		/// Stores the error for upload and reports it to App Center. With sendNow the row is sent
+		/// at once (Error.Sync sends nothing when not logged in, as the key is then empty); the
+		/// next full sync sends what is left.
 		/// </summary>
 		public static void SendError(Exception ex, bool sendNow = true)
 		{
-			if (ex == null)
-				return;
-
 			try
 			{
 				Crashes.TrackError(ex);
@@ -23,12 +20,11 @@ namespace com.bralavel.mobile.shared
 				var error = new Error
 				{
 					_Message = ex.Message,
-					_StackTrace = ex.StackTrace ?? "",
-					Tags = new List<string> { ex.GetType().FullName }
+					_StackTrace = ex.StackTrace ?? ""
 				};
 				Error.Insert(error);
 
-				if (sendNow && AccountSettings.IsLoggedIn())
+				if (sendNow)
 					error.Sync(com.mobile.api.ServerSync.SendErrors, ApplicationPreferences.AuthenticationKey);
 			}
 			catch (Exception)

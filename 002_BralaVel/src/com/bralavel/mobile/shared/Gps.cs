@@ -62,7 +62,7 @@ namespace com.bralavel.mobile.shared
 				return;
 
 			var manager = Manager;
-			LastLocation = manager.GetLastKnownLocation(LocationManager.GpsProvider) ?? LastLocation;
+			LastLocation = manager.GetLastKnownLocation(LocationManager.GpsProvider);
 			_Listener = new LocationListener();
 			manager.RequestLocationUpdates(LocationManager.GpsProvider, 30000, 10, _Listener);
 			TrackEvents.LocationBackgroundServiceStarted();

@@ -35,11 +35,6 @@ namespace com.bralavel.mobile.shared.DataClasses
 				new Guid(_GUID), (int)ClockEntry.ClockAction.Out, accountDateTime).FirstOrDefault();
 		}
 
-		public bool IsClockedIn(DateTime accountDateTime)
-		{
-			return MostRecentClockEntryOnDevice(accountDateTime)?.action == ClockEntry.ClockAction.In;
-		}
-
 		public JobInstance currentJobInstance(DateTime accountDateTime)
 		{
 			var entry = MostRecentClockEntryOnDevice(accountDateTime);

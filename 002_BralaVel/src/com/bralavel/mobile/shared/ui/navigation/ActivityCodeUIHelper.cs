@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using BralaVel;
@@ -10,14 +9,15 @@ namespace com.bralavel.mobile.shared.ui.navigation
 	public class ActivityCodeUIHelper
 	{
 		/// <summary>
-		/// True after opening the activity code list (for a result with requestCode) when there
-		/// are codes to choose from: the given ones, or all available ones when none are given.
-		/// The choice comes back through ScannerHelpers.Get.SelectedActivityCodeId().
+		/// True after opening the list of all available activity codes (for a result with
+		/// requestCode) when there are any. The choice comes back through
+		/// ScannerHelpers.Get.SelectedActivityCodeId(). employee, jobInstanceGuid and the last
+		/// argument (every caller passes null) are not read.
 		/// </summary>
-		public static bool TryPrompt(Action<Action> runOnUi, Activity activity, int requestCode, Employee employee, Guid jobInstanceGuid, List<ActivityCode> activityCodes)
+		public static bool TryPrompt(Action<Action> runOnUi, Activity activity, int requestCode, Employee employee, Guid jobInstanceGuid, object unused)
 		{
-			var codes = activityCodes ?? ActivityCode.Find.AllAvailable();
-			if (codes == null || codes.Count == 0)
+			var codes = ActivityCode.Find.AllAvailable();
+			if (codes.Count == 0)
 				return false;
 
 			SelectActivityCodeFromList.ActivityCodes = codes;

@@ -22,27 +22,16 @@ namespace com.bralavel.mobile.shared.ui.navigation
 
 		public static void ShowMessage(Action<Action> runOnUi, Context context, MessageFlags flag)
 		{
-			switch (flag)
+			var (title, message) = flag switch
 			{
-				case MessageFlags.LOGIN_FAILED:
-					ShowMessage(runOnUi, context, "Login failed", "Your email or password was not accepted. Please check them and try again.", "OK");
-					break;
-				case MessageFlags.PASSWORD_EMPTY:
-					ShowMessage(runOnUi, context, "Password required", "Please enter your password.", "OK");
-					break;
-				case MessageFlags.CLOCKING_PERMISSION_NOT_GRANTED:
-					ShowMessage(runOnUi, context, "Not allowed", "You do not have permission to clock employees in or out.", "OK");
-					break;
-				case MessageFlags.PERMISSION_NOT_GRANTED:
-					ShowMessage(runOnUi, context, "Not allowed", "You do not have permission to do this.", "OK");
-					break;
-				case MessageFlags.FAILED_PLEASE_TRY_AGAIN:
-					ShowMessage(runOnUi, context, "Failed", "Something went wrong. Please try again.", "OK");
-					break;
-				case MessageFlags.FAILED_TO_ADD_JOBINSTANCE_TASK:
-					ShowMessage(runOnUi, context, "Job not added", "The job could not be added. Please try again.", "OK");
-					break;
-			}
+				MessageFlags.LOGIN_FAILED => ("Login failed", "Your email or password was not accepted. Please check them and try again."),
+				MessageFlags.PASSWORD_EMPTY => ("Password required", "Please enter your password."),
+				MessageFlags.CLOCKING_PERMISSION_NOT_GRANTED => ("Not allowed", "You do not have permission to clock employees in or out."),
+				MessageFlags.PERMISSION_NOT_GRANTED => ("Not allowed", "You do not have permission to do this."),
+				MessageFlags.FAILED_PLEASE_TRY_AGAIN => ("Failed", "Something went wrong. Please try again."),
+				_ => ("Job not added", "The job could not be added. Please try again.")
+			};
+			ShowMessage(runOnUi, context, title, message, "OK");
 		}
 
 		/// <summary>

@@ -9,8 +9,9 @@ namespace com.bralavel.mobile.shared.ui.navigation
 	public class HashTagUIHelper
 	{
 		/// <summary>
-		/// True when the account has hashtags and none is selected yet; with openSelection the
-		/// hashtag list is opened first, and the choice goes to ScannerHelpers.
+		/// True after opening the hashtag list when the account has hashtags and none is selected
+		/// yet; the choice goes to ScannerHelpers. Every caller passes openSelection true; it is
+		/// not read.
 		/// </summary>
 		public static bool IsHashTagHitRequired(Action<Action> runOnUi, Activity activity, bool openSelection)
 		{
@@ -18,14 +19,11 @@ namespace com.bralavel.mobile.shared.ui.navigation
 				return false;
 
 			var hashTags = HashTag.Find.AllAvailable();
-			if (hashTags == null || hashTags.Count == 0)
+			if (hashTags.Count == 0)
 				return false;
 
-			if (openSelection)
-			{
-				SelectHashTagFromList.HashTags = hashTags;
-				runOnUi(() => activity.StartActivity(typeof(SelectHashTagFromList)));
-			}
+			SelectHashTagFromList.HashTags = hashTags;
+			runOnUi(() => activity.StartActivity(typeof(SelectHashTagFromList)));
 			return true;
 		}
 	}
