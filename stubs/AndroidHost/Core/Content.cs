@@ -27,7 +27,6 @@ namespace Android.Content
 	{
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string LocationService = "location";
-		public const string NotificationService = "notification";
 		public const string JobSchedulerService = "jobscheduler";
 
 		public Java.IO.File FilesDir => new Java.IO.File(Device.DataDir);

@@ -57,7 +57,6 @@ namespace Android.Util
 	public partial class DisplayMetrics : Java.Lang.Object
 	{
 		public int WidthPixels = Device.ScreenWidth;
-		public float Density = 2f;
 		public float Xdpi = 320f;
 	}
 

@@ -125,11 +125,13 @@ namespace com.bralavel.mobile.shared.DataClasses
 			}
 
 			/// <summary>
-			/// The running tasks this device knows of, by name.
+			/// The running tasks this device knows of, by name, each with its current worker count for the user (not saved).
 			/// </summary>
 			public static List<JobInstance> AllLocalRunningJobs(string userGuid)
 			{
-				return DatabaseHelper.Query<JobInstance>("SELECT * FROM JobInstance WHERE _IsDeleted = 0 AND localFinish < localStart ORDER BY jobName");
+				var rows = DatabaseHelper.Query<JobInstance>("SELECT * FROM JobInstance WHERE _IsDeleted = 0 AND localFinish < localStart ORDER BY jobName");
+				rows.ForEach(a => a._employeesWorking = Employee.Find.CountAllClockedInLocallyByAuthority(AccountSettings.AccountDateTime, userGuid, a._GUID, AccountSettings.CanSeeAllActivePersons));
+				return rows;
 			}
 		}
 	}
