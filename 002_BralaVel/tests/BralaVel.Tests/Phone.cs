@@ -60,6 +60,8 @@ namespace BralaVel.Tests
 	{
 		public const string Aroha = "e0000000-0000-4000-8000-000000000001";
 		public const string Ben = "e0000000-0000-4000-8000-000000000002";
+		public const string Mei = "e0000000-0000-4000-8000-000000000003";
+		public const string NorthJob = "10000000-0000-4000-8000-000000000001";
 		public const string NorthBlockCard = "f0000000-0000-4000-8000-000000000001";
 		public const string Rain = "d0000000-0000-4000-8000-000000000001";
 

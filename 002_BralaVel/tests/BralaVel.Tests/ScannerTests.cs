@@ -11,8 +11,6 @@ namespace BralaVel.Tests
 	[Collection("phone")]
 	public class ScannerTests
 	{
-		const string Mei = "e0000000-0000-4000-8000-000000000003";
-		const string RunningJob = "10000000-0000-4000-8000-000000000001";
 		const string GreenCode = "6043fdf0-c615-453c-813d-58e6afe8c243";
 
 		readonly Server server;
@@ -75,18 +73,18 @@ namespace BralaVel.Tests
 		{
 			OnScanner();
 			Camera(Phone.NorthBlockCard);
-			Camera(Mei);
-			Assert.Equal(new Guid(RunningJob), Latest(Mei).jobInstanceGUID);
+			Camera(Phone.Mei);
+			Assert.Equal(new Guid(Phone.NorthJob), Latest(Phone.Mei).jobInstanceGUID);
 
 			Phone.Do(Device.Back);
 			Phone.Do(() => Device.Click("buttonMode"));
-			Camera(Mei);
+			Camera(Phone.Mei);
 			Assert.Equal("CollectDataForClockOutActivity", Phone.Top);
 			Phone.Do(() => Device.Type("textViewUnitCount", units));
 			Phone.Do(() => Device.Click("ButtonOK"));
 
 			Assert.Contains(shown, Device.Screen());
-			Assert.Equal(units == "12" ? 12m : (decimal?)null, Latest(Mei).units);
+			Assert.Equal(units == "12" ? 12m : (decimal?)null, Latest(Phone.Mei).units);
 		}
 
 		[Fact]

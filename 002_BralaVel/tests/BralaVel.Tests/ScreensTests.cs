@@ -12,8 +12,6 @@ namespace BralaVel.Tests
 	[Collection("phone")]
 	public class ScreensTests
 	{
-		const string Mei = "e0000000-0000-4000-8000-000000000003";
-		const string NorthJob = "10000000-0000-4000-8000-000000000001";
 		const string Pruning = "c0000000-0000-4000-8000-000000000002";
 		readonly Server server;
 
@@ -35,9 +33,9 @@ namespace BralaVel.Tests
 		{
 			Phone.LogIn();
 			ScannerHelpers.Set.SelectedHashTagId(new Guid(Phone.Rain));
-			E(Phone.Aroha).SwitchToNewActivity(a => a(), Device.TopActivity, new Guid(NorthJob), Guid.Empty);
-			E(Phone.Ben).SwitchToNewActivity(a => a(), Device.TopActivity, new Guid(NorthJob), new Guid(Pruning));
-			E(Mei).ClockEmployeeInOrOut(a => a(), Device.TopActivity);
+			E(Phone.Aroha).SwitchToNewActivity(a => a(), Device.TopActivity, new Guid(Phone.NorthJob), Guid.Empty);
+			E(Phone.Ben).SwitchToNewActivity(a => a(), Device.TopActivity, new Guid(Phone.NorthJob), new Guid(Pruning));
+			E(Phone.Mei).ClockEmployeeInOrOut(a => a(), Device.TopActivity);
 		}
 
 		static void Open(string button, string shows)
@@ -86,7 +84,7 @@ namespace BralaVel.Tests
 			Assert.DoesNotContain("Planting", Device.Screen());
 			Phone.Do(() => Device.Item("listView", 0));
 			Phone.WaitFor(() => E(Phone.Aroha).currentActivityCode(Now)?._GUID == Pruning);
-			Assert.Equal(NorthJob, E(Phone.Aroha).currentJobInstance(Now)._GUID);
+			Assert.Equal(Phone.NorthJob, E(Phone.Aroha).currentJobInstance(Now)._GUID);
 		}
 
 		[Theory]
@@ -167,14 +165,14 @@ namespace BralaVel.Tests
 			Phone.Do(() => Device.Type("editTextSearch", "mei"));
 			Phone.Do(() => Device.Item("listViewDropList", 0));
 			Open("buttonNone", "Mei Lin");
-			Assert.Equal(NorthJob, E(Mei).currentJobInstance(Now)._GUID);
+			Assert.Equal(Phone.NorthJob, E(Phone.Mei).currentJobInstance(Now)._GUID);
 		}
 
 		[Fact]
 		public void JobScreenSwipeRightClocksTheWorkerOffWithUnits()
 		{
 			LogInWithCrew();
-			OpenJob(NorthJob);
+			OpenJob(Phone.NorthJob);
 			Phone.WaitFor(() => Device.Screen().Contains("[1] Aroha"));
 			Phone.Do(() => Device.Swipe("right", "Employeesclockedinlistview", 1));
 			Phone.WaitFor(() => Phone.Top == "CollectDataForClockOutActivity");
@@ -190,7 +188,7 @@ namespace BralaVel.Tests
 			LogInWithCrew();
 			Guid job = Guid.Empty;
 			JobInstance.AddNewTaskWithNewParentContext(AccountSettings.AccountGuid, "Yard", "", AccountSettings.UserGuid, Now, DateTime.UtcNow, g => job = g, ex => throw ex);
-			foreach (var worker in new[] { Phone.Aroha, Mei })
+			foreach (var worker in new[] { Phone.Aroha, Phone.Mei })
 				E(worker).SwitchToNewActivity(a => a(), Device.TopActivity, job, Guid.Empty);
 			OpenJob(job.ToString());
 			Phone.Do(() => Device.Menu());
@@ -203,7 +201,7 @@ namespace BralaVel.Tests
 				Phone.Do(() => { Device.Wait(0.3); Device.Click("ButtonOK"); });
 			}
 			Assert.DoesNotContain(JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString()), a => a.GUID == job);
-			Assert.All(new[] { Phone.Aroha, Mei }, w => Assert.Equal(5m, E(w).MostRecentClockOutOnDevice(Now).units));
+			Assert.All(new[] { Phone.Aroha, Phone.Mei }, w => Assert.Equal(5m, E(w).MostRecentClockOutOnDevice(Now).units));
 			Assert.True(ClockedIn(Phone.Ben));
 		}
 
@@ -213,14 +211,14 @@ namespace BralaVel.Tests
 			Phone.LogIn();
 			ApplicationPreferences.EnforceGps = true;
 			Device.SetGps(false);
-			Phone.Do(() => Assert.Null(E(Mei).ClockEmployeeInOrOut(a => a(), Device.TopActivity)));
+			Phone.Do(() => Assert.Null(E(Phone.Mei).ClockEmployeeInOrOut(a => a(), Device.TopActivity)));
 			Assert.Equal("AlertEnableGpsActivity", Phone.Top);
 			Phone.Do(() => Device.Click("btnGotIt"));
 			Assert.Contains("android.settings.LOCATION_SOURCE_SETTINGS", Device.Screen());
 			Device.SetGps(true);
 			Phone.Do(() => Device.Back());
 			Assert.Equal("QrScannerActivity", Phone.Top);
-			Assert.NotNull(E(Mei).ClockEmployeeInOrOut(a => a(), Device.TopActivity));
+			Assert.NotNull(E(Phone.Mei).ClockEmployeeInOrOut(a => a(), Device.TopActivity));
 		}
 	}
 }

@@ -57,11 +57,19 @@ namespace com.bralavel.mobile.shared.DataClasses
 		}
 
 		/// <summary>
+		/// The employees clocked in on this task: the user's, or everyone's where the account lets the user see all.
+		/// </summary>
+		int countEmployeesWorking(DateTime accountDateTime, string userGuid)
+		{
+			return Employee.Find.CountAllClockedInLocallyByAuthority(accountDateTime, userGuid, _GUID, AccountSettings.CanSeeAllActivePersons);
+		}
+
+		/// <summary>
 		/// Recounts the employees working on this task and saves the count.
 		/// </summary>
 		public void updateHelpers(DateTime accountDateTime, Guid userGuid)
 		{
-			_employeesWorking = Employee.Find.CountAllClockedInLocallyByAuthority(accountDateTime, userGuid.ToString(), _GUID, AccountSettings.CanSeeAllActivePersons);
+			_employeesWorking = countEmployeesWorking(accountDateTime, userGuid.ToString());
 			if (DatabaseHelper.Save(this))
 				TableBase.OnTableDataChanged();
 		}
@@ -130,7 +138,8 @@ namespace com.bralavel.mobile.shared.DataClasses
 			public static List<JobInstance> AllLocalRunningJobs(string userGuid)
 			{
 				var rows = DatabaseHelper.Query<JobInstance>("SELECT * FROM JobInstance WHERE _IsDeleted = 0 AND localFinish < localStart ORDER BY jobName");
-				rows.ForEach(a => a._employeesWorking = Employee.Find.CountAllClockedInLocallyByAuthority(AccountSettings.AccountDateTime, userGuid, a._GUID, AccountSettings.CanSeeAllActivePersons));
+				var accountDateTime = AccountSettings.AccountDateTime;
+				rows.ForEach(a => a._employeesWorking = a.countEmployeesWorking(accountDateTime, userGuid));
 				return rows;
 			}
 		}
