@@ -36,7 +36,7 @@ namespace CovidPassportDecoder
             }
 
             CBORObject document = CBORObject.Read(new MemoryStream(bytes));
-            if (document == null || document.Values?.Count < 2)
+            if (document == null || document.Values?.Count < 3)
             {
                 return null;
             }

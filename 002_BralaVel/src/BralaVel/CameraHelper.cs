@@ -80,8 +80,8 @@ namespace BralaVel
                 if (Math.Abs(size.Height - targetHeight) < minDiff)
                 {
                     minDiff = Math.Abs(size.Height - targetHeight);
+                    previewSize = size;
                 }
-                previewSize = size;
 
             }
 

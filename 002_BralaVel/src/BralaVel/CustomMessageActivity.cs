@@ -50,7 +50,7 @@ namespace BralaVel
             // Each extra is optional, and the given fallback text is shown when the caller leaves
             // it out.
             title.Text = this.Intent.GetStringExtra("Title") ?? "Title";
-            message.Text = this.Intent.GetStringExtra("Message") ?? "Title";
+            message.Text = this.Intent.GetStringExtra("Message") ?? "Message";
 
             buttonOk.Text = this.Intent.GetStringExtra("ButtonText") ?? "OK";
             

@@ -42,6 +42,8 @@ namespace BralaVel
         private int indexOfItemBeingSwipedOrAnimated;
         private int indexOfFirstItemInViewsCurrentPosition;
         private gestureTypes swipeGesture;
+        // Counts the refreshes, so only the newest one replaces the list.
+        private int refreshCount;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -108,13 +110,15 @@ namespace BralaVel
             }
             else
             {
+                // As in Refresh, the button comes back only with the feature and a listed employee.
+                var showClockAllOut = AccountSettings.AllowClockOutAllFeature && employees?.Count > 0;
                 RunOnUiThread(() =>
                 {
-                    FindViewById<Button>(Resource.Id.usersListClockAllOut).Visibility = ViewStates.Visible;
+                    FindViewById<Button>(Resource.Id.usersListClockAllOut).Visibility = showClockAllOut ? ViewStates.Visible : ViewStates.Gone;
                 });
                 RunOnUiThread(() =>
                 {
-                    FindViewById<ListView>(Resource.Id.list).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(165));
+                    FindViewById<ListView>(Resource.Id.list).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(showClockAllOut ? 165 : 70));
                 });
             }
         }
@@ -218,12 +222,13 @@ namespace BralaVel
             {
                 search = string.Empty;
             }
-            // The query runs on a background thread, and every view change goes back through
-            // RunOnUiThread. The employees field is replaced on this thread while swipe handlers
-            // on the UI thread may be reading it.
+            // The query runs on a background thread into its own list, and every view change goes
+            // back through RunOnUiThread. The employees field and the adapter are replaced there,
+            // where the swipe handlers read them, and only by the newest refresh.
+            var refresh = Interlocked.Increment(ref refreshCount);
             var thread = new Thread(() =>
             {
-                employees = Employee.Find.AllClockedInLocallyByAuthority(AccountSettings.AccountDateTime, AccountSettings.UserGuid.ToString());
+                var employees = Employee.Find.AllClockedInLocallyByAuthority(AccountSettings.AccountDateTime, AccountSettings.UserGuid.ToString());
 
                 if (employees?.Count > 0)
                 {
@@ -254,10 +259,16 @@ namespace BralaVel
                     // Rows are sorted by FullName after filtering. The swipe handlers rely on this
                     // order because they index employees with adapter positions.
                     employees = employees?.OrderBy(a => a?.FullName)?.ToList();
-                    employeeAdapter = new EmployeeClockedInFragmentAdapter(this, employees, true, true, true);
+                    var employeeAdapter = new EmployeeClockedInFragmentAdapter(this, employees, true, true, true);
 
                     RunOnUiThread(() =>
                     {
+                        if (refresh != refreshCount)
+                        {
+                            return;
+                        }
+                        this.employees = employees;
+                        this.employeeAdapter = employeeAdapter;
                         if (!FindViewById<EditText>(Resource.Id.editTextSearch).IsFocused)
                         {
                             FindViewById<Button>(Resource.Id.usersListClockAllOut).Visibility = AccountSettings.AllowClockOutAllFeature ? ViewStates.Visible : ViewStates.Gone;
@@ -273,6 +284,11 @@ namespace BralaVel
                 {
                     RunOnUiThread(() =>
                     {
+                        if (refresh != refreshCount)
+                        {
+                            return;
+                        }
+                        this.employees = employees;
                         FindViewById<Button>(Resource.Id.usersListClockAllOut).Visibility = ViewStates.Gone;
                         FindViewById<ListView>(Resource.Id.list).Visibility = ViewStates.Gone;
                         FindViewById<TextView>(Resource.Id.emptyText).Text = "0 employees clocked in on this device";
@@ -449,30 +465,36 @@ namespace BralaVel
                 case gestureTypes.swipeLeft:
                     break;
                 case gestureTypes.swipeRight:
+                    // The swiped employee, list, adapter and row are kept, so a later swipe,
+                    // refresh or resume that changes the fields does not change this clock-out.
+                    var swipedEmployee = selectedEmployee;
+                    var swipedEmployees = employees;
+                    var swipedAdapter = employeeAdapter;
+                    var swipedRow = indexOfFirstItemInViewsCurrentPosition;
                     var thread = new Thread(() =>
                     {
-                        if (selectedEmployee != null)
+                        if (swipedEmployee != null)
                         {
                             var accountDT = AccountSettings.AccountDateTime;
 
-                            var MostRecentClockEntry = selectedEmployee.MostRecentClockEntryOnDevice(accountDT);
+                            var MostRecentClockEntry = swipedEmployee.MostRecentClockEntryOnDevice(accountDT);
                             // A right swipe ends the narrowest open item first: the activity if
                             // one is set, otherwise the job instance, and the shift only when
                             // neither is set.
                             if (MostRecentClockEntry.activityCodeGUID != Guid.Empty)
                             {
-                                selectedEmployee.SwitchToNoActivity(RunOnUiThread, this);
+                                swipedEmployee.SwitchToNoActivity(RunOnUiThread, this);
                                 RunOnUiThread(() =>
                                 {
-                                    employeeAdapter.NotifyDataSetChanged();
+                                    swipedAdapter.NotifyDataSetChanged();
                                 });
                             }
                             else if (MostRecentClockEntry.jobInstanceGUID != Guid.Empty)
                             {
-                                selectedEmployee.SwitchToNoJobInstanceOrActivity(RunOnUiThread, this);
+                                swipedEmployee.SwitchToNoJobInstanceOrActivity(RunOnUiThread, this);
                                 RunOnUiThread(() =>
                                 {
-                                    employeeAdapter.NotifyDataSetChanged();
+                                    swipedAdapter.NotifyDataSetChanged();
                                 });
                             }
                             else
@@ -483,30 +505,35 @@ namespace BralaVel
                                     // then the backing list, then the adapter, with the list and
                                     // adapter removed at the same itemPosition so they stay
                                     // aligned.
-                                    View v = FindViewById<ListView>(Resource.Id.list).GetChildAt(indexOfFirstItemInViewsCurrentPosition);
-                                    FindViewById<ListView>(Resource.Id.list).RemoveViewInLayout(v);
-                                    employees.RemoveAt(itemPosition);
-                                    employeeAdapter.RemoveAt(itemPosition);
-                                    employeeAdapter.NotifyDataSetChanged();
+                                    // A refresh since the swipe shows a new list, whose row is
+                                    // left alone.
+                                    if (swipedAdapter == employeeAdapter)
+                                    {
+                                        View v = FindViewById<ListView>(Resource.Id.list).GetChildAt(swipedRow);
+                                        FindViewById<ListView>(Resource.Id.list).RemoveViewInLayout(v);
+                                    }
+                                    swipedEmployees.RemoveAt(itemPosition);
+                                    swipedAdapter.RemoveAt(itemPosition);
+                                    swipedAdapter.NotifyDataSetChanged();
                                     // Clocking out happens after the row is already removed. If it
                                     // returns null, the row stays gone until the next Refresh.
-                                    var result = selectedEmployee.ClockEmployeeInOrOut(RunOnUiThread, this);
+                                    var result = swipedEmployee.ClockEmployeeInOrOut(RunOnUiThread, this);
 
                                     if (result != null)
                                     {
                                         // Emptying the list this way calls Refresh so the "0
                                         // employees clocked in" text and hidden button replace the
                                         // blank list.
-                                        if (employeeAdapter.Count == 0)
+                                        if (swipedAdapter.Count == 0)
                                         {
                                             Refresh();
                                         }
 
-                                        if (selectedEmployee.ShouldCollectUnit(accountDT))
+                                        if (swipedEmployee.ShouldCollectUnit(accountDT))
                                         {
                                             // result is known to be non-null here, so the cast to
                                             // Guid is safe to run.
-                                            UnitsFeedbackUIHelper.ShowPrompt(RunOnUiThread, this, (Guid)result, selectedEmployee.FullName, true);
+                                            UnitsFeedbackUIHelper.ShowPrompt(RunOnUiThread, this, (Guid)result, swipedEmployee.FullName, true);
                                         }
                                     }
                                 });

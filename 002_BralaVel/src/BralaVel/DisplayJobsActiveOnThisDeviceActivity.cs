@@ -26,7 +26,10 @@ namespace BralaVel
 		MainLauncher = false)]
 	public class DisplayJobsActiveOnThisDevice : ActivityExtended
 	{
-		List <JobInstance> ActiveJobs;
+		/// <summary>
+		/// Counts the refreshes, so only the newest one replaces the list.
+		/// </summary>
+		int refreshCount;
 		public Android.Views.View optionsWidget;
 
 		protected override void OnCreate(Bundle bundle)
@@ -83,8 +86,8 @@ namespace BralaVel
 
 		/// <summary>
 		/// While the search box has focus, the add button is hidden and the list gets 70dp of
-		/// bottom padding. Losing focus restores the button and 165dp. These values match
-		/// showOptionsMenu.
+		/// bottom padding. Losing focus restores the button and 165dp where the account allows
+		/// adding jobs, as showOptionsMenu does.
 		/// </summary>
 		public void EditTextSearch_AfterFocusChanged(Object sender, Android.Views.View.FocusChangeEventArgs args)
 		{
@@ -103,11 +106,11 @@ namespace BralaVel
 			{
 				RunOnUiThread(() =>
 				{
-					FindViewById<Button>(Resource.Id.buttonAddJobs).Visibility = Android.Views.ViewStates.Visible;
+					FindViewById<Button>(Resource.Id.buttonAddJobs).Visibility = AccountSettings.AllowJobAdditions ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
 				});
 				RunOnUiThread(() =>
 				{
-					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: 165));
+					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: AccountSettings.AllowJobAdditions ? 165 : 70));
 				});
 			}
 		}
@@ -194,15 +197,17 @@ namespace BralaVel
 
 		/// <summary>
 		/// Loads, filters and sorts on a background thread, then swaps the adapter on the UI
-		/// thread. An empty search string means no filter.
+		/// thread. An empty search string means no filter. Each refresh works on its own list,
+		/// and an older one that finishes late does not replace a newer one's.
 		/// </summary>
 		public void Refresh(string search = "")
 		{
+			var refresh = Interlocked.Increment(ref refreshCount);
 			new System.Threading.Thread(new System.Threading.ThreadStart(() =>
 			{
-				ActiveJobs = JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString());
+				var ActiveJobs = JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString());
 				if (search != string.Empty)
-					ActiveJobs = ActiveJobs?.Where(a => a != null && a.jobName.ToLower().Contains(search.ToLower())).ToList();
+					ActiveJobs = ActiveJobs?.Where(a => a != null && a.jobName?.ToLower().Contains(search.ToLower()) == true).ToList();
 				// Sorted by worker count, highest first, with ties broken by name.
 				ActiveJobs = ActiveJobs?.OrderByDescending(a => a?._employeesWorking)?.ThenBy(a => a?.jobName)?.ToList();
 				if (ActiveJobs?.Count > 0)
@@ -214,6 +219,8 @@ namespace BralaVel
 					ActiveJobInstancesFragmentAdapter jobInstancesAdapter = new ActiveJobInstancesFragmentAdapter(this, ActiveJobs, deviceCurrentDateTime, AccountSettings.UserGuid.ToString());
 					RunOnUiThread(() =>
 					{
+						if (refresh != refreshCount)
+							return;
 						FindViewById<ListView>(Resource.Id.activeJobsListView).RemoveAllViewsInLayout();
 						FindViewById<ListView>(Resource.Id.activeJobsListView).Adapter = jobInstancesAdapter;
 						FindViewById<ListView>(Resource.Id.activeJobsListView).Visibility = ViewStates.Visible;
@@ -224,6 +231,8 @@ namespace BralaVel
 				{
 					RunOnUiThread(() =>
 					{
+						if (refresh != refreshCount)
+							return;
 						FindViewById<TextView>(Resource.Id.textActiveJobEmpty).Visibility = ViewStates.Visible;
 						FindViewById<ListView>(Resource.Id.activeJobsListView).Visibility = ViewStates.Gone;
 					});

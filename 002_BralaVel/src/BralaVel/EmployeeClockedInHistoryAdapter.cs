@@ -36,16 +36,14 @@ namespace BralaVel
 			{
 				foreach (var employee in items.ToList())
 				{
-					// Every item gets the list's total count as its id, not its position, so all
-					// rows share the same item id.
-					this.items.Add(new EmployeeListItem(items.Count, employee));
+					// Every item gets its position as its id.
+					this.items.Add(new EmployeeListItem(this.items.Count, employee));
 				}
 			}
 			if (showTimeDetail)
 			{
-				// Fires every 30 seconds on a thread-pool thread, not the UI thread. The timer is
-				// never stopped or stored and lives as long as the elapsed handler keeps it
-				// referenced.
+				// Fires every 30 seconds on a thread-pool thread, not the UI thread, until the
+				// activity is destroyed.
 				System.Timers.Timer timer = new System.Timers.Timer(30000);
 				timer.Elapsed += OnUpdateHrsTimerElapsedEvent;
 				timer.Enabled = true;
@@ -164,17 +162,26 @@ namespace BralaVel
 
 		public void OnUpdateHrsTimerElapsedEvent(Object source, System.Timers.ElapsedEventArgs e)
 		{
-			// Runs off the UI thread while GetView may be adding to textTimers, and reads Text
-			// that GetView writes. Text is parsed as "h:m:s", with three colon-separated integers.
-			foreach (TextView tvTimer in textTimers)
+			// The rows of a destroyed activity are gone, so its timer is released.
+			if (context.IsDestroyed)
 			{
-				TimeSpan duration = new TimeSpan(int.Parse(tvTimer.Text.Split(':')[0]), int.Parse(tvTimer.Text.Split(':')[1]), int.Parse(tvTimer.Text.Split(':')[2]));
-				context.RunOnUiThread(() =>
-				{
-					tvTimer.Text = Math.Round(duration.Add(new TimeSpan(0, 0, 1)).TotalHours, 1).ToString() + "h";
-					return;
-				});
+				((System.Timers.Timer)source).Dispose();
+				return;
 			}
+			// Runs on the UI thread, where GetView adds to textTimers and writes Text. Text is
+			// parsed as GetView writes it, hours and a trailing "h".
+			context.RunOnUiThread(() =>
+			{
+				foreach (TextView tvTimer in textTimers)
+				{
+					TimeSpan duration = TimeSpan.FromHours(double.Parse(tvTimer.Text.TrimEnd('h')));
+					context.RunOnUiThread(() =>
+					{
+						tvTimer.Text = Math.Round(duration.Add(new TimeSpan(0, 0, 1)).TotalHours, 1).ToString() + "h";
+						return;
+					});
+				}
+			});
 		}
 
 	}

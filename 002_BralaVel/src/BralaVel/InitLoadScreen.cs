@@ -73,7 +73,8 @@ namespace BralaVel
             base.OnPause();
 
             // Leaving this screen in any way ends it, so coming back later starts a new load
-            // screen.
+            // screen; its timer stops with it.
+            if (MainLoopTimer != null) MainLoopTimer.Close();
             Finish();
         }
 

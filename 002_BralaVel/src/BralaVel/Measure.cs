@@ -16,16 +16,16 @@ namespace BralaVel
         public static int ConvertDpToPixels(int dpValue)
         {
             DisplayMetrics metrics = Application.Context.Resources.DisplayMetrics;
-            // Scales by the physical horizontal dpi over 160, not by the logical Density. With an
-            // Xdpi of 320, 10 dp becomes 20 px.
-            return (int)Math.Round(dpValue * (metrics.Xdpi / (int)DisplayMetricsDensity.Default));
+            // Scales by the logical Density, the density bucket over 160. With a Density of 2,
+            // 10 dp becomes 20 px.
+            return (int)Math.Round(dpValue * metrics.Density);
         }
 
         public static int ConvertPxToDips(int pxValue)
         {
             DisplayMetrics metrics = Application.Context.Resources.DisplayMetrics;
-            // The inverse of the conversion above, so 20 px becomes 10 dp at 320 dpi.
-            return (int)Math.Round(pxValue / (metrics.Xdpi / (int)DisplayMetricsDensity.Default));
+            // The inverse of the conversion above, so 20 px becomes 10 dp at a Density of 2.
+            return (int)Math.Round(pxValue / metrics.Density);
         }
     }
 }

@@ -133,14 +133,20 @@ namespace BralaVel
 
             var selectedEmployeeId = ScannerHelpers.Get.SelectedEmployeeId();
             if (externalAction == externalActivityStarted.SelectEmployee
-                && selectedEmployeeId != System.Guid.Empty)
+                && (selectedEmployeeId != System.Guid.Empty || selectedEmployee != null))
             {
                 selectedEmployee = Employee.Find
-                                           .ByGUID(selectedEmployeeId.ToString());
+                                           .ByGUID(selectedEmployeeId.ToString()) ?? selectedEmployee;
 
-                // The stored employee ID is cleared once it has been read, so a later resume does
-                // not re-arm the write for the same badge.
+                // The stored employee ID is cleared once it has been read; the employee is kept, so
+                // a resume before the tag is held re-arms the write until the badge is written.
                 ScannerHelpers.Set.SelectedEmployeeId(null);
+
+                // An employee that is no longer found leaves the screen as a selector.
+                if (selectedEmployee == null)
+                {
+                    return;
+                }
 
                 RunOnUiThread(() =>
                 {
@@ -152,8 +158,6 @@ namespace BralaVel
                 });
 
 
-                // This assumes ByGUID found the employee. Unlike the other three branches, this
-                // one has no null check before _FirstName is read.
                 FindViewById<TextView>(Resource.Id.tagType_TitleText).Text = "Hold blank Nfc tag to the phone to permanently encode " + selectedEmployee._FirstName + "'s badge.";
 
                 if (_nfcAdapter != null)
@@ -401,11 +405,11 @@ namespace BralaVel
 
                             NdefMessage ndefMessage = new NdefMessage(new NdefRecord[] { ndefRecord });
 
-                            // Dispatch is turned off before the write, so further taps during the
-                            // write are not redelivered to this activity.
+                            // Dispatch is turned off on the UI thread, where the activity is resumed
+                            // again, so further taps during the write are not redelivered to it.
                             if (_nfcAdapter != null)
                             {
-                                _nfcAdapter.DisableForegroundDispatch(this);
+                                RunOnUiThread(() => _nfcAdapter.DisableForegroundDispatch(this));
                             }
 
                             if (!(TryAndWriteToTag(tag, ndefMessage)))
@@ -413,7 +417,10 @@ namespace BralaVel
                                 TryAndFormatTagWithMessage(tag, ndefMessage);
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            DisplayMessage("Failed. Please try again.");
+                        }
                     })).Start();
                 }
 
@@ -440,7 +447,7 @@ namespace BralaVel
 
                             if (_nfcAdapter != null)
                             {
-                                _nfcAdapter.DisableForegroundDispatch(this);
+                                RunOnUiThread(() => _nfcAdapter.DisableForegroundDispatch(this));
                             }
 
                             if (!(TryAndWriteToTag(tag, ndefMessage)))
@@ -448,7 +455,10 @@ namespace BralaVel
                                 TryAndFormatTagWithMessage(tag, ndefMessage);
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            DisplayMessage("Failed. Please try again.");
+                        }
                     })).Start();
                 }
 
@@ -475,7 +485,7 @@ namespace BralaVel
 
                             if (_nfcAdapter != null)
                             {
-                                _nfcAdapter.DisableForegroundDispatch(this);
+                                RunOnUiThread(() => _nfcAdapter.DisableForegroundDispatch(this));
                             }
 
                             if (!(TryAndWriteToTag(tag, ndefMessage)))
@@ -483,7 +493,10 @@ namespace BralaVel
                                 TryAndFormatTagWithMessage(tag, ndefMessage);
                             }
                         }
-                        catch { }
+                        catch
+                        {
+                            DisplayMessage("Failed. Please try again.");
+                        }
                     })).Start();
                 }
             }
@@ -505,7 +518,8 @@ namespace BralaVel
 
         /// <summary>
         /// Returns false when the tag has no Ndef support or rejects the write, before any write is
-        /// attempted. It returns true once a write has been attempted on a connected tag.
+        /// attempted. It returns true once a write has been attempted on a connected tag, or when
+        /// the tag was lost before it connected.
         /// </summary>
         bool TryAndWriteToTag(Tag tag, NdefMessage ndefMessage)
         {
@@ -513,7 +527,16 @@ namespace BralaVel
 
             if (ndef != null)
             {
-                ndef.Connect();
+                try
+                {
+                    ndef.Connect();
+                }
+                catch (IOException)
+                {
+                    // The tag left the field before it could be written.
+                    DisplayMessage("Failed. Please try again.");
+                    return true;
+                }
 
                 // Read-only and too-small tags return false, so the caller goes on to try
                 // NdefFormatable. NdefFormatable.Get normally returns null for a tag that already
@@ -521,6 +544,7 @@ namespace BralaVel
                 if (!ndef.IsWritable)
                 {
                     DisplayMessage("Tag is read-only.");
+                    ndef.Close();
                     return false;
                 }
 
@@ -532,6 +556,7 @@ namespace BralaVel
                 if (ndef.MaxSize < size)
                 {
                     DisplayMessage("Tag doesn't have enough space.");
+                    ndef.Close();
                     return false;
                 }
 
@@ -544,6 +569,7 @@ namespace BralaVel
                 {
                     DisplayMessage("Failed. Please try again.");
                 }
+                ndef.Close();
 
                 RunOnUiThread(() =>
                 {
@@ -593,6 +619,10 @@ namespace BralaVel
                 {
                     string errorMessage = ("There was an error trying to format the tag.");
                     DisplayMessage(errorMessage);
+                }
+                finally
+                {
+                    ndefFormatable.Close();
                 }
             }
 

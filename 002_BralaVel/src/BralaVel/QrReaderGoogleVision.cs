@@ -161,12 +161,14 @@ namespace BralaVel
             }
             try
             {
-                // Start failures are swallowed and onCameraInitialised is still called afterwards.
+                // A start failure is reported and onCameraInitialised is not called.
                 cameraSource.Start(surfaceView.Holder);
 
             }
-            catch
+            catch (Exception e)
             {
+                ErrorLogging.SendError(e);
+                return;
             }
             onCameraInitialised?.Invoke();
         }
@@ -182,6 +184,8 @@ namespace BralaVel
 
         public override void Release()
         {
+            cameraSource?.Release();
+            barcodeDetector?.Release();
         }
         #endregion
     }

@@ -297,8 +297,8 @@ namespace BralaVel
         }
 
         /// <summary>
-        /// Intentionally does nothing further. Pausing relies on the 250 ms gate in OnAutoFocus,
-        /// not on cancelling focus.
+        /// Intentionally does nothing further. Focus cycles go on until the camera stops, and are
+        /// not cancelled here.
         /// </summary>
         public void PauseAutoFocus()
         {
@@ -406,6 +406,11 @@ namespace BralaVel
                 {
 
                 }
+            }
+            else
+            {
+                // A cycle that ends inside the 250 ms starts the next one once they have passed.
+                new System.Threading.Thread(() => { System.Threading.Thread.Sleep(250); OnAutoFocus(success, camera); }).Start();
             }
         }
 

@@ -244,7 +244,7 @@ namespace BralaVel
             this.context = context;
             if (items != null)
                 foreach (var item in items.ToList())
-                    this.items.Add(new ActivityCodeListItem(items.Count, item));
+                    this.items.Add(new ActivityCodeListItem(this.items.Count, item));
 
         }
         public void RemoveAt(int index)

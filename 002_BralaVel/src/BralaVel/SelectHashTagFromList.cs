@@ -81,16 +81,13 @@ namespace BralaVel
         {
             if (HashTags != null)
             {
-                FilteredCodes = HashTags;
-                // With no search text FilteredCodes points at the shared HashTags list until the
-                // OrderBy below replaces it with a new sorted copy.
+                // Null entries are dropped whether or not there is search text.
+                FilteredCodes = HashTags.Where(a => a != null).ToList();
                 if (search != string.Empty)
                     FilteredCodes = HashTags?
                         .Where(a => a != null && a._Tag.ToLower().Contains(search.ToLower()))
                         .ToList();
 
-                // Null tags dropped by the filter above are still present when search is empty;
-                // OrderBy on a?._Tag keeps them and sorts them first.
                 FilteredCodes = FilteredCodes
                     ?.OrderBy(a => a?._Tag)
                     .ToList();

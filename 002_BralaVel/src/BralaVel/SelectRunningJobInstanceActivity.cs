@@ -82,9 +82,10 @@ namespace BralaVel
 			if (FilteredJobs != null && FilteredJobs.Count > 0)
 			{
 			
-				// The adapter gets a Distinct copy while clicks index FilteredJobs itself. The two
-				// only line up when the list holds no duplicate entries.
-				var jobInstancesAdapter = new ActiveJobInstancesFragmentAdapter(this, FilteredJobs.Distinct().ToList(),
+				// Duplicates are dropped from FilteredJobs itself, so clicks index the same rows the
+				// adapter shows.
+				FilteredJobs = FilteredJobs.Distinct().ToList();
+				var jobInstancesAdapter = new ActiveJobInstancesFragmentAdapter(this, FilteredJobs,
 					AccountSettings.AccountDateTime, AccountSettings.UserGuid.ToString());
 				
 				RunOnUiThread(() =>

@@ -64,8 +64,8 @@ namespace BralaVel
             
             if (jobInstance == null)
             {
-                // Leaving is only queued, so the setup below still runs and must cope with a null
-                // job.
+                // RunOnUiThread runs this at once here, but leaving only marks the screen finished,
+                // so the setup below still runs and must cope with a null job.
                 RunOnUiThread(() =>
                 {
                     OnBackPressed();
@@ -174,6 +174,7 @@ namespace BralaVel
                     {
                         OnBackPressed();
                     });
+                    return;
                 }
 
                 // Returning from employee selection or activity selection carries the choice

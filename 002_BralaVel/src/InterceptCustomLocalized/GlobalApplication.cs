@@ -30,6 +30,7 @@ namespace InterceptCustomLocalized
 		}
 
 		List<string> _ActivityTypeHistory;
+		const string _appSecret = "00000000-0000-0000-0000-000000000000";
 
 		/// <summary>
 		/// Starts one day in the past, so the very first resume counts as an application resume.
@@ -44,10 +45,10 @@ namespace InterceptCustomLocalized
 
 
 			// Analytics and background services start only once the schema validates. If
-			// validation fails, the failure goes to Crashes and none of them start.
+			// validation fails, the failure goes to Crashes, started for it alone, and none of
+			// them start.
 			GlobalApplication.CreateAndValidateDatabase(() =>
 			{
-				var _appSecret = "00000000-0000-0000-0000-000000000000";
 				com.bralavel.mobile.shared.AppAnalytics.Init.AppAnalytics(_appSecret);
                 // Clears any IsUpdating flag left set by an earlier process, so syncing is not
                 // blocked forever.
@@ -186,6 +187,7 @@ namespace InterceptCustomLocalized
 			},
 			(ex) =>
 			{
+				Microsoft.AppCenter.AppCenter.Start(_appSecret, typeof(Crashes));
 				Crashes.TrackError(ex);
 			});
 		}

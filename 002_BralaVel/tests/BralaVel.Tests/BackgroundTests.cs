@@ -24,8 +24,8 @@ namespace BralaVel.Tests
 		public void BothWorkersAreEnqueuedAndSucceed()
 		{
 			Phone.LogIn();
-			Device.ListWork();
-			Assert.Contains("work: BackgroundDataRefreshWorker every 60 min", Phone.Printed);
+			// The services start 10 s after the login.
+			Phone.WaitFor(() => { Device.ListWork(); return Phone.Printed.Contains("work: BackgroundDataRefreshWorker every 60 min"); });
 			Assert.Contains("work: BackgroundDatabaseCleanupWorker every 10080 min", Phone.Printed);
 			var syncs = Count(server.Printed, "sync: user@example.com");
 			Phone.Do(() => Device.RunWork("BackgroundDataRefreshWorker"));

@@ -51,6 +51,19 @@ namespace BralaVel.Tests
 			Assert.Contains("Ben Carter clocked in", Device.Screen());
 		}
 
+		[Fact]
+		public void BadgeOfAnEmployeeNoLongerFoundKeepsTheChoice()
+		{
+			Phone.LogIn();
+			Phone.Do(() => Device.TouchNfc(null));
+			Phone.Do(() => Device.Click("buttonOk"));
+			Phone.Do(() => Device.Click("tagBadge"));
+			ScannerHelpers.Set.SelectedEmployeeId(Guid.NewGuid());
+			Phone.Do(Device.Back);
+			Assert.Equal("PromptTagType", Phone.Top);
+			Assert.Contains("tagBadge", Device.Screen());
+		}
+
 		[Theory]
 		[InlineData("tagProject", "ListView", 0, Phone.NorthBlockCard, DataTag.TagType.JobCard)]
 		[InlineData("tagActivity", "listView", 1, "c0000000-0000-4000-8000-000000000002", DataTag.TagType.ActivityCode)]

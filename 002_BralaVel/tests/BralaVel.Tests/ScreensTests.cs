@@ -134,6 +134,10 @@ namespace BralaVel.Tests
 			Phone.Do(() => Device.Menu());
 			Phone.Do(() => Device.Type("editTextSearch", "xyz"));
 			Phone.WaitFor(() => Device.Screen().Contains("No active jobs."));
+			// A running job without a name of its own is passed over by the search.
+			DatabaseHelper.Execute("UPDATE JobInstance SET jobName = NULL");
+			Phone.Do(() => Device.Type("editTextSearch", "north"));
+			Phone.WaitFor(() => Device.Screen().Contains("No active jobs."));
 			Phone.Do(() => Device.Back());
 			Phone.Do(() => Device.Menu());
 			Open("buttonAddJobs", "editTextName");
@@ -166,6 +170,19 @@ namespace BralaVel.Tests
 			Phone.Do(() => Device.Item("listViewDropList", 0));
 			Open("buttonNone", "Mei Lin");
 			Assert.Equal(Phone.NorthJob, E(Phone.Mei).currentJobInstance(Now)._GUID);
+		}
+
+		[Fact]
+		public void JobClosedWhileAWorkerIsPickedIsLeftWithoutTheWorker()
+		{
+			LogInWithCrew();
+			OpenJob(Phone.NorthJob);
+			Open("buttonSelectedJobAdoptWorker", "listViewDropList");
+			var job = SelectedJobInstanceActivity.jobInstance;
+			job.localFinish = job.localStart.AddHours(1);
+			Phone.Do(() => Device.Item("listViewDropList", 0));
+			Phone.WaitFor(() => Phone.Top == "QrScannerActivity");
+			Assert.Null(E(Phone.Mei).currentJobInstance(Now));
 		}
 
 		[Fact]

@@ -37,6 +37,17 @@ namespace BralaVel.Tests
 			Assert.Equal("QrScannerActivity", Phone.Top);
 		}
 
+		[Fact]
+		public void LeftLoadScreenOpensNothingLater()
+		{
+			Phone.Launch();
+			Phone.Do(() => Device.Start("InitLoadScreen", new System.Collections.Generic.Dictionary<string, string>()));
+			Assert.Equal("InitLoadScreen", Phone.Top);
+			Phone.Do(() => Device.Start("CustomMessageActivity", new System.Collections.Generic.Dictionary<string, string>()));
+			Device.Wait(11);
+			Assert.Equal("CustomMessageActivity", Phone.Top);
+		}
+
 		[Theory]
 		[InlineData("user@example.com", "", "Password required")]
 		[InlineData("user@example.com", "wrong", "Login failed")]

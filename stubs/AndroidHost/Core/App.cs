@@ -88,6 +88,7 @@ namespace Android.App
 		public Window WindowManager => Window;
 		public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 		public bool HasWindowFocus { get; private set; }
+		public bool IsDestroyed => destroyed;
 
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{

@@ -49,15 +49,10 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Util
 {
-	public enum DisplayMetricsDensity
-	{
-		Default = 160
-	}
-
 	public partial class DisplayMetrics : Java.Lang.Object
 	{
 		public int WidthPixels = Device.ScreenWidth;
-		public float Xdpi = 320f;
+		public float Density = 2f;
 	}
 
 	// Log lines go nowhere: the device prints only what a user would see.

@@ -159,6 +159,11 @@ namespace Android.Nfc.Tech
 			connected = true;
 		}
 
+		public void Close()
+		{
+			connected = false;
+		}
+
 		public void WriteNdefMessage(NdefMessage msg)
 		{
 			if (!connected)
@@ -187,6 +192,11 @@ namespace Android.Nfc.Tech
 		public void Connect()
 		{
 			connected = true;
+		}
+
+		public void Close()
+		{
+			connected = false;
 		}
 
 		// Formats the blank tag with the message and locks it.
