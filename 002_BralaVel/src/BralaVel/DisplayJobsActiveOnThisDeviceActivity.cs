@@ -104,13 +104,14 @@ namespace BralaVel
 			}
 			else
 			{
+				var allowJobAdditions = AccountSettings.AllowJobAdditions;
 				RunOnUiThread(() =>
 				{
-					FindViewById<Button>(Resource.Id.buttonAddJobs).Visibility = AccountSettings.AllowJobAdditions ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
+					FindViewById<Button>(Resource.Id.buttonAddJobs).Visibility = allowJobAdditions ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
 				});
 				RunOnUiThread(() =>
 				{
-					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: AccountSettings.AllowJobAdditions ? 165 : 70));
+					FindViewById<ListView>(Resource.Id.activeJobsListView).SetPadding(0, 0, 0, Measure.ConvertDpToPixels(dpValue: allowJobAdditions ? 165 : 70));
 				});
 			}
 		}

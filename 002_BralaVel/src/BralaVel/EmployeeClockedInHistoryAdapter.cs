@@ -175,11 +175,7 @@ namespace BralaVel
 				foreach (TextView tvTimer in textTimers)
 				{
 					TimeSpan duration = TimeSpan.FromHours(double.Parse(tvTimer.Text.TrimEnd('h')));
-					context.RunOnUiThread(() =>
-					{
-						tvTimer.Text = Math.Round(duration.Add(new TimeSpan(0, 0, 1)).TotalHours, 1).ToString() + "h";
-						return;
-					});
+					tvTimer.Text = Math.Round(duration.Add(new TimeSpan(0, 0, 1)).TotalHours, 1).ToString() + "h";
 				}
 			});
 		}
