@@ -22,14 +22,10 @@ namespace CovidPassportDecoder
                 else if (item.Value.Type == CBORType.Map)
                 {
 
-                    CBORObject obj;
-                    if (item.Value.Type == CBORType.Map)
+                    CBORObject obj = Find(item.Value, key);
+                    if (obj != null)
                     {
-                        obj = Find(item.Value, key);
-                        if (obj != null)
-                        {
-                            return obj;
-                        }
+                        return obj;
                     }
                 }
             }

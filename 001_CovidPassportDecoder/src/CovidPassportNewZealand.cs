@@ -47,9 +47,7 @@ namespace CovidPassportDecoder
             CBORObjectExtensions.Find(content, key: "vc");
 
             // Map specification claim keys to typed class properties.
-            ICovidPassport credential = passport;
-            MapVerifiableCredential(content, ref credential);
-            passport = (CovidPassportNewZealand)credential;
+            MapVerifiableCredential(content, passport);
 
             return passport;
 
@@ -69,7 +67,7 @@ namespace CovidPassportDecoder
 
         }
 
-        private static void MapVerifiableCredential(CBORObject source, ref ICovidPassport @out)
+        private static void MapVerifiableCredential(CBORObject source, ICovidPassport covidPassport)
         {
 
             // Parse context for validation.
@@ -83,8 +81,6 @@ namespace CovidPassportDecoder
             if (contexts.Where(x => x.Type == CBORType.TextString && (x.AsString() == "https://www.w3.org/2018/credentials/v1" | x.AsString().Contains("https://nzcp.covid19.health.nz/contexts/"))).Count() < 2) throw new Exception(message: "Context entries did not match expected values.");
 
             // Assign claims from source object.
-            ICovidPassport covidPassport = @out;
-
             covidPassport.GivenName = CBORObjectExtensions.Find(source, key: "givenName")?.AsString();
             covidPassport.FamilyName = CBORObjectExtensions.Find(source, key: "familyName")?.AsString();
             covidPassport.BirthDate = DateTime.Parse(CBORObjectExtensions.Find(source, key: "dob")?.AsString());
