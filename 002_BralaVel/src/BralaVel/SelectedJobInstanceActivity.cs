@@ -27,7 +27,7 @@ namespace BralaVel
     {
         
         List<Employee> employeesWorkingOnThisJobInstance;
-        public ListView employeesListView1;
+        public ListView employeesListView;
         public static JobInstance jobInstance;
         private GestureDetector _gestureDetector;
         private GestureListener _gestureListener;
@@ -75,10 +75,10 @@ namespace BralaVel
             RunOnUiThread(() => {
                 
                 string selectedJobContextName = jobInstance?.contextName();
-                employeesListView1 = FindViewById<ListView>(Resource.Id.Employeesclockedinlistview);
+                employeesListView = FindViewById<ListView>(Resource.Id.Employeesclockedinlistview);
                 LayoutInflater inflater = (LayoutInflater)GetSystemService(LayoutInflaterService);
                 View jobInstanceContextHeader= inflater.Inflate(Resource.Layout.SelectedJobInstanceListViewHeader, null);
-                employeesListView1.AddHeaderView(jobInstanceContextHeader);
+                employeesListView.AddHeaderView(jobInstanceContextHeader);
 
                 optionsWidget = inflater.Inflate(Resource.Layout.SelectedJobInstanceOptionsMenu, null);
                 // The options widget fills the whole window and its visibility is toggled against
@@ -87,28 +87,28 @@ namespace BralaVel
 
                 //load fonts
                 Typeface lightFont = Typeface.CreateFromAsset (Assets, "OpenSans-Light.ttf");
-                Typeface boldFont= Typeface.CreateFromAsset (Assets, "OpenSans-Regular.ttf");
+                Typeface regularFont= Typeface.CreateFromAsset (Assets, "OpenSans-Regular.ttf");
 
                 //set fonts
                 TextView contextName = jobInstanceContextHeader.FindViewById<TextView> (Resource.Id.textViewSelectedJobContextName);
-                contextName.SetTypeface (boldFont, TypefaceStyle.Normal);
+                contextName.SetTypeface (regularFont, TypefaceStyle.Normal);
 
-                Button adoptButton = jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobScanWorkerIn) as Button;
-                ((TextView)adoptButton).SetTypeface (lightFont, TypefaceStyle.Normal);
-                Button adoptButtonInOptionsMenu = jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobAdoptWorker) as Button;
-                ((TextView)adoptButtonInOptionsMenu).SetTypeface (lightFont, TypefaceStyle.Normal);
-                TextView finishJobButton = FindViewById<Button>(Resource.Id.button2) as TextView;
-                finishJobButton.SetTypeface (boldFont, TypefaceStyle.Normal);
+                Button scanWorkerInButton = jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobScanWorkerIn);
+                scanWorkerInButton.SetTypeface (lightFont, TypefaceStyle.Normal);
+                Button adoptWorkerButton = jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobAdoptWorker);
+                adoptWorkerButton.SetTypeface (lightFont, TypefaceStyle.Normal);
+                Button finishJobButton = FindViewById<Button>(Resource.Id.button2);
+                finishJobButton.SetTypeface (regularFont, TypefaceStyle.Normal);
 
                 //Setup Button listeners
-                ((View)jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobScanWorkerIn)).Click += buttonSelectedJobScanWorkerIn_Click;
-                ((View)FindViewById<Button>(Resource.Id.button2)).Click += buttonSelectedJobFinishJob_Click;
-                ((View)jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobAdoptWorker)).Click += buttonSelectedJobAdoptWorker_Click;
+                jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobScanWorkerIn).Click += buttonSelectedJobScanWorkerIn_Click;
+                FindViewById<Button>(Resource.Id.button2).Click += buttonSelectedJobFinishJob_Click;
+                jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobAdoptWorker).Click += buttonSelectedJobAdoptWorker_Click;
 
                 //populate text
                 jobInstanceContextHeader.FindViewById<TextView>(Resource.Id.textViewSelectedJobContextName).Text = (jobInstance != null) ? selectedJobContextName : "Not Found";
                 
-                ((View)FindViewById<RelativeLayout>(Resource.Id.selected_job_options_menu)).Click += (object sender, EventArgs e) => 
+                FindViewById<RelativeLayout>(Resource.Id.selected_job_options_menu).Click += (object sender, EventArgs e) => 
                 {
                     showOrHideMenu();
                 };
@@ -117,13 +117,13 @@ namespace BralaVel
         }
 
         /// <summary>
-        /// The names are swapped: this hides the root layout and shows the options widget.
+        /// Hides the menu panel (the root layout) and shows the options widget that opens it.
         /// </summary>
         private void hideOptionsMenu()
         {
             RunOnUiThread(() => 
             {
-                ((View)FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout)).Visibility = ViewStates.Gone;
+                FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout).Visibility = ViewStates.Gone;
                 optionsWidget.Visibility = ViewStates.Visible;
             });
         }
@@ -132,7 +132,7 @@ namespace BralaVel
         {
             RunOnUiThread(() => 
             {
-                ((View)FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout)).Visibility = ViewStates.Visible;
+                FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout).Visibility = ViewStates.Visible;
                 optionsWidget.Visibility = ViewStates.Gone;
             });
         }
@@ -141,7 +141,7 @@ namespace BralaVel
         {
             // The root layout's visibility is the single flag that says which of the two views is
             // currently up.
-            if(((View)FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout)).Visibility == ViewStates.Gone) 
+            if(FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout).Visibility == ViewStates.Gone) 
             {
                 showOptionsMenu();
             }
@@ -209,7 +209,7 @@ namespace BralaVel
             // Ids held in ScannerHelpers are expected to resolve; a missing employee throws
             // instead of being skipped.
             var employee = Employee.Find.ByGUID(employeeId.ToString())
-                ?? throw new NullReferenceException("Employee not found.\r\nVariable name: " + "employee");
+                ?? throw new NullReferenceException("Employee not found.\r\nVariable name: employee");
 
             employee.SwitchToNewActivity(RunOnUiThread, this, jobInstance.GUID, activityId);
             // Clearing the selection stops the same assignment from being applied again on the
@@ -225,7 +225,7 @@ namespace BralaVel
             }
 
             var updated = AccountSettings.AccountDateTime;
-            var employee = Employee.Find.ByGUID(employeeId.ToString()) ?? throw new NullReferenceException("Employee not found.\r\nVariable name: " + "employee");
+            var employee = Employee.Find.ByGUID(employeeId.ToString()) ?? throw new NullReferenceException("Employee not found.\r\nVariable name: employee");
             // Either prompt takes over the flow and ends the assignment here; the selection is
             // then left set.
             if (GpsNotificationUIHelper.ShowGpsDisabledPromptIfRequired(RunOnUiThread, this, employee, jobInstance?.jobContext())) { return; }
@@ -301,15 +301,15 @@ namespace BralaVel
             RunOnUiThread (() =>
             {
                 // The adapter is rebuilt on every refresh rather than updated in place.
-                employeesListView1.RemoveAllViewsInLayout();
-                employeesListView1.Adapter = employeeAdapter;
+                employeesListView.RemoveAllViewsInLayout();
+                employeesListView.Adapter = employeeAdapter;
             });
         }
 
         public override void OnBackPressed()
         {
             // Back first closes the options widget; only a second press leaves the screen.
-            if(((View)FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout)).Visibility == ViewStates.Visible)
+            if(FindViewById<LinearLayout>(Resource.Id.selected_job_root_layout).Visibility == ViewStates.Visible)
             {
                 hideOptionsMenu();
             }
@@ -332,7 +332,7 @@ namespace BralaVel
             swipeGesture = gestureTypes.swipeLeft;
             // The touch Y is taken relative to the list's top so PointToPosition hits the right
             // row; -1 means no row was hit and is mapped to the last employee.
-            position = employeesListView1.PointToPosition((int)first.GetX(), (int)first.GetY() - (int)employeesListView1.GetY());
+            position = employeesListView.PointToPosition((int)first.GetX(), (int)first.GetY() - (int)employeesListView.GetY());
             if(position == -1)
             {
                 position = employeesWorkingOnThisJobInstance.Count;
@@ -342,15 +342,15 @@ namespace BralaVel
             // is always position - 1.
             if (position > 0)
             {
-                listItemPosition = position - employeesListView1.FirstVisiblePosition;
-                employeesListView1.GetChildAt(listItemPosition);
+                listItemPosition = position - employeesListView.FirstVisiblePosition;
+                employeesListView.GetChildAt(listItemPosition);
 
                 // A swipe left stores the employee as selected, then runs the permission and
                 // hashtag checks; any of them can stop the activity-code prompt.
                 var employee = employeesWorkingOnThisJobInstance.ElementAt(position-1);
                 ScannerHelpers.Set.SelectedEmployeeId(new Guid(employee._GUID));
 
-                if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == BralaVel.secure.bralavel.com.v2.PermissionFlag.NoAccess)
+                if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == PermissionFlag.NoAccess)
                 {
                     CustomMessageUIHelper.ShowMessage(RunOnUiThread, this, CustomMessageUIHelper.MessageFlags.CLOCKING_PERMISSION_NOT_GRANTED);
                     return;
@@ -371,14 +371,14 @@ namespace BralaVel
         private void GestureRight(MotionEvent first, MotionEvent second)
         {
             swipeGesture = gestureTypes.swipeRight;
-            position = employeesListView1.PointToPosition((int)first.GetX(), (int)first.GetY() - (int)employeesListView1.GetY());
+            position = employeesListView.PointToPosition((int)first.GetX(), (int)first.GetY() - (int)employeesListView.GetY());
             if (position == -1)
             {
                 position = employeesWorkingOnThisJobInstance.Count;
             }
 
-            listItemPosition = position - employeesListView1.FirstVisiblePosition;
-            View v = employeesListView1.GetChildAt(listItemPosition);
+            listItemPosition = position - employeesListView.FirstVisiblePosition;
+            View v = employeesListView.GetChildAt(listItemPosition);
             // Only a row below the header is slid off to the right; the real clock-off waits for
             // the animation to end.
             if (position > 0)
@@ -457,7 +457,7 @@ namespace BralaVel
         {
             // Finishing is refused only when AddRecords is NoAccess; a missing permission record
             // lets it through.
-            if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == BralaVel.secure.bralavel.com.v2.PermissionFlag.NoAccess)
+            if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == PermissionFlag.NoAccess)
             {
                 CustomMessageUIHelper.ShowMessage(RunOnUiThread, this, CustomMessageUIHelper.MessageFlags.PERMISSION_NOT_GRANTED);
                 return;
@@ -477,7 +477,7 @@ namespace BralaVel
 
         private void showSelectEmployee()
         {
-            if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == BralaVel.secure.bralavel.com.v2.PermissionFlag.NoAccess)
+            if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == PermissionFlag.NoAccess)
             {
                 CustomMessageUIHelper.ShowMessage(RunOnUiThread, this, CustomMessageUIHelper.MessageFlags.CLOCKING_PERMISSION_NOT_GRANTED);
                 return;
@@ -508,7 +508,7 @@ namespace BralaVel
 
         void finishAnimation()
         {
-            View hitRowButton = employeesListView1?.GetChildAt(listItemPosition);
+            View hitRowButton = employeesListView?.GetChildAt(listItemPosition);
             if(hitRowButton == null)
             {
                 return;
@@ -527,7 +527,7 @@ namespace BralaVel
                 return;
             }
 
-            if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == BralaVel.secure.bralavel.com.v2.PermissionFlag.NoAccess)
+            if (FeaturePermission.Find.ActivePermission(FeatureFlag.AddRecords, AccountSettings.AccountDateTime)?.Permission == PermissionFlag.NoAccess)
             {
                 CustomMessageUIHelper.ShowMessage(RunOnUiThread, this, CustomMessageUIHelper.MessageFlags.CLOCKING_PERMISSION_NOT_GRANTED);
                 return;
@@ -546,7 +546,7 @@ namespace BralaVel
                     // stay in step; the server-side unassign runs afterwards on its own thread.
                     RunOnUiThread(() =>
                     {
-                        employeesListView1?.RemoveViewInLayout(hitRowButton);
+                        employeesListView?.RemoveViewInLayout(hitRowButton);
                         employeesWorkingOnThisJobInstance?.RemoveAt(position - 1);
                         employeeAdapter?.RemoveAt(position - 1);
                         employeeAdapter?.NotifyDataSetChanged();
@@ -564,14 +564,14 @@ namespace BralaVel
                             // Unassigning needs both the account time and the server-aligned UTC
                             // time, plus the GPS enforcement settings; it returns null or an empty
                             // list when nobody was clocked off.
-                            List<Employee> removedEmployees = jobInstance?.UnassignEmployees(RunOnUiThread, this, (List<Employee>)employeeRemovalAttempt, updated, DateTimeExtensionMethods.alignWithServerUtc(DateTime.UtcNow), AccountSettings.UserGuid, ApplicationPreferences.EnforceGps, AccountSettings.UserEnforceGps, AccountSettings.localDateTimeOffsetFromServerUtc.Ticks);
+                            List<Employee> removedEmployees = jobInstance?.UnassignEmployees(RunOnUiThread, this, employeeRemovalAttempt, updated, DateTimeExtensionMethods.alignWithServerUtc(DateTime.UtcNow), AccountSettings.UserGuid, ApplicationPreferences.EnforceGps, AccountSettings.UserEnforceGps, AccountSettings.localDateTimeOffsetFromServerUtc.Ticks);
                             Gps.TryStartLocationServices();
                     
                             if (removedEmployees != null && removedEmployees.Count > 0)
                             {
                                 List<Guid> clockEntryGuids = new List<Guid>();
                                 List<String> employeeNames = new List<String>();
-                                foreach (var employee in (removedEmployees != null) ? removedEmployees.ToList() : null)
+                                foreach (var employee in removedEmployees)
                                 {
                                     employeeNames.Add(employee.FullName);
                                     // Each removed employee's latest clock-out on the device is
