@@ -70,25 +70,25 @@ namespace BralaVel
                 // nothing even if it is shown.
                 if (AccountSettings.AllowClockOutAllFeature)
                 {
-                    FindViewById<Button>(Resource.Id.usersListClockAllOut).Click += new EventHandler(buttonListActiveEmployeesClockAllOut_Click);
+                    FindViewById<Button>(Resource.Id.usersListClockAllOut).Click += buttonListActiveEmployeesClockAllOut_Click;
                 }
 
                 FindViewById<EditText>(Resource.Id.editTextSearch).AfterTextChanged += EditTextSearch_AfterTextChanged;
                 FindViewById<EditText>(Resource.Id.editTextSearch).FocusChange += EditTextSearch_AfterFocusChanged;
 
-                Typeface _openSansLight = Typeface.CreateFromAsset(Assets, "OpenSans-Light.ttf");
-                Typeface _openSansRegular = Typeface.CreateFromAsset(Assets, "OpenSans-Regular.ttf");
+                Typeface openSansLight = Typeface.CreateFromAsset(Assets, "OpenSans-Light.ttf");
+                Typeface openSansRegular = Typeface.CreateFromAsset(Assets, "OpenSans-Regular.ttf");
 
-                FindViewById<TextView>(Resource.Id.emptyText).SetTypeface(_openSansLight, TypefaceStyle.Normal);
-                FindViewById<Button>(Resource.Id.usersListClockAllOut).SetTypeface(_openSansRegular, TypefaceStyle.Normal);
+                FindViewById<TextView>(Resource.Id.emptyText).SetTypeface(openSansLight, TypefaceStyle.Normal);
+                FindViewById<Button>(Resource.Id.usersListClockAllOut).SetTypeface(openSansRegular, TypefaceStyle.Normal);
 
-                ((TextView)FindViewById<EditText>(Resource.Id.editTextSearch)).SetTypeface(_openSansLight, TypefaceStyle.Normal);
+                FindViewById<EditText>(Resource.Id.editTextSearch).SetTypeface(openSansLight, TypefaceStyle.Normal);
 
                 _gestureListener = new GestureListener();
-                _gestureListener.SwipeRightEvent += new GestureListener.SwipeRightEventHandler(GestureRight);
-                _gestureListener.SwipeLeftEvent += new GestureListener.SwipeLeftEventHandler(GestureLeft);
-                _gestureListener.DownPressEvent += new GestureListener.DownPressEventHandler(DownPress);
-                _gestureListener.UpPressEvent += new GestureListener.UpPressEventHandler(UpPress);
+                _gestureListener.SwipeRightEvent += GestureRight;
+                _gestureListener.SwipeLeftEvent += GestureLeft;
+                _gestureListener.DownPressEvent += DownPress;
+                _gestureListener.UpPressEvent += UpPress;
                 _gestureDetector = new Android.Views.GestureDetector(this, _gestureListener);
             });
         }
@@ -126,8 +126,7 @@ namespace BralaVel
         {
             RunOnUiThread(() =>
             {
-                var search = "";
-                search = FindViewById<EditText>(Resource.Id.editTextSearch).Text;
+                var search = FindViewById<EditText>(Resource.Id.editTextSearch).Text;
                 Refresh(search);
             });
         }
@@ -339,7 +338,6 @@ namespace BralaVel
                 indexOfItemBeingSwipedOrAnimated = employees.Count;
             }
             indexOfFirstItemInViewsCurrentPosition = indexOfItemBeingSwipedOrAnimated - FindViewById<ListView>(Resource.Id.list).FirstVisiblePosition;
-            var v = FindViewById<ListView>(Resource.Id.list).GetChildAt(indexOfFirstItemInViewsCurrentPosition);
 
             // Returning here covers both a touch outside every row and a list that shrank since
             // the touch began, so ElementAt never goes out of range.
@@ -369,7 +367,7 @@ namespace BralaVel
                 return;
             // A left swipe does no animation and no clocking here; it only opens the activity code
             // prompt for the employee's current job instance, or an empty Guid when there is none.
-            ActivityCodeUIHelper.TryPrompt(RunOnUiThread, this, (int)ExternalActivityStarted.SelectActivityCode, selectedEmployee, selectedEmployee?.currentJobInstance(AccountSettings.AccountDateTime)?.GUID ?? new Guid(), null);
+            ActivityCodeUIHelper.TryPrompt(RunOnUiThread, this, (int)ExternalActivityStarted.SelectActivityCode, selectedEmployee, selectedEmployee?.currentJobInstance(AccountSettings.AccountDateTime)?.GUID ?? Guid.Empty, null);
         }        
         void GestureRight(MotionEvent first, MotionEvent second)
         {
@@ -477,11 +475,11 @@ namespace BralaVel
                         {
                             var accountDT = AccountSettings.AccountDateTime;
 
-                            var MostRecentClockEntry = swipedEmployee.MostRecentClockEntryOnDevice(accountDT);
+                            var mostRecentClockEntry = swipedEmployee.MostRecentClockEntryOnDevice(accountDT);
                             // A right swipe ends the narrowest open item first: the activity if
                             // one is set, otherwise the job instance, and the shift only when
                             // neither is set.
-                            if (MostRecentClockEntry.activityCodeGUID != Guid.Empty)
+                            if (mostRecentClockEntry.activityCodeGUID != Guid.Empty)
                             {
                                 swipedEmployee.SwitchToNoActivity(RunOnUiThread, this);
                                 RunOnUiThread(() =>
@@ -489,7 +487,7 @@ namespace BralaVel
                                     swipedAdapter.NotifyDataSetChanged();
                                 });
                             }
-                            else if (MostRecentClockEntry.jobInstanceGUID != Guid.Empty)
+                            else if (mostRecentClockEntry.jobInstanceGUID != Guid.Empty)
                             {
                                 swipedEmployee.SwitchToNoJobInstanceOrActivity(RunOnUiThread, this);
                                 RunOnUiThread(() =>
