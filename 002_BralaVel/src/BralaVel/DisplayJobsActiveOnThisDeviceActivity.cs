@@ -38,7 +38,7 @@ namespace BralaVel
 			SetContentView(Resource.Layout.ActiveJobsPage);
 			RunOnUiThread(() =>
 			{
-				Android.Views.LayoutInflater inflater = (Android.Views.LayoutInflater)Android.Views.LayoutInflater.From(this);
+				Android.Views.LayoutInflater inflater = Android.Views.LayoutInflater.From(this);
 				optionsWidget = inflater.Inflate(Resource.Layout.actionMenu, null);
 				AddContentView(optionsWidget, new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.MatchParent));
 
@@ -69,7 +69,7 @@ namespace BralaVel
 			// Clearing a non-empty search box raises AfterTextChanged, which already refreshes.
 			// The else branch only refreshes when no change event will fire, which avoids a double
 			// load.
-			new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+			new System.Threading.Thread(() =>
 			{
 				RunOnUiThread(() =>
 				{
@@ -78,10 +78,9 @@ namespace BralaVel
 						searchBox.Text = string.Empty;
 					else
 						Refresh();
-					return;
 				});
 
-			})).Start();
+			}).Start();
 		}
 
 		/// <summary>
@@ -120,8 +119,7 @@ namespace BralaVel
 		{
 			RunOnUiThread(() =>
 			{
-				var search = string.Empty;
-				search = FindViewById<EditText>(Resource.Id.editTextSearch).Text;
+				var search = FindViewById<EditText>(Resource.Id.editTextSearch).Text;
 				Refresh(search);
 			});
 		}
@@ -204,20 +202,20 @@ namespace BralaVel
 		public void Refresh(string search = "")
 		{
 			var refresh = Interlocked.Increment(ref refreshCount);
-			new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+			new System.Threading.Thread(() =>
 			{
-				var ActiveJobs = JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString());
+				var activeJobs = JobInstance.Find.AllLocalRunningJobs(AccountSettings.UserGuid.ToString());
 				if (search != string.Empty)
-					ActiveJobs = ActiveJobs?.Where(a => a != null && a.jobName?.ToLower().Contains(search.ToLower()) == true).ToList();
+					activeJobs = activeJobs?.Where(a => a != null && a.jobName?.ToLower().Contains(search.ToLower()) == true).ToList();
 				// Sorted by worker count, highest first, with ties broken by name.
-				ActiveJobs = ActiveJobs?.OrderByDescending(a => a?._employeesWorking)?.ThenBy(a => a?.jobName)?.ToList();
-				if (ActiveJobs?.Count > 0)
+				activeJobs = activeJobs?.OrderByDescending(a => a?._employeesWorking)?.ThenBy(a => a?.jobName)?.ToList();
+				if (activeJobs?.Count > 0)
 				{
 					// Distinct runs after sorting. It removes only duplicates that compare equal
 					// under JobInstance's own equality.
-					ActiveJobs = ActiveJobs?.Distinct()?.ToList();
+					activeJobs = activeJobs?.Distinct()?.ToList();
 					DateTime deviceCurrentDateTime = AccountSettings.AccountDateTime;
-					ActiveJobInstancesFragmentAdapter jobInstancesAdapter = new ActiveJobInstancesFragmentAdapter(this, ActiveJobs, deviceCurrentDateTime, AccountSettings.UserGuid.ToString());
+					ActiveJobInstancesFragmentAdapter jobInstancesAdapter = new ActiveJobInstancesFragmentAdapter(this, activeJobs, deviceCurrentDateTime, AccountSettings.UserGuid.ToString());
 					RunOnUiThread(() =>
 					{
 						if (refresh != refreshCount)
@@ -238,7 +236,7 @@ namespace BralaVel
 						FindViewById<ListView>(Resource.Id.activeJobsListView).Visibility = ViewStates.Gone;
 					});
 				}
-			})).Start();
+			}).Start();
 		}
 
 		protected void OnListItemClick(object sender, Android.Widget.AdapterView.ItemClickEventArgs e)
@@ -275,16 +273,16 @@ namespace BralaVel
 			this.context = context;
 			if (items != null)
 			{
-				bool boolCountWorkers = items.Count <= 500;
-				bool boolMustCountAll = AccountSettings.CanSeeAllActivePersons;
+				bool countWorkers = items.Count <= 500;
+				bool mustCountAll = AccountSettings.CanSeeAllActivePersons;
 				foreach (var jobInstance in items.ToList())
 				{
-					short shorCount = 0;
-					if (boolCountWorkers)
-						shorCount = (short)Employee.Find.CountAllClockedInLocallyByAuthority(currentDateTime, currentUserGuid, jobInstance._GUID, boolMustCountAll);
+					short workerCount = 0;
+					if (countWorkers)
+						workerCount = (short)Employee.Find.CountAllClockedInLocallyByAuthority(currentDateTime, currentUserGuid, jobInstance._GUID, mustCountAll);
 					// IndexOf returns the first equal match, so equal jobs would share an id. A
 					// blank jobName falls back to contextName().
-					this.items.Add(new JobInstanceListItem(items.IndexOf(jobInstance), jobInstance._GUID, string.IsNullOrEmpty(jobInstance.jobName) ? jobInstance.contextName() : jobInstance.jobName, shorCount));
+					this.items.Add(new JobInstanceListItem(items.IndexOf(jobInstance), jobInstance._GUID, string.IsNullOrEmpty(jobInstance.jobName) ? jobInstance.contextName() : jobInstance.jobName, workerCount));
 				}
 			}
 		}
