@@ -64,15 +64,15 @@ namespace BralaVel
         public void OnNewTaskSucceeded(Guid taskId)
         {
             SelectedJobInstanceUIHelper.ShowJobInstanceScreen(RunOnUiThread, this, taskId);
-            new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+            new System.Threading.Thread(() =>
             {
                 var apiKey = ApplicationPreferences.AuthenticationKey;
                 try
                 {
                     // The card is inserted before the instance. Both are looked up by the same
                     // task id.
-                    com.mobile.api.ServerSync.Insert.JobCard(apiKey, JobContext.Find.ByGUID(taskId.ToString()).ToPublicInfo(), true, TimeSpan.FromSeconds(15));
-                    com.mobile.api.ServerSync.Insert.JobInstance(apiKey, JobInstance.Find.ByGUID(taskId.ToString()).ToPublicInfo(), true, TimeSpan.FromSeconds(15));
+                    ServerSync.Insert.JobCard(apiKey, JobContext.Find.ByGUID(taskId.ToString()).ToPublicInfo(), true, TimeSpan.FromSeconds(15));
+                    ServerSync.Insert.JobInstance(apiKey, JobInstance.Find.ByGUID(taskId.ToString()).ToPublicInfo(), true, TimeSpan.FromSeconds(15));
                 }
                 catch (System.Exception ee)
                 {
@@ -81,7 +81,7 @@ namespace BralaVel
                     Crashes.TrackError(ee);
                 }
                 
-            })).Start();
+            }).Start();
             Finish();
         }
 

@@ -83,7 +83,7 @@ namespace BralaVel
                 RunOnUiThread(() => { PasswordEmptyNotification(); });
                 return;
             }
-            new System.Threading.Thread(new ThreadStart(() =>
+            new System.Threading.Thread(() =>
             {
                 try
                 {
@@ -104,7 +104,7 @@ namespace BralaVel
                         // The sync-up mark is set to the current server-aligned time before the
                         // first sync down starts.
                         JobContext.SetLastSyncUp( DateTime.UtcNow.alignWithServerUtc());
-                        new System.Threading.Thread(new System.Threading.ThreadStart(() => { ServerSync.SyncDown(false, false, true, true, TimeSpan.FromSeconds(15)); })).Start();
+                        new System.Threading.Thread(() => { ServerSync.SyncDown(false, false, true, true, TimeSpan.FromSeconds(15)); }).Start();
                         SharedProperty.Set("IsFirstRun", true.ToString());
                         GoToLoadScreen();
                     }
@@ -129,7 +129,7 @@ namespace BralaVel
                     // Runs after every outcome. On success the activity is already finishing.
                     isButtonLocked = false;
                 }
-            })).Start();
+            }).Start();
         }
 
         private void loginFailedNotification()
@@ -139,10 +139,10 @@ namespace BralaVel
                 var userEmail = FindViewById<EditText>(Resource.Id.txtEmail).Text;
                 // The failed attempt is tracked off the UI thread. The email is read first, on the
                 // UI thread.
-                new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+                new System.Threading.Thread(() =>
                 {
                     TrackEvents.LoginFailed(userEmail);
-                })).Start();
+                }).Start();
                 FindViewById<ProgressBar>(Resource.Id.progressBar).Visibility = ViewStates.Gone;
                 CustomMessageUIHelper.ShowMessage(RunOnUiThread, this, CustomMessageUIHelper.MessageFlags.LOGIN_FAILED);
             });

@@ -388,7 +388,7 @@ namespace BralaVel
                     // arrives while the write is still running does not start a second writer.
                     externalAction = externalActivityStarted.Nothing;
 
-                    new Thread(new ThreadStart(delegate
+                    new Thread(delegate ()
                     {
                         try
                         {
@@ -412,7 +412,7 @@ namespace BralaVel
                                 RunOnUiThread(() => _nfcAdapter.DisableForegroundDispatch(this));
                             }
 
-                            if (!(TryAndWriteToTag(tag, ndefMessage)))
+                            if (!TryAndWriteToTag(tag, ndefMessage))
                             {
                                 TryAndFormatTagWithMessage(tag, ndefMessage);
                             }
@@ -421,14 +421,14 @@ namespace BralaVel
                         {
                             DisplayMessage("Failed. Please try again.");
                         }
-                    })).Start();
+                    }).Start();
                 }
 
                 if (externalAction == externalActivityStarted.SelectActivityCode && selectedActivityCode != null)
                 {
                     externalAction = externalActivityStarted.Nothing;
 
-                    new Thread(new ThreadStart(delegate
+                    new Thread(delegate ()
                     {
                         try
                         {
@@ -450,7 +450,7 @@ namespace BralaVel
                                 RunOnUiThread(() => _nfcAdapter.DisableForegroundDispatch(this));
                             }
 
-                            if (!(TryAndWriteToTag(tag, ndefMessage)))
+                            if (!TryAndWriteToTag(tag, ndefMessage))
                             {
                                 TryAndFormatTagWithMessage(tag, ndefMessage);
                             }
@@ -459,14 +459,14 @@ namespace BralaVel
                         {
                             DisplayMessage("Failed. Please try again.");
                         }
-                    })).Start();
+                    }).Start();
                 }
 
                 if (externalAction == externalActivityStarted.SelectHashtag && selectedHashTag != null)
                 {
                     externalAction = externalActivityStarted.Nothing;
 
-                    new Thread(new ThreadStart(delegate
+                    new Thread(delegate ()
                     {
                         try
                         {
@@ -488,7 +488,7 @@ namespace BralaVel
                                 RunOnUiThread(() => _nfcAdapter.DisableForegroundDispatch(this));
                             }
 
-                            if (!(TryAndWriteToTag(tag, ndefMessage)))
+                            if (!TryAndWriteToTag(tag, ndefMessage))
                             {
                                 TryAndFormatTagWithMessage(tag, ndefMessage);
                             }
@@ -497,7 +497,7 @@ namespace BralaVel
                         {
                             DisplayMessage("Failed. Please try again.");
                         }
-                    })).Start();
+                    }).Start();
                 }
             }
         }
@@ -617,8 +617,7 @@ namespace BralaVel
                 }
                 catch (IOException)
                 {
-                    string errorMessage = ("There was an error trying to format the tag.");
-                    DisplayMessage(errorMessage);
+                    DisplayMessage("There was an error trying to format the tag.");
                 }
                 finally
                 {

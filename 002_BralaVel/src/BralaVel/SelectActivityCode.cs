@@ -181,13 +181,13 @@ namespace BralaVel
 
             // The thread only posts back to the UI thread, so Refresh always runs on the UI
             // thread.
-            new Thread(new ThreadStart(() =>
+            new Thread(() =>
             {
                 RunOnUiThread(() =>
                 {
                     Refresh();
                 });
-            })).Start();
+            }).Start();
         }
 
         protected void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
@@ -284,7 +284,7 @@ namespace BralaVel
             
             context.RunOnUiThread(() =>
             {
-                textActivityCodeName.Text = items[position].activityCode._Name; ;
+                textActivityCodeName.Text = items[position].activityCode._Name;
             });
 
             textActivityCodeName.SetTypeface(fLite, TypefaceStyle.Normal);

@@ -44,12 +44,12 @@ namespace BralaVel
 				AddContentView(optionsWidget, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent,
 				   ViewGroup.LayoutParams.MatchParent));
 
-				Typeface HelpFace = Typeface.CreateFromAsset(Assets, "OpenSans-Light.ttf");
-				FindViewById<TextView>(Resource.Id.textViewNoJobs).SetTypeface(HelpFace, TypefaceStyle.Normal);
-				FindViewById<EditText>(Resource.Id.editTextSearch).SetTypeface(HelpFace, TypefaceStyle.Normal);
+				Typeface fontLight = Typeface.CreateFromAsset(Assets, "OpenSans-Light.ttf");
+				FindViewById<TextView>(Resource.Id.textViewNoJobs).SetTypeface(fontLight, TypefaceStyle.Normal);
+				FindViewById<EditText>(Resource.Id.editTextSearch).SetTypeface(fontLight, TypefaceStyle.Normal);
 
 				FindViewById<Button>(Resource.Id.buttonAddNewJobCard).Visibility = ViewStates.Gone;
-				FindViewById<ListView>(Resource.Id.ListView).ItemClick += new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(OnListItemClick);
+				FindViewById<ListView>(Resource.Id.ListView).ItemClick += OnListItemClick;
 
 				FindViewById<EditText>(Resource.Id.editTextSearch).AfterTextChanged += EditTextSearch_AfterTextChanged;
 

@@ -47,14 +47,14 @@ namespace BralaVel
 
 				FindViewById<Button>(Resource.Id.buttonAddNewJobCard).Visibility = ViewStates.Gone;
 
-				Typeface HelpFace = Typeface.CreateFromAsset(Assets, "OpenSans-Light.ttf");
-				FindViewById<EditText>(Resource.Id.editTextSearch).SetTypeface(HelpFace, TypefaceStyle.Normal);
+				Typeface fontLight = Typeface.CreateFromAsset(Assets, "OpenSans-Light.ttf");
+				FindViewById<EditText>(Resource.Id.editTextSearch).SetTypeface(fontLight, TypefaceStyle.Normal);
 
 				FindViewById<RelativeLayout>(Resource.Id.relativeLayoutMenu).Click += (sender, e) =>
 				{
 					showOrHideMenu();
 				};
-				FindViewById<ListView>(Resource.Id.ListView).ItemClick += new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(OnListItemClick);
+				FindViewById<ListView>(Resource.Id.ListView).ItemClick += OnListItemClick;
 				FindViewById<EditText>(Resource.Id.editTextSearch).AfterTextChanged += EditTextSearch_AfterTextChanged;
 			});
 		}
