@@ -23,19 +23,19 @@ namespace BralaVel
     { 
         public static void RequestCameraPermission(Activity activity, View contextView)
         {
-            if (CameraPermissionGranted(activity) == true)
+            if (CameraPermissionGranted(activity))
                 return;
 
             // When the user has refused before, a snackbar with the reason stays up until OK is
             // tapped and the permission is requested again.
-            if (ActivityCompat.ShouldShowRequestPermissionRationale(activity, Android.Manifest.Permission.Camera) == true)
+            if (ActivityCompat.ShouldShowRequestPermissionRationale(activity, Android.Manifest.Permission.Camera))
             {
                 Log.Info("QrScannerActivity", "Displaying camera permission rationale to provide additional context.");
 
                 activity.RunOnUiThread(() =>
                 {
                     Snackbar.Make(contextView, BralaVel.Resource.String.camera_access_required, Snackbar.LengthIndefinite)
-                        .SetAction(BralaVel.Resource.String.ok, obj => ActivityCompat.RequestPermissions(activity, new String[] { Android.Manifest.Permission.Camera }, 0))
+                        .SetAction(BralaVel.Resource.String.ok, obj => ActivityCompat.RequestPermissions(activity, new String[] { Android.Manifest.Permission.Camera }, (int)Permissions.RequestedPermissionFlags.REQUEST_CAMERA))
                         .Show();
                 });
                 
@@ -43,8 +43,8 @@ namespace BralaVel
             else
             {
                 
-                // Request code 0; the result arrives in the activity's OnRequestPermissionsResult.
-                ActivityCompat.RequestPermissions(activity, new String[] { Android.Manifest.Permission.Camera }, 0);
+                // The result arrives in the activity's OnRequestPermissionsResult.
+                ActivityCompat.RequestPermissions(activity, new String[] { Android.Manifest.Permission.Camera }, (int)Permissions.RequestedPermissionFlags.REQUEST_CAMERA);
             }
         }
         public static bool CameraPermissionGranted(Context context)

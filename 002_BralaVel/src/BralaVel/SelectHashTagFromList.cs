@@ -29,7 +29,7 @@ namespace BralaVel
         /// The list last bound to the adapter; OnListItemClick indexes it by row position, so it
         /// must stay in step with what the ListView shows.
         /// </summary>
-        internal static List<HashTag> FilteredCodes;
+        internal static List<HashTag> FilteredHashTags;
         public View optionsWidget = null;
 
         protected override void OnCreate(Bundle bundle)
@@ -46,12 +46,10 @@ namespace BralaVel
             // the options button and the list clicks.
             RunOnUiThread(() =>
             {
-                LayoutInflater inflater;
-                inflater = LayoutInflater.From(this);
+                LayoutInflater inflater = LayoutInflater.From(this);
                 optionsWidget = inflater.Inflate(Resource.Layout.OptionsWidget, null);
-                // Added on top of the content view at full width and height (-1, -1 is
-                // match-parent).
-                AddContentView(optionsWidget, new ViewGroup.LayoutParams(-1, -1));
+                // Added on top of the content view at full width and height.
+                AddContentView(optionsWidget, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 
                 var openSans = Android.Graphics.Typeface.CreateFromAsset(this.Assets, "OpenSans-Light.ttf");
                 var etxtSearch = FindViewById<EditText>(Resource.Id.etxtSearch);
@@ -82,22 +80,22 @@ namespace BralaVel
             if (HashTags != null)
             {
                 // Null entries are dropped whether or not there is search text.
-                FilteredCodes = HashTags.Where(a => a != null).ToList();
+                FilteredHashTags = HashTags.Where(a => a != null).ToList();
                 if (search != string.Empty)
-                    FilteredCodes = HashTags?
+                    FilteredHashTags = HashTags?
                         .Where(a => a != null && a._Tag.ToLower().Contains(search.ToLower()))
                         .ToList();
 
-                FilteredCodes = FilteredCodes
+                FilteredHashTags = FilteredHashTags
                     ?.OrderBy(a => a?._Tag)
                     .ToList();
 
              
 
                 // An empty result hides the list and shows the "no codes" text in its place.
-                if (FilteredCodes?.Count > 0)
+                if (FilteredHashTags?.Count > 0)
                 {
-                    var hashTagsAdapter = new HashTagFragmentAdapter(this, FilteredCodes);
+                    var hashTagsAdapter = new HashTagFragmentAdapter(this, FilteredHashTags);
                     RunOnUiThread(() =>
                     {
                         var listView = FindViewById<ListView>(Resource.Id.lstHashTags);
@@ -171,8 +169,8 @@ namespace BralaVel
         protected void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             // Stores the tapped tag's GUID and closes the screen. The position counts on
-            // FilteredCodes matching the adapter's rows.
-            Set.SelectedHashTagId(new Guid(FilteredCodes[e.Position]._GUID));
+            // FilteredHashTags matching the adapter's rows.
+            Set.SelectedHashTagId(new Guid(FilteredHashTags[e.Position]._GUID));
             base.OnBackPressed();
         }
         public void EditTextSearch_AfterTextChanged(object sender, EventArgs args)

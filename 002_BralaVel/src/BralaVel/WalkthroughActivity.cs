@@ -34,7 +34,6 @@ namespace BralaVel
         /// </summary>
         private DateTime lastClick = DateTime.UtcNow.AddSeconds(-1);
 
-        private static readonly int REQUEST_CAMERA = 0;
         /// <summary>
         /// Titles, Messages and Images must stay the same length and in the same order, since one
         /// index reads all three.
@@ -64,7 +63,7 @@ namespace BralaVel
 
             // The lists are static, so the Contains check stops the NFC slide being added again on
             // later visits; it goes in at position 2.
-            if (PackageManager.HasSystemFeature("android.hardware.nfc") && !Titles.Contains("NFC (Optional)"))
+            if (PackageManager.HasSystemFeature(PackageManager.FeatureNfc) && !Titles.Contains("NFC (Optional)"))
             {
                 Titles.Insert(1, "NFC (Optional)");
                 Messages.Insert(1, "Use NFC tags to scan staff in & out.");
