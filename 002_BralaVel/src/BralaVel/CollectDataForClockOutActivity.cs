@@ -103,9 +103,7 @@ namespace BralaVel
 			if (!textView.Text.IsDecimal()) 
 			{
 				// custom message window
-				Action<Action> runOnUiThread = new Action<Action>(this.RunOnUiThread);
-				
-                CustomMessageUIHelper.ShowMessage(runOnUiThread, this, "Not A Number", "Please enter a valid number and try again.", "OK");
+                CustomMessageUIHelper.ShowMessage(RunOnUiThread, this, "Not A Number", "Please enter a valid number and try again.", "OK");
 				return;
 			}
 

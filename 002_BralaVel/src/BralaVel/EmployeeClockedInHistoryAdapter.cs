@@ -127,7 +127,6 @@ namespace BralaVel
 							{
 								badge1.Visibility = Android.Views.ViewStates.Visible;
 								badge1.Text = jobName;
-								return;
 							});
 						}
 					}
@@ -141,7 +140,6 @@ namespace BralaVel
 							{
 								badge2.Visibility = ViewStates.Visible;
 								badge2.Text = activityCode.Name;
-								return;
 							});
 						}
 					}
@@ -151,7 +149,6 @@ namespace BralaVel
 					{
 						if (!textTimers.Contains(textTotalTime))
 							textTimers.Add(textTotalTime);
-						return;
 					});
 				}
 			} 

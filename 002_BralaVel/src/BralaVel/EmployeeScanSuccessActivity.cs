@@ -9,8 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Graphics;
 
-#pragma warning restore CS1998
-
 using BralaVel.Resources.Classes.AndroidActivity;
 
 namespace BralaVel

@@ -32,8 +32,6 @@ namespace BralaVel
 
 			if(items != null)
             {
-                var _CanSeeAllActiveJobs = com.bralavel.mobile.shared.AccountSettings.CanSeeAllActivePersons;
-
                 foreach (var item in items.ToList())
                 {
                     // The item id is the job's position in the list passed in, found with IndexOf.

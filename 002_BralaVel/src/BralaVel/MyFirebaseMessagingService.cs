@@ -28,17 +28,14 @@ namespace BralaVel
                 {
                     foreach (var item in message.Data)
                     {
-                        var itemKey = item.Key;
                         var itemValue = item.Value;
 
                         if (this.previousMessage == string.Empty || this.previousMessage != itemValue)
                         {
                             this.previousMessage = itemValue;
-                            PushNotificationsHelper.pushNotificationData notificationData = null;
-
                             // Decodes the HTML entities for braces and quotes before parsing the
                             // JSON.
-                            notificationData = PushNotificationsHelper.pushNotificationData.Deserialize(itemValue.Replace("&#123;", "{").Replace("&#125;", "}").Replace("&#34;", "\""));
+                            var notificationData = PushNotificationsHelper.pushNotificationData.Deserialize(itemValue.Replace("&#123;", "{").Replace("&#125;", "}").Replace("&#34;", "\""));
 
                             if (notificationData != null)
                             {

@@ -356,8 +356,8 @@ namespace BralaVel
                         cropRect.Width = width - (padding * 2);
                     }
                     
-                    var len = new PlanarYUVLuminanceSource(bytes, width, height, cropRect.Left, cropRect.Top, cropRect.Width, cropRect.Height, false);
-                    BinaryBitmap bitmap = new BinaryBitmap(new HybridBinarizer(len));
+                    var luminanceSource = new PlanarYUVLuminanceSource(bytes, width, height, cropRect.Left, cropRect.Top, cropRect.Width, cropRect.Height, false);
+                    BinaryBitmap bitmap = new BinaryBitmap(new HybridBinarizer(luminanceSource));
 
                     // Throws ReaderException when no code is found, which is the normal result for
                     // most frames and is ignored.

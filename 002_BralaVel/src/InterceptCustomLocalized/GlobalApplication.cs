@@ -10,7 +10,6 @@ using com.bralavel.mobile.shared.Extensions_and_Helpers;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Threading;
 using BralaVel.Resources.Classes;
 using BralaVel.Resources.Classes.AndroidActivity;
@@ -55,9 +54,6 @@ namespace InterceptCustomLocalized
                 SyncProperties.Set.IsUpdating(false);
 				InitServices();
 			});
-
-
-			var aes = new AesCryptoServiceProvider();
 		}
 
 		public static void InitServices()

@@ -52,7 +52,7 @@ namespace com.bralavel.mobile.shared.DataClasses
 				if (this._TagsJson == null)
 					return new List<string>();
 				else
-					return Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(this._TagsJson); ;
+					return Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(this._TagsJson);
 
 			}
 			// Assigning null stores the JSON text "null", not a null column, and the getter then
@@ -70,14 +70,13 @@ namespace com.bralavel.mobile.shared.DataClasses
 				if (this._PropertiesJson == null)
 					return new List<BralaVel.secure.bralavel.com.v2.Prop>();
 				else
-					return Newtonsoft.Json.JsonConvert.DeserializeObject<List<BralaVel.secure.bralavel.com.v2.Prop>>(this._PropertiesJson); ;
+					return Newtonsoft.Json.JsonConvert.DeserializeObject<List<BralaVel.secure.bralavel.com.v2.Prop>>(this._PropertiesJson);
 			}
 			set
 			{
 				// Assigning the list replaces the whole JSON column. Changing the list the getter
 				// returned is not saved, because each get deserializes a new list.
-				var _propJson = Newtonsoft.Json.JsonConvert.SerializeObject(value);
-				this._PropertiesJson = _propJson;
+				this._PropertiesJson = Newtonsoft.Json.JsonConvert.SerializeObject(value);
 			}
 		}
 
@@ -167,8 +166,7 @@ namespace com.bralavel.mobile.shared.DataClasses
 		{
 			public static List<Error> All()
 			{
-				var listUsers = DatabaseHelper.Query<Error>("SELECT * FROM Error");
-				return listUsers;
+				return DatabaseHelper.Query<Error>("SELECT * FROM Error");
 			}
 
 
@@ -178,10 +176,10 @@ namespace com.bralavel.mobile.shared.DataClasses
 			/// </summary>
 			public static Error ById(string _Id)
 			{
-				var listUsers = DatabaseHelper.Query<Error>("SELECT * FROM Error WHERE _ID=?", _Id);
+				var errors = DatabaseHelper.Query<Error>("SELECT * FROM Error WHERE _ID=?", _Id);
 
-				if (listUsers != null && listUsers.Count > 0)
-					return listUsers[0];
+				if (errors != null && errors.Count > 0)
+					return errors[0];
 
 				return null;
 			}
