@@ -44,7 +44,6 @@ namespace CovidPassportDecoder
             byte[] payload = document.Values.ElementAtOrDefault(2).GetByteString();
 
             CBORObject content = CBORObject.Read(new MemoryStream(payload));
-            CBORObjectExtensions.Find(content, key: "vc");
 
             // Map specification claim keys to typed class properties.
             MapVerifiableCredential(content, passport);

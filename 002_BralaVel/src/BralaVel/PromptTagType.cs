@@ -174,12 +174,9 @@ namespace BralaVel
                     var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Mutable);
 
                     var tagDetected = new IntentFilter(NfcAdapter.ActionTagDiscovered);
-                    var ndefDetected = new IntentFilter(NfcAdapter.ActionNdefDiscovered);
-                    ndefDetected.AddDataType(TagMimeType);
 
                     // Only the TAG_DISCOVERED filter is registered, so any tag is delivered,
-                    // including blank ones with no NDEF data. The ndefDetected filter is not
-                    // passed to the adapter.
+                    // including blank ones with no NDEF data.
                     IntentFilter[] filters = new[] { tagDetected };
 
                     // A null tech list places no restriction on tag technology. Dispatch stays
@@ -219,8 +216,6 @@ namespace BralaVel
                         var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Mutable);
 
                         var tagDetected = new IntentFilter(NfcAdapter.ActionTagDiscovered);
-                        var ndefDetected = new IntentFilter(NfcAdapter.ActionNdefDiscovered);
-                        ndefDetected.AddDataType(TagMimeType);
 
                         IntentFilter[] filters = new[] { tagDetected };
 
@@ -259,8 +254,6 @@ namespace BralaVel
                         var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Mutable);
 
                         var tagDetected = new IntentFilter(NfcAdapter.ActionTagDiscovered);
-                        var ndefDetected = new IntentFilter(NfcAdapter.ActionNdefDiscovered);
-                        ndefDetected.AddDataType(TagMimeType);
 
                         IntentFilter[] filters = new[] { tagDetected };
 
@@ -300,8 +293,6 @@ namespace BralaVel
                         var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Mutable);
 
                         var tagDetected = new IntentFilter(NfcAdapter.ActionTagDiscovered);
-                        var ndefDetected = new IntentFilter(NfcAdapter.ActionNdefDiscovered);
-                        ndefDetected.AddDataType(TagMimeType);
 
                         IntentFilter[] filters = new[] { tagDetected };
 
@@ -354,8 +345,6 @@ namespace BralaVel
 
                     var tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                    NdefRecord.CreateApplicationRecord(PromptTagType.NfcAppRecord);
-
                     // The payload is the GUID in its default "D" text form: 36 ASCII bytes, 32 hex
                     // digits plus 4 hyphens. Readers of the tag parse that text back into the
                     // identifier.
@@ -396,9 +385,7 @@ namespace BralaVel
 
                             Tag tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                            NdefRecord.CreateApplicationRecord(PromptTagType.NfcAppRecord);
-
-                            byte[] payload = Encoding.ASCII.GetBytes(selectedJobCard._GUID.ToString());
+                                    byte[] payload = Encoding.ASCII.GetBytes(selectedJobCard._GUID.ToString());
                             byte[] mimeBytes = Encoding.ASCII.GetBytes(PromptTagType.TagMimeType);
 
                             NdefRecord ndefRecord = new NdefRecord(NdefRecord.TnfMimeMedia, mimeBytes, new byte[0], payload);
@@ -436,9 +423,7 @@ namespace BralaVel
 
                             Tag tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                            NdefRecord.CreateApplicationRecord(PromptTagType.NfcAppRecord);
-
-                            byte[] payload = Encoding.ASCII.GetBytes(selectedActivityCode._GUID.ToString());
+                                    byte[] payload = Encoding.ASCII.GetBytes(selectedActivityCode._GUID.ToString());
                             byte[] mimeBytes = Encoding.ASCII.GetBytes(PromptTagType.TagMimeType);
 
                             NdefRecord ndefRecord = new NdefRecord(NdefRecord.TnfMimeMedia, mimeBytes, new byte[0], payload);
@@ -474,9 +459,7 @@ namespace BralaVel
 
                             Tag tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                            NdefRecord.CreateApplicationRecord(PromptTagType.NfcAppRecord);
-
-                            byte[] payload = Encoding.ASCII.GetBytes(selectedHashTag._GUID.ToString());
+                                    byte[] payload = Encoding.ASCII.GetBytes(selectedHashTag._GUID.ToString());
                             byte[] mimeBytes = Encoding.ASCII.GetBytes(PromptTagType.TagMimeType);
 
                             NdefRecord ndefRecord = new NdefRecord(NdefRecord.TnfMimeMedia, mimeBytes, new byte[0], payload);

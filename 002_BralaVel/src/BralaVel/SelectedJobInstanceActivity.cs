@@ -343,7 +343,6 @@ namespace BralaVel
             if (position > 0)
             {
                 listItemPosition = position - employeesListView.FirstVisiblePosition;
-                employeesListView.GetChildAt(listItemPosition);
 
                 // A swipe left stores the employee as selected, then runs the permission and
                 // hashtag checks; any of them can stop the activity-code prompt.

@@ -65,7 +65,6 @@ namespace Android.Nfc
 	public partial class NdefRecord : Java.Lang.Object
 	{
 		public const short TnfMimeMedia = 2;
-		const short TnfExternalType = 4;
 
 		readonly short tnf;
 		readonly byte[] type, id, payload;
@@ -76,13 +75,6 @@ namespace Android.Nfc
 			this.type = type ?? new byte[0];
 			this.id = id ?? new byte[0];
 			this.payload = payload ?? new byte[0];
-		}
-
-		public static NdefRecord CreateApplicationRecord(string packageName)
-		{
-			if (string.IsNullOrEmpty(packageName))
-				throw new ArgumentException("packageName is empty");
-			return new NdefRecord(TnfExternalType, Encoding.UTF8.GetBytes("android.com:pkg"), null, Encoding.UTF8.GetBytes(packageName));
 		}
 
 		public static NdefRecord CreateMime(string mimeType, byte[] mimeData)
