@@ -124,7 +124,7 @@ app.MapPost("/upload/errors", (Upload<ErrorInfo> request) => Upload(request, "er
 
 app.Run();
 
-// The seed file's shape (GAPS.md section 6); the lists also hold what the app uploads.
+// The seed file's shape; the lists also hold what the app uploads.
 class Seed
 {
 	public string ApiKey { get; set; }
