@@ -34,7 +34,7 @@ namespace InterceptCustomLocalized
 		/// <summary>
 		/// Starts one day in the past, so the very first resume counts as an application resume.
 		/// </summary>
-		DateTime _ActivityLifecyleChangedUtc = DateTime.UtcNow.AddDays(-1);
+		DateTime _ActivityLifecycleChangedUtc = DateTime.UtcNow.AddDays(-1);
 		Lifecycle _ForegroundActivityLifecycleState = Lifecycle.STOPPED;
 
 		public override void OnCreate()
@@ -79,7 +79,7 @@ namespace InterceptCustomLocalized
 		/// </summary>
 		public void OnActivityResumed(string typeOfActivity)
 		{
-			if (_ActivityLifecyleChangedUtc < DateTime.UtcNow.Add(-TimeSpan.FromMinutes(1)))
+			if (_ActivityLifecycleChangedUtc < DateTime.UtcNow.Add(-TimeSpan.FromMinutes(1)))
 			{
 				if (_ForegroundActivityLifecycleState != Lifecycle.RESUMED)
 					OnApplicationResumed();
@@ -87,7 +87,7 @@ namespace InterceptCustomLocalized
 
 			// The timestamp and state are updated after the check above, because updating them
 			// first would make that check always fail.
-			_ActivityLifecyleChangedUtc = DateTime.UtcNow;
+			_ActivityLifecycleChangedUtc = DateTime.UtcNow;
 			AddTypeOfCurrentActivityToHistory(typeOfActivity);
 			TrackEvents.ActivityResumed(typeOfActivity);
 
@@ -98,7 +98,7 @@ namespace InterceptCustomLocalized
 
 		public void OnActivityPaused(string typeOfActivity)
 		{
-			_ActivityLifecyleChangedUtc = DateTime.UtcNow;
+			_ActivityLifecycleChangedUtc = DateTime.UtcNow;
 			_ForegroundActivityLifecycleState = Lifecycle.PAUSED;
 		}
 
