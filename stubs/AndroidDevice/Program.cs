@@ -1,4 +1,4 @@
-// The device console: reads the DEVICE.md commands from standard input and plays the phone for the app (stand-in for a real Android device).
+// The device console: reads the commands listed in the README from standard input and plays the phone for the app (stand-in for a real Android device).
 using System;
 using System.Globalization;
 using System.IO;
