@@ -76,12 +76,12 @@ namespace BralaVel
                 // starting a new one.
                 var tagDetected = new Intent(this, GetType()).AddFlags(ActivityFlags.SingleTop);
                 var pendingIntent = PendingIntent.GetActivity(this, 0, tagDetected, PendingIntentFlags.Mutable);
-                IntentFilter filter = new IntentFilter(NfcAdapter.ActionTagDiscovered);
-                IntentFilter filter2 = new IntentFilter(NfcAdapter.ActionNdefDiscovered);
+                IntentFilter tagFilter = new IntentFilter(NfcAdapter.ActionTagDiscovered);
+                IntentFilter ndefFilter = new IntentFilter(NfcAdapter.ActionNdefDiscovered);
                 // NDEF tags are only matched when their MIME type is "app/mtc"; plain tag
                 // discovery is also caught by the first filter.
-                filter2.AddDataType("app/mtc");
-                IntentFilter[] filtersArray = new IntentFilter[] { filter, filter2 };
+                ndefFilter.AddDataType("app/mtc");
+                IntentFilter[] filtersArray = new IntentFilter[] { tagFilter, ndefFilter };
                 _nfcAdapter.EnableForegroundDispatch(this, pendingIntent, filtersArray, null);
             }
         }

@@ -66,22 +66,22 @@ namespace BralaVel
             var jobInstance = JobInstance.Find.ByGUID(jobInstanceGuid.ToString());
             if (jobInstance != null)
             {
-                var emp = jobInstance.FinishJobInstance(RunOnUiThread, this, AccountSettings.AccountDateTime,
+                var clockedOutEmployees = jobInstance.FinishJobInstance(RunOnUiThread, this, AccountSettings.AccountDateTime,
                     DateTime.UtcNow.alignWithServerUtc(),
                     AccountSettings.UserGuid, ApplicationPreferences.EnforceGps, AccountSettings.UserEnforceGps,
                     AccountSettings.localDateTimeOffsetFromServerUtc.Ticks);
                 // Location tracking starts whether or not any employees were clocked out.
                 Gps.StartLocationBackgroundServices();
-                if (emp != null && emp.Count > 0)
+                if (clockedOutEmployees != null && clockedOutEmployees.Count > 0)
                 {
                     var ids = new List<Guid>();
                     var names = new List<string>();
-                    foreach (var e in emp)
+                    foreach (var employee in clockedOutEmployees)
                     {
-                        names.Add(e.FullName);
+                        names.Add(employee.FullName);
                         // Feedback is keyed by each employee's latest clock-out on this device,
                         // which the finish call above has just written.
-                        ids.Add(e.MostRecentClockOutOnDevice(AccountSettings.AccountDateTime).GUID);
+                        ids.Add(employee.MostRecentClockOutOnDevice(AccountSettings.AccountDateTime).GUID);
                     }
                     jobInstance.updateHelpers(AccountSettings.AccountDateTime, AccountSettings.UserGuid);
                     UnitsFeedbackUIHelper.ShowPrompt(RunOnUiThread, this, ids, names, false);

@@ -55,8 +55,8 @@ namespace BralaVel
                 var etxtSearch = FindViewById<EditText>(Resource.Id.etxtSearch);
                 etxtSearch.SetTypeface(openSans, Android.Graphics.TypefaceStyle.Normal);
 
-                var completeOnNoDataView = base.FindViewById<TextView>(Resource.Id.txtTimeCardCodeListViewNoTimeCardCodes);
-                completeOnNoDataView.SetTypeface(openSans, Android.Graphics.TypefaceStyle.Normal);
+                var noHashTagsView = base.FindViewById<TextView>(Resource.Id.txtTimeCardCodeListViewNoTimeCardCodes);
+                noHashTagsView.SetTypeface(openSans, Android.Graphics.TypefaceStyle.Normal);
 
                 var optionsButton = FindViewById<RelativeLayout>(Resource.Id.btnOptions);
                 optionsButton.Click += (object sender, EventArgs e) =>
