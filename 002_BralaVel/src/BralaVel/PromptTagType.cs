@@ -25,7 +25,6 @@ namespace BralaVel
     {
         NfcAdapter _nfcAdapter;
         public const string TagMimeType = "app/mtc";
-        public const string NfcAppRecord = "mtc.nfcid";
 
         Employee selectedEmployee;
         HashTag selectedHashTag;
@@ -385,7 +384,7 @@ namespace BralaVel
 
                             Tag tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                                    byte[] payload = Encoding.ASCII.GetBytes(selectedJobCard._GUID.ToString());
+                            byte[] payload = Encoding.ASCII.GetBytes(selectedJobCard._GUID.ToString());
                             byte[] mimeBytes = Encoding.ASCII.GetBytes(PromptTagType.TagMimeType);
 
                             NdefRecord ndefRecord = new NdefRecord(NdefRecord.TnfMimeMedia, mimeBytes, new byte[0], payload);
@@ -423,7 +422,7 @@ namespace BralaVel
 
                             Tag tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                                    byte[] payload = Encoding.ASCII.GetBytes(selectedActivityCode._GUID.ToString());
+                            byte[] payload = Encoding.ASCII.GetBytes(selectedActivityCode._GUID.ToString());
                             byte[] mimeBytes = Encoding.ASCII.GetBytes(PromptTagType.TagMimeType);
 
                             NdefRecord ndefRecord = new NdefRecord(NdefRecord.TnfMimeMedia, mimeBytes, new byte[0], payload);
@@ -459,7 +458,7 @@ namespace BralaVel
 
                             Tag tag = (Tag)intent.GetParcelableExtra(NfcAdapter.ExtraTag);
 
-                                    byte[] payload = Encoding.ASCII.GetBytes(selectedHashTag._GUID.ToString());
+                            byte[] payload = Encoding.ASCII.GetBytes(selectedHashTag._GUID.ToString());
                             byte[] mimeBytes = Encoding.ASCII.GetBytes(PromptTagType.TagMimeType);
 
                             NdefRecord ndefRecord = new NdefRecord(NdefRecord.TnfMimeMedia, mimeBytes, new byte[0], payload);

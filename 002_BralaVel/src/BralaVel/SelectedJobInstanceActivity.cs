@@ -101,9 +101,9 @@ namespace BralaVel
                 finishJobButton.SetTypeface (regularFont, TypefaceStyle.Normal);
 
                 //Setup Button listeners
-                jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobScanWorkerIn).Click += buttonSelectedJobScanWorkerIn_Click;
-                FindViewById<Button>(Resource.Id.button2).Click += buttonSelectedJobFinishJob_Click;
-                jobInstanceContextHeader.FindViewById<Button>(Resource.Id.buttonSelectedJobAdoptWorker).Click += buttonSelectedJobAdoptWorker_Click;
+                scanWorkerInButton.Click += buttonSelectedJobScanWorkerIn_Click;
+                finishJobButton.Click += buttonSelectedJobFinishJob_Click;
+                adoptWorkerButton.Click += buttonSelectedJobAdoptWorker_Click;
 
                 //populate text
                 jobInstanceContextHeader.FindViewById<TextView>(Resource.Id.textViewSelectedJobContextName).Text = (jobInstance != null) ? selectedJobContextName : "Not Found";
